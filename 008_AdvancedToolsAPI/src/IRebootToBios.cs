@@ -1,0 +1,8 @@
+namespace AdvancedToolsAPI
+{
+    public interface IRebootToBios
+    {
+        void RebootToBios();
+        bool IsRebootToBiosVisable();
+    }
+}

@@ -1,0 +1,9 @@
+namespace AdvancedToolsAPI
+{
+    public interface IRestore
+    {
+        void RestoreToRecoveryConfig();
+        void LaunchBootPEDirectly();
+        bool IsRecoveryAvail();
+    }
+}

@@ -1,0 +1,7 @@
+namespace AdvancedToolsAPI
+{
+    public interface ISystemRestore
+    {
+        void LaunchSystemRestore();
+    }
+}

@@ -1,0 +1,22 @@
+using System;
+using Solution.Types.Contracts;
+using Solution.Types.Logger;
+using System.Management;
+using WelbeLio.Config;
+using Solution.Types.InferenceEngine.KnowledgeClasses;
+using Solution.Types.InferenceEngine;
+
+namespace Solution.ServiceCore.Contracts
+{
+    /// <summary>
+    /// Holds merged event log filters. It is disposable, so its owner must dispose it.
+    /// </summary>
+    public interface IEventLogMonitor : IDisposable
+    {
+        void MergeFilters(IEventLogFilter filter);
+
+        void Stop();
+        
+        void Start();
+    }
+}

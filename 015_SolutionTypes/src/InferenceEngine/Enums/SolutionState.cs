@@ -1,0 +1,14 @@
+namespace Solution.Types.InferenceEngine.Enums
+{
+    /// <summary>
+    /// Mirrors AgentState member by member.
+    /// </summary>
+    public enum SolutionState
+    {
+        Diagnostic,
+        ProblemSelection,
+        SolutionSelection,
+        Fixing,
+        Review
+    }
+}

@@ -1,0 +1,28 @@
+using JalreZa.Log;
+using VAIOIntegrations.Tools;
+
+namespace JalreZa
+{
+    public abstract partial class IoloBase : ICommonTool
+    {
+        /// <summary>
+        /// Always empty, so this tool supplies no branding text of its own.
+        /// </summary>
+        public string ToolBranding
+        {
+            get { return string.Empty; }
+        }
+
+        public bool CanRun
+        {
+            get { return _ioloCommon.CanIoloRun; }
+        }
+
+        /// <summary>
+        /// Each IoloBase instance makes its own IoloCommonImpl, but the COM objects behind it are
+        /// shared statics in IoloSharedObjects.
+        /// </summary>
+        private readonly IoloCommonWcf.IoloCommonImpl _ioloCommon =
+            new IoloCommonWcf.IoloCommonImpl();
+    }
+}

@@ -1,0 +1,7 @@
+namespace ContactAndSupportBL
+{
+    class Constants
+    {
+        public const string PLUGIN_NAME = "ContactAndSupportBL";
+    }
+}

@@ -1,0 +1,18 @@
+using ContactAndSupportPL.ViewModel;
+using System.ComponentModel;
+using System.ComponentModel.Composition;
+using WelbeLio;
+using WelbeLio.BaseClasses;
+using WelbeLio.Events;
+using SDKApi = ContactAndSupportAPI;
+
+namespace ContactAndSupportPL.Model
+{
+    /// <summary>
+    /// Holds no state. PropertyChanged is declared only to satisfy INotifyPropertyChanged.
+    /// </summary>
+    class ContactAndSupportHubModel : INotifyPropertyChanged
+    {
+        public event PropertyChangedEventHandler PropertyChanged;
+    }
+}

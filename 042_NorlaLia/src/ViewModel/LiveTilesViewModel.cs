@@ -1,0 +1,48 @@
+#region Using Directives
+using System.Collections.ObjectModel;
+using System.ComponentModel.Composition;
+using WelbeLio.App;
+using WelbeLio.BaseClasses;
+using NorlaLia.Core;
+using NorlaLia.Model;
+#endregion
+
+namespace NorlaLia.ViewModel
+{
+    [Export]
+    public class LiveTilesViewModel : BaseViewModel
+    {
+        #region Constructors
+
+        [ImportingConstructor]
+        public LiveTilesViewModel(UIHierarchyLiveTilesManager liveTilesManager)
+        {
+            // The manager fills the collection through ref. A readonly field can be passed by ref
+            // only in a constructor.
+            _liveTilesItems = new ObservableCollection<LiveTilesMember>();
+            liveTilesManager.SetLiveTilesMemberCollection(ref _liveTilesItems);
+        }
+
+        #endregion
+
+        #region Properties
+        private readonly ObservableCollection<LiveTilesMember> _liveTilesItems;
+        public ObservableCollection<LiveTilesMember> LiveTilesItems
+        {
+            get { return _liveTilesItems; }
+        }
+        #endregion
+
+        /// <summary>
+        /// Members refresh in collection order. If a Refresh changes the collection, the
+        /// enumeration throws InvalidOperationException.
+        /// </summary>
+        public void RefreshLiveTiles()
+        {
+            foreach (LiveTilesMember memb in LiveTilesItems)
+            {
+                memb.Refresh();
+            }
+        }
+    }
+}

@@ -1,0 +1,69 @@
+#region Imports
+using System.Collections.Generic;
+using Solution.InferenceEngineCore.Graphs;
+using Solution.Types.InferenceEngine.KnowledgeClasses;
+using VDS.RDF;
+using Solution.Types.InferenceEngine;
+
+#endregion
+
+namespace Solution.InferenceEngineCore.Reasoners
+{
+    /// <summary>
+    /// Contract for a reasoner that holds three graphs: the solution knowledge base, the user's
+    /// machine context and the inferences drawn from them.
+    /// </summary>
+    public interface ISolutionReasoner
+    {
+        SolutionsGraph SolutionKnowledge { get; set; }
+        UserContextGraph UserContext { get; set; }
+        InferencesGraph Inferences { get; set; }
+        string LanguageString { get; set; }
+        string RegionString { get; set; }
+        string CountryString { get; set; }
+        /// <summary>
+        /// Implementations decide how inferences are rebuilt from new Turtle assertions.
+        /// </summary>
+        void UpdateInferences(string newTurtleStringAssertions);
+
+        void UpdateAlertedProblemEntryForUesrContext(AlertedProblemKnowledge alertedProblem);
+        Graph LoadFromTurtleString(string turtleString);
+
+        void InitializeWithContextTtl(string knowledgeStoreTtl, string userContextTtl);
+        void AssertContext(string turtleStringAssertions);
+        /// <summary>
+        /// Returns false only for blank input; replaceEntireSubject chooses whole-subject
+        /// replacement over per-predicate replacement.
+        /// </summary>
+        bool UpdateContext(string turtleStringAssertions, bool replaceEntireSubject);
+        void RetractContext(Triple triplesToRemove);
+        void RetractContext(IEnumerable<Triple> triplesToRemove);
+        void RetractContext(string turtleStringAssertions);
+        void RetractContextWithSubjectId(string subjectId);
+        void RetractContextWithObjectId(string objectId);
+
+        void RetractInference(Triple tripleToRemove);
+        IEnumerable<INode> GetSubjectNodesOfType(Graph g, string turtleTypeString);
+        List<string> GetSolutionIDs(string[] solutionNames);
+        void ReadSolutionKnowledge(string path);
+
+        #region Problems and Diagnostics
+        List<ProblemKnowledge> GetAllProblems();
+        List<DiagnosticActionKnowledge> GetAllDiagnostics();
+        ComponentKnowledge GetComponentKnowledge();
+        #endregion
+
+        List<string> GetDismissedProblemIdsFromUserContext();
+        List<ScheduleKnowledge> GetScheduleFromUserContext();
+
+        #region Alerted Problem Tracking
+
+        /// <summary>
+        /// Replaces the whole alerted set rather than adding to it.
+        /// </summary>
+        void SetAlertedProblemIds(List<string> alertedList);
+        List<string> GetAlertedProblemIds();
+
+        #endregion
+    }
+}
