@@ -55,7 +55,7 @@ namespace ZipHelper
                             Directory.CreateDirectory(fileDir);
                         }
 
-                        if (Path.GetExtension(destinationPath).Equals(string.Empty))
+                        if (string.IsNullOrEmpty(entry.Name))
                         {
                             continue;
                         }

@@ -1,4 +1,3 @@
-using MiteVel.Utilities;
 
 namespace WelbeLio.Localization
 {
