@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using WelbeLio;
+using HighPrivilegeCommonFunc = WelbeLio.HighPrivilegeCommonFunc;
 
 namespace AdvancedToolsAPI
 {
