@@ -156,6 +156,8 @@ namespace WelbeLio.APIs
 
             _timeOut = false;
             _downloadSuccess = false;
+            _bHasCanceled = false;
+            _lastTime = DateTime.Now;
             string resumeTempFile = string.Empty;
             this.RegisterEvent(true);
             this._lastDownloadedFilePath = string.Empty;

@@ -1,4 +1,3 @@
-using Sony.VAIO_CareConsole.CommonAPI.Configuration;
 
 namespace MetricsAPI
 {

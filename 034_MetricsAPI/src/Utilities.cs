@@ -3,7 +3,6 @@ using System.ComponentModel.Composition;
 using Logger = WelbeLio.Logger;
 using Appcore = WelbeLio.App.AppCore;
 
-using Sony.VAIO_CareConsole.CommonAPI.Configuration;
 
 namespace MetricsAPI
 {

@@ -30,5 +30,12 @@ namespace WelbeLio.Localization
         /// </summary>
         /// <returns></returns>
         string GetRegionFolder();
+
+        /// <summary>
+        /// Get the name of a region as GetCurrentRegion returns it
+        /// </summary>
+        /// <param name="region">Region</param>
+        /// <returns>Region name</returns>
+        string GetRegionName(RegionEnum region);
     }
 }

@@ -1,25 +1,40 @@
 using System;
-using System.Reflection;
-using System.Runtime.ExceptionServices;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
 
 namespace Programs.Tests
 {
-    /// <summary>Calls a program's own Main as its start command does.</summary>
+    /// <summary>Starts a program of the build the way its README start command does.</summary>
     internal static class ProgramRunner
     {
-        public static object RunMain(string assemblyName, string typeName, params string[] args)
+        /// <summary>The build output the programs run from.</summary>
+        public static readonly string Folder = Path.GetDirectoryName(new Uri(typeof(ProgramRunner).Assembly.CodeBase).LocalPath);
+
+        public static int Run(string assemblyName, out string output, params string[] args)
         {
-            Type program = Assembly.Load(assemblyName).GetType(typeName, true);
-            MethodInfo main = program.GetMethod("Main", BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
-            try
+            string exe = Path.Combine(Folder, assemblyName + ".exe");
+            string arguments = string.Join(" ", args.Select(a => "\"" + a + "\""));
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            var info = new ProcessStartInfo(mono ? "mono" : exe, mono ? "\"" + exe + "\" " + arguments : arguments)
             {
-                return main.Invoke(null, new object[] { args });
-            }
-            catch (TargetInvocationException ex)
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            using (Process process = Process.Start(info))
             {
-                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
-                throw;
+                var error = process.StandardError.ReadToEndAsync();
+                output = process.StandardOutput.ReadToEnd() + error.Result;
+                process.WaitForExit();
+                return process.ExitCode;
             }
+        }
+
+        public static int Run(string assemblyName, params string[] args)
+        {
+            string output;
+            return Run(assemblyName, out output, args);
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using Xunit;
 
 namespace Programs.Tests
@@ -10,9 +9,10 @@ namespace Programs.Tests
         {
             // The volume comes from the vendor's EPWrapper.dll, loaded with kernel32 LoadLibrary:
             // Windows is the host, so here the run stops at that call.
-            var ex = Assert.ThrowsAny<TypeLoadException>(() =>
-                ProgramRunner.RunMain("SpeakerVolumeDetection", "SpeakerVolumeDetection.Program"));
-            Assert.Contains("SystemMetadataCollector.Speaker.GetSpeakerVolume", ex.StackTrace);
+            string output;
+            ProgramRunner.Run("SpeakerVolumeDetection", out output);
+            Assert.Contains("Speaker.LoadLibrary", output);
+            Assert.Contains("SystemMetadataCollector.Speaker.GetSpeakerVolume", output);
         }
     }
 }

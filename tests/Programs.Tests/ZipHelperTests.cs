@@ -36,7 +36,7 @@ namespace Programs.Tests
             }
             string target = Path.Combine(work, "out");
 
-            object code = ProgramRunner.RunMain("ZipHelper", "ZipHelper.Program", zip, target);
+            int code = ProgramRunner.Run("ZipHelper", zip, target);
 
             Assert.Equal(0, code);
             Assert.Equal("top", File.ReadAllText(Path.Combine(target, "top.txt")));
@@ -49,8 +49,9 @@ namespace Programs.Tests
         public void TooFewArgumentsOrMissingZipGiveMinusOne()
         {
             string work = NewFolder();
-            Assert.Equal(-1, ProgramRunner.RunMain("ZipHelper", "ZipHelper.Program", Path.Combine(work, "x.zip")));
-            Assert.Equal(-1, ProgramRunner.RunMain("ZipHelper", "ZipHelper.Program", Path.Combine(work, "x.zip"), work));
+            // An exit code is one byte on Linux: -1 arrives as 255.
+            Assert.Equal(-1 & 0xFF, ProgramRunner.Run("ZipHelper", Path.Combine(work, "x.zip")) & 0xFF);
+            Assert.Equal(-1 & 0xFF, ProgramRunner.Run("ZipHelper", Path.Combine(work, "x.zip"), work) & 0xFF);
         }
     }
 }

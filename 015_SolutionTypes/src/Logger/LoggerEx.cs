@@ -6,10 +6,10 @@ using System.Xml;
 using Solution.Types.Logger;
 using Microsoft.Win32;
 using WelbeLio;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.Localization;
 using WelbeLio.Logger;
-using WelbeLio.Utilities;
+using MiteVel.Utilities.KeyUtilities;
 
 
 namespace Solution.Types.Logger
@@ -41,7 +41,10 @@ namespace Solution.Types.Logger
             InferenceEngine = 0x01,
             Scheduler = 0x10,
             PowerShell = 0x100,
-            EventTriggerEngine = 0x1000
+            EventTriggerEngine = 0x1000,
+            Status = InferenceEngine,
+            Best = InferenceEngine,
+            INFERENCE_TRACE = InferenceEngine
         }
 
 

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Collections.Generic;
 using WelbeLio.Localization;
 using MiteVel.Utilities.KeyUtilities;
+using MiteVel.Utilities.VCUtilities.KnownPath;
 
 namespace ChangeConfigSetting
 {

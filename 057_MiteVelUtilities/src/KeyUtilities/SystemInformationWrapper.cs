@@ -10,7 +10,7 @@ using Microsoft.Win32;
 
 
 using WelbeLio.Localization;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 
 
 namespace MiteVel.Utilities.KeyUtilities

@@ -16,6 +16,7 @@ namespace Solution.Types.InferenceEngine.Enums
 		/// </summary>
 		ScheduledUntilFound = 4,
 		EventTrigger = 5,
-		EventTriggerUntilFound = 6
+		EventTriggerUntilFound = 6,
+		solution_detection = 7
     }
 }

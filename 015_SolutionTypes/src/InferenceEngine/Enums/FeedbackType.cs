@@ -12,6 +12,10 @@ namespace Solution.Types.InferenceEngine.Enums
         DelayFeedback,
         InferredFeedback,
         ImmediatelyFeedback,
-        InferredDetecing
+        InferredDetecing,
+        Yes,
+        No,
+        IDontKnow,
+        NotAnswered
     };
 }

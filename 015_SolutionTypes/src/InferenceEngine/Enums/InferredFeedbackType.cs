@@ -10,6 +10,11 @@ namespace Solution.Types.InferenceEngine.Enums
         /// </summary>
         Unknown,
         InferredYes,
-        InferredNo
+        InferredNo,
+        Default = Unknown,
+        Exit = Unknown,
+        unknown = Unknown,
+        yes = InferredYes,
+        no = InferredNo
     };
 }

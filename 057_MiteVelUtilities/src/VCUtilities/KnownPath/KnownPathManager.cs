@@ -25,7 +25,7 @@ namespace MiteVel.Utilities.VCUtilities.KnownPath
             IntPtr hToken,
             out	IntPtr pszPath);
 
-        public enum PathEnum : int { ProgramFiles, ProgramFilesX86, ProgramData, windir, Temp, system32 };
+        public enum PathEnum : int { ProgramFiles, ProgramFilesX86, ProgramData, windir, Temp, system32, Profile, MiteVelCommonAppDataPath, WindowsProgramFilesX86 = ProgramFilesX86 };
 
         /// <summary>
         /// Get Know path(ProgramFiles, ProgramData) by Specified Guid
@@ -60,6 +60,12 @@ namespace MiteVel.Utilities.VCUtilities.KnownPath
                     break;
                 case PathEnum.system32:
                     returnPath = GetPathById(new System.Guid("1AC14E77-02E7-4E5D-B744-2EB1AE5198B7"));
+                    break;
+                case PathEnum.Profile:
+                    returnPath = GetPathById(new System.Guid("5E6C858F-0E22-4760-9AFE-EA3317B67173"));
+                    break;
+                case PathEnum.MiteVelCommonAppDataPath:
+                    returnPath = GetPathById(new System.Guid("62AB5D82-FDC1-4DC3-A9DD-070D1D495D97")) + @"\Sony Corporation\PELVOVAN Care";
                     break;
             }
             return returnPath;

@@ -1,0 +1,8 @@
+using System;
+
+namespace WelbeLio.APIs
+{
+    public class DownloadCompleteEventArgs : EventArgs
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace WelbeLio.APIs
+{
+    public enum PatchCategory
+    {
+        Option,
+        SUPPORT_CONTACT
+    }
+}

@@ -1,0 +1,9 @@
+namespace MiteVel.Utilities.VCUtilities
+{
+    /// <summary>
+    /// Category Information of a SoftwareInformation entry
+    /// </summary>
+    public class SoftwareCategory
+    {
+    }
+}

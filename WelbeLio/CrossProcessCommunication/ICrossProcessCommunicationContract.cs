@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace WelbeLio.CrossProcessCommunication
+{
+    [ServiceContract]
+    public interface ICrossProcessCommunicationContract
+    {
+        [OperationContract]
+        void SendCommand(string[] commandLineParameters);
+    }
+}

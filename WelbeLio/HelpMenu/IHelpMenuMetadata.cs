@@ -1,0 +1,16 @@
+namespace WelbeLio.HelpMenu
+{
+    /// <summary>
+    /// Metadata of a HelpMenuExport.
+    /// </summary>
+    public interface IHelpMenuMetadata
+    {
+        string PluginName { get; }
+
+        string MenuTextId { get; }
+
+        int Order { get; }
+
+        bool IsDynamic { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace WelbeLio.Plugins
+{
+    /// <summary>
+    /// A live tile, exported with LivePluginExport.
+    /// </summary>
+    public interface ILivePlugin
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class CommandLineParametersXME
+    {
+        public string[] CommandLineParameters { get; set; }
+    }
+}

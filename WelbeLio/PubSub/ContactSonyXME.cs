@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class ContactSonyXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class LoadContactsInfoParametersXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class NavigateToDiagnosticXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

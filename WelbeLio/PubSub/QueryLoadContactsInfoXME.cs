@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class QueryLoadContactsInfoXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

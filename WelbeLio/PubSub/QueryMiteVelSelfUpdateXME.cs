@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class QueryMiteVelSelfUpdateXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class QueryMiteVelSettingXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class QueryParseContactsInfoXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

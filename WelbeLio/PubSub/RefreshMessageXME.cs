@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class RefreshMessageXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class RefreshReportXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace WelbeLio.PubSub
+{
+    public class RotateScreenXME
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class SolveXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class StatusCheckXME
+    {
+        public string EventTarget { get; set; }
+    }
+}

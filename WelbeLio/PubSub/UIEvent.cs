@@ -1,0 +1,7 @@
+namespace WelbeLio.PubSub
+{
+    public class UIEvent
+    {
+        public string EventTarget { get; set; }
+    }
+}

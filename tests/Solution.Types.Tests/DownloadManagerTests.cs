@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using WelbeLio.APIs;
+using Xunit;
+
+namespace Solution.Types.Tests
+{
+    /// <summary>
+    /// DownloadManager against a local server that honours "Range: bytes=N-" and can stall.
+    /// </summary>
+    public class DownloadManagerTests : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly string _prefix;
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "dlm-" + Guid.NewGuid().ToString("N"));
+        private readonly byte[] _content = Enumerable.Range(0, 200000).Select(i => (byte)(i * 7)).ToArray();
+
+        public DownloadManagerTests()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            _prefix = "http://127.0.0.1:" + port + "/";
+            _listener.Prefixes.Add(_prefix);
+            _listener.Start();
+            new Thread(Serve) { IsBackground = true }.Start();
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            _listener.Close();
+            Directory.Delete(_folder, true);
+        }
+
+        private void Serve()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext ctx;
+                try { ctx = _listener.GetContext(); } catch { return; }
+                ThreadPool.QueueUserWorkItem(_ => Answer(ctx));
+            }
+        }
+
+        private void Answer(HttpListenerContext ctx)
+        {
+            try
+            {
+                int start = 0;
+                string range = ctx.Request.Headers["Range"];
+                if (range != null)
+                {
+                    start = int.Parse(range.Substring("bytes=".Length).TrimEnd('-'));
+                    ctx.Response.StatusCode = 206;
+                    ctx.Response.AddHeader("Content-Range", "bytes " + start + "-" + (_content.Length - 1) + "/" + _content.Length);
+                }
+                ctx.Response.ContentLength64 = _content.Length - start;
+                bool slow = ctx.Request.Url.AbsolutePath == "/slow";
+                for (int pos = start; pos < _content.Length; pos += 4096)
+                {
+                    ctx.Response.OutputStream.Write(_content, pos, Math.Min(4096, _content.Length - pos));
+                    ctx.Response.OutputStream.Flush();
+                    if (slow) Thread.Sleep(200);
+                }
+                ctx.Response.Close();
+            }
+            catch
+            {
+            }
+        }
+
+        // The code splits DownLoadPath at its last backslash, as on Windows.
+        private Patch NewPatch(string id, string path)
+        {
+            return new Patch { Id = id, UrlPath = _prefix + path, DownLoadPath = Path.Combine(_folder, "patches") + "\\" + id + ".bin" };
+        }
+
+        [Fact]
+        public void DownloadsPatchListAndResumesAPartialFile()
+        {
+            var manager = new DownloadManager();
+            var events = new List<string>();
+            var progressIds = new HashSet<string>();
+            manager.DownloadStart += (s, e) => events.Add("start " + e.ID);
+            manager.DownloadNext += (s, e) => events.Add("next " + e.ID);
+            manager.DownLoadCompleted += (s, e) => events.Add("completed");
+            manager.DownloadPercentChanged += (s, e) => { lock (progressIds) progressIds.Add(e.ID); };
+            var patches = new List<Patch> { NewPatch("p1", "a"), NewPatch("p2", "b") };
+            Directory.CreateDirectory(Path.Combine(_folder, "patches"));
+            File.WriteAllBytes(patches[1].DownLoadPath, _content.Take(50000).ToArray());
+
+            Assert.Equal(0, manager.Download(patches));
+
+            Assert.Equal(_content, File.ReadAllBytes(patches[0].DownLoadPath));
+            Assert.Equal(_content, File.ReadAllBytes(patches[1].DownLoadPath));
+            Assert.False(File.Exists(patches[1].DownLoadPath + ".shtmp"));
+            Assert.Equal(new[] { "start p1", "next p2", "completed" }, events);
+            Assert.Contains("p2", progressIds);
+        }
+
+        [Fact]
+        public void CancelReturnsOneAndALaterBadAddressReturnsTwo()
+        {
+            var manager = new DownloadManager();
+            var failures = new List<int>();
+            manager.DownloadFail += (s, e) => failures.Add(e.Result);
+            manager.DownloadPercentChanged += (s, e) => manager.CancelDownloading();
+
+            Assert.Equal(1, manager.Download(new List<Patch> { NewPatch("slow", "slow") }));
+            var bad = NewPatch("bad", "");
+            bad.UrlPath = "no address";
+            Assert.Equal(2, manager.Download(new List<Patch> { bad }));
+            Assert.Equal(new[] { 1, 2 }, failures);
+        }
+    }
+}
