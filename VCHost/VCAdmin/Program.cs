@@ -1,0 +1,15 @@
+using WelbeLio.App;
+
+namespace VCHost
+{
+    /// <summary>
+    /// Start of the VCAdmin background plug-in host.
+    /// </summary>
+    class Program
+    {
+        static int Main(string[] args)
+        {
+            return BackgroundHost.Run(VCHostProcess.VCAdmin, "VCAdmin", args);
+        }
+    }
+}

@@ -1,0 +1,85 @@
+using System;
+using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Threading;
+using Solution.Updater.Harness;
+using WelbeLio.App;
+using WelbeLio.Logger;
+using WelbeLio.PubSub;
+
+namespace VCHost
+{
+    /// <summary>
+    /// A background plug-in host: it loads every BL plug-in listed in Features.xml through the
+    /// headless harness (each module's init decides by AppCore.HostProcess what it does in this
+    /// process), hands the command line to the modules and keeps running until /haltall sets its
+    /// halt event.
+    /// </summary>
+    public class BackgroundHost : MiteVelPluginHarness
+    {
+        private readonly VCHostProcess _process;
+        private readonly string _name;
+
+        private BackgroundHost(VCHostProcess process, string name)
+        {
+            _process = process;
+            _name = name;
+        }
+
+        public static int Run(VCHostProcess process, string name, string[] args)
+        {
+            bool created;
+            using (var haltEvent = new EventWaitHandle(false, EventResetMode.ManualReset, @"Global\" + name + "_Halt_Event", out created))
+            {
+                if (args.Length > 0 && args[0].ToLowerInvariant().Equals("/haltall"))
+                {
+                    if (!created)
+                    {
+                        haltEvent.Set();
+                    }
+                    return 0;
+                }
+
+                var host = new BackgroundHost(process, name);
+                host.Run(new HarnessStartInfo
+                {
+                    LogName = name + ".log",
+                    RootPluginFolder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Plugins"),
+                    InitializePlugins = true
+                });
+
+                CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = args });
+
+                haltEvent.WaitOne();
+                host.Shutdown();
+            }
+            return 0;
+        }
+
+        protected override void ConfigureHost()
+        {
+            AppCore.HostProcess = _process;
+        }
+
+        protected override void ConfigureHostCatalogs(AggregateCatalog catalog)
+        {
+        }
+
+        protected override void ConfigureDefaultServices()
+        {
+            base.ConfigureDefaultServices();
+            ILogger logger = GetInstanceOf<ILogger>();
+            logger.SetLogName(StartInfo.LogName);
+
+            FeaturesLoader loader = new FeaturesLoader(logger);
+            loader.PopulatePlugins();
+            foreach (PluginDefinition plugin in loader.Plugins)
+            {
+                if (!string.IsNullOrEmpty(plugin.FullNameBL))
+                {
+                    StartInfo.Plugins.Add(new SimplePluginDefinition(plugin.PluginName, Aspect.BL));
+                }
+            }
+        }
+    }
+}
