@@ -5,12 +5,10 @@ using WelbeLio.Plugins;
 using System.ComponentModel.Composition;
 using WelbeLio;
 using WelbeLio.App;
-using WelbeLio.EventAggregator;
 using WelbeLio.PubSub;
 using AdvancedToolsBL.Wcf;
 using MiteVel.Utilities.VCUtilities;
 using WelbeLio.WcfHelper;
-using MiteVel.Utilities.ConfigurationFiles.ToolsList;
 using System.Threading;
 using System.Windows;
 using WelbeLio.VGNotification;
@@ -123,7 +121,7 @@ namespace AdvancedToolsBL
                             
                             break;
                         case "changeadvancesetting":
-                            HDDConfigSettingMgr hddConfigMgr = new HDDConfigSettingMgr();
+                            IHDDConfigSettingManager hddConfigMgr = AppCore.ApplicationService.GetInstanceOf<IHDDConfigSettingManager>();
                             AdvancedToolsAPI.HDDConfigSettings settings = hddConfigMgr.GetConfigSetting();
                             settings.ConnectPayAsYouGo = true;
                             hddConfigMgr.SaveConfigSetting(settings);
@@ -224,7 +222,7 @@ namespace AdvancedToolsBL
         /// </summary>
         private object QueryPAYGSetting(QueryConfigSettingXME config)
         {
-            HDDConfigSettingMgr hddConfigMgr = new HDDConfigSettingMgr();
+            IHDDConfigSettingManager hddConfigMgr = AppCore.ApplicationService.GetInstanceOf<IHDDConfigSettingManager>();
             return hddConfigMgr.GetConfigSetting().ConnectPayAsYouGo;            
         }
     }

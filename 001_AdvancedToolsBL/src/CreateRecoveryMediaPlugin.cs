@@ -9,6 +9,7 @@ using MiteVel.Utilities.VCUtilities.FileSecurity;
 using System.IO;
 using WelbeLio.App;
 using WelbeLio;
+using WelbeLio.BaseClasses;
 using WelbeLio.ExternalStatus;
 using WelbeLio.Logger;
 using WelbeLio.HighPrivilegeCommonFunc;

@@ -26,7 +26,7 @@ namespace AdvancedToolsBL
             bool bAvail = false;
             // Availability depends only on the tool file existing; nothing is checked about
             // whether it can run.
-            if (File.Exists(ExternalAPPpathManager.Instance.VaioDataRestoreToolPath))
+            if (File.Exists(ExternalAPPpathManager.Instance.PelvovanDataRestoreToolPath))
             {
                 bAvail = true;
             }
@@ -40,7 +40,7 @@ namespace AdvancedToolsBL
         {
             bool Result = false;
 
-            string VaioDataRestoreToolPath = ExternalAPPpathManager.Instance.VaioDataRestoreToolPath;
+            string VaioDataRestoreToolPath = ExternalAPPpathManager.Instance.PelvovanDataRestoreToolPath;
             string toolPath = string.Empty;
             try
             {
@@ -60,7 +60,7 @@ namespace AdvancedToolsBL
                         try
                         {
                             Process process = new Process();
-                            ProcessStartInfo psi = new ProcessStartInfo(ExternalAPPpathManager.Instance.VaioDataRestoreToolPath);
+                            ProcessStartInfo psi = new ProcessStartInfo(ExternalAPPpathManager.Instance.PelvovanDataRestoreToolPath);
                             psi.WorkingDirectory = toolPath;
                             psi.UseShellExecute = false;
                             // Standard output is redirected but never read, so a tool that writes

@@ -5,7 +5,7 @@ using System.ComponentModel.Composition;
 using WelbeLio.Localization;
 using MiteVel.Utilities;
 using AdvancedToolsAPI;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.AuditMode;
 using EventHandler = AdvancedToolsAPI.EventHandler;
 
@@ -23,7 +23,7 @@ namespace AdvancedToolsBL
         /// Machine-wide copy under program data; seeded once from the language default and then
         /// edited in place.
         /// </summary>
-        private string _configFile = VCUtilities.VCPathManager.VCProgramDataPath + CONFIGURATION_FILE_NAME;
+        private string _configFile = MiteVel.Utilities.VCUtilities.VCPathManager.VCProgramDataPath + CONFIGURATION_FILE_NAME;
 
         private const string CONFIGURATION_FILE_NAME = "Config\\HDDSetting.config";
         private const string ENABLE_ADVANCE = "EnableAdvance";

@@ -14,7 +14,7 @@ using WelbeLio;
 using WelbeLio.App;
 using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.ExternalStatus;
-using WelbeLio.KnownPath;
+using MiteVel.Utilities.VCUtilities.KnownPath;
 using WelbeLio.Localization;
 using WelbeLio.Metrics;
 using MiteVel.Utilities.KeyUtilities;
@@ -152,7 +152,7 @@ namespace AdvancedToolsBL
         {
             (new Thread(() =>
                 {
-                    if (WelbeLio.App.AppCore.StateManager.RequestLock(this, StateManager.LockType.HardwareDiagnostics))
+                    if (WelbeLio.App.AppCore.StateManager.RequestLock(this, WelbeLio.StateManager.LockType.HardwareDiagnostics))
                     {
                         ExecuteHWDiagTool(tool);
                         // ExecuteHWDiagTool leaves overallresult null for the battery, memory and
@@ -198,9 +198,9 @@ namespace AdvancedToolsBL
 
                             // The lock is released only inside the subscriber check. If no handler
                             // is attached, the lock taken above stays held.
-                            if (AppCore.StateManager.IsLocked(StateManager.LockType.HardwareDiagnostics))
+                            if (AppCore.StateManager.IsLocked(WelbeLio.StateManager.LockType.HardwareDiagnostics))
                             {
-                                AppCore.StateManager.ReleaseLock(StateManager.LockType.HardwareDiagnostics);
+                                AppCore.StateManager.ReleaseLock(WelbeLio.StateManager.LockType.HardwareDiagnostics);
                             }
                         }
                     }
@@ -215,7 +215,7 @@ namespace AdvancedToolsBL
         {
             (new Thread(() =>
             {
-                if (WelbeLio.App.AppCore.StateManager.RequestLock(this, StateManager.LockType.HardwareDiagnostics))
+                if (WelbeLio.App.AppCore.StateManager.RequestLock(this, WelbeLio.StateManager.LockType.HardwareDiagnostics))
                 {
                     ExecuteHWDiagTool(tool);
                     if (string.IsNullOrEmpty(overallresult))
@@ -263,9 +263,9 @@ namespace AdvancedToolsBL
                         };
 
                         AppCore.UIDispatcher.Invoke(action, DispatcherPriority.DataBind);
-                        if (AppCore.StateManager.IsLocked(StateManager.LockType.HardwareDiagnostics))
+                        if (AppCore.StateManager.IsLocked(WelbeLio.StateManager.LockType.HardwareDiagnostics))
                         {
-                            AppCore.StateManager.ReleaseLock(StateManager.LockType.HardwareDiagnostics);
+                            AppCore.StateManager.ReleaseLock(WelbeLio.StateManager.LockType.HardwareDiagnostics);
                         }
                     }
                 }

@@ -1,6 +1,6 @@
 using System;
 using WelbeLio.App;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.Localization;
 using System.ComponentModel.Composition;
 using MiteVel.Utilities;
@@ -8,7 +8,7 @@ using MiteVel.Utilities.VCUtilities;
 using AdvancedToolsAPI;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using WelbeLio.PubSub;
-using WelbeLio.KnownPath;
+using MiteVel.Utilities.VCUtilities.KnownPath;
 using System.IO;
 
 namespace AdvancedToolsBL
@@ -463,7 +463,7 @@ namespace AdvancedToolsBL
 
             try
             {
-                string path = WelbeLio.Utilities.VCCommonFunc.GetVAIOUpdateStartPath();
+                string path = MiteVel.Utilities.VCUtilities.VCCommonFunc.GetPELVOVANUpdateStartPath();
                 if (!string.IsNullOrEmpty(path) && File.Exists(path))
                 {
                     result = true;

@@ -17,7 +17,6 @@ using WelbeLio.StateManager;
 using WelbeLio.BaseClasses;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using WelbeLio.ExternalStatus;
-using WelbeLio.BaseUI.DialogManager;
 
 namespace AdvancedToolsBL
 {

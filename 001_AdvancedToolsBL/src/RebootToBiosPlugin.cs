@@ -137,7 +137,7 @@ namespace AdvancedToolsBL
 
             // Shown only when the advanced diagnostics setting is on and the key utilities report
             // the model supports rebooting to firmware.
-            HDDConfigSettingMgr hddConfigMgr = new HDDConfigSettingMgr();
+            IHDDConfigSettingManager hddConfigMgr = WelbeLio.App.AppCore.ApplicationService.GetInstanceOf<IHDDConfigSettingManager>();
             blIsAAD = hddConfigMgr.GetConfigSetting().ShowAdvancedDiagnostics;
 
             var keyUtil = BravafenUtilsWrapper.Instance;

@@ -269,11 +269,11 @@ namespace AdvancedToolsBL
 
             this.dalvetiaTimer = new System.Windows.Threading.DispatcherTimer();
             this.dalvetiaTimer.Interval = new TimeSpan(0, 0, 0, 0, 150);
-            this.dalvetiaTimer.Tick += new EventHandler(this.OnDalvetiaTimer_Tick);
+            this.dalvetiaTimer.Tick += new System.EventHandler(this.OnDalvetiaTimer_Tick);
 
             this.startDalvetiaTimer = new System.Windows.Threading.DispatcherTimer();
             this.startDalvetiaTimer.Interval = new TimeSpan(0, 0, 0, 0, 100);
-            this.startDalvetiaTimer.Tick += new EventHandler(this.OnStartDalvetiaTimer_Tick);
+            this.startDalvetiaTimer.Tick += new System.EventHandler(this.OnStartDalvetiaTimer_Tick);
 
         }
 

@@ -21,7 +21,7 @@ namespace AdvancedToolsBL
         public bool IsVSSDAvailable()
         {
             bool blnIsVSSDAvailable = false;
-            if (File.Exists(MiteVel.Utilities.VCUtilities.ExternalAPPpathManager.Instance.VAIOStartupSettingPath))
+            if (File.Exists(MiteVel.Utilities.VCUtilities.ExternalAPPpathManager.Instance.PELVOVANStartupSettingPath))
             {
                 if (_configMgr.GetConfigSetting().ShowAdvancedDiagnostics)
                 {
@@ -38,7 +38,7 @@ namespace AdvancedToolsBL
         {
             try
             {
-                string strFilePath = MiteVel.Utilities.VCUtilities.ExternalAPPpathManager.Instance.VAIOStartupSettingPath;
+                string strFilePath = MiteVel.Utilities.VCUtilities.ExternalAPPpathManager.Instance.PELVOVANStartupSettingPath;
                 string strStartupPath = Directory.GetCurrentDirectory().ToString();
 
                 if (File.Exists(strFilePath))

@@ -8,7 +8,7 @@ using System.Text;
 using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.Metrics;
 using WelbeLio.APIs;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 
 using UC = MiteVel.Utilities.VCUtilities.VCCommonFunc;
 using UPath = MiteVel.Utilities.VCUtilities.VCPathManager;

@@ -4,7 +4,8 @@ using System.IO;
 using MiteVel.Utilities.KeyUtilities;
 using MiteVel.Utilities.VCUtilities.KnownPath;
 using System.Xml;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
 using System.Threading;
 using System.Globalization;
 

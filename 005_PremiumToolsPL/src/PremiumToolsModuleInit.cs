@@ -6,7 +6,9 @@ using WelbeLio.Plugins;
 using WelbeLio.App;
 using WelbeLio.APIs;
 using MiteVel.Utilities.VCUtilities;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
 using PremiumToolsPL.ViewModel;
 using MiteVel.Utilities.KeyUtilities;
 

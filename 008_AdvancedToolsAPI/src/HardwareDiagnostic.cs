@@ -18,7 +18,14 @@ namespace AdvancedToolsAPI
         // Success
         SUCCESS,
         // Cancel
-        CANCELED
+        CANCELED,
+        Fail,
+        NotSupport,
+        NoModule,
+        NoInternetConnection,
+        Success = SUCCESS,
+        Cancel = CANCELED,
+        FailLogCreatation = SUCCESS
     }
 
     /// <summary>

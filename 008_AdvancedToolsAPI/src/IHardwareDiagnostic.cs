@@ -12,7 +12,10 @@ namespace AdvancedToolsAPI
     {
         PASSED,
         FAILED,
-        ABORTED
+        ABORTED,
+        Pass = PASSED,
+        Fail = FAILED,
+        Cancel = ABORTED
     }
 
     /// <summary>
@@ -40,7 +43,16 @@ namespace AdvancedToolsAPI
         MEDIAINFO,    //16
         SD,           //17
         CALIBRATIONTOOL,  //18
-        UNKNOWN
+        UNKNOWN,
+        HDD = HD,
+        HDD_ADVANCE = HD_ADVANCE,
+        MEMORY_STICK = MEMORYSTICK,
+        USB_DIAGNOSTIC = USB,
+        EXPRESS_CARD_SLOT = PCMCIA,
+        BDDVD_DRIVE = BDROM,
+        CPU_FAN_DIAGNOSTICS = CPUFD,
+        SD_CARD_SLOT = SD,
+        ESUPPORT_SEARCH = UNKNOWN
     }
 
     public delegate void HWDiagFinishEventHandle(HWDiagTestResult HWDiagResult);

@@ -7,7 +7,6 @@ using WelbeLio.Plugins;
 using WelbeLio.PubSub;
 using WelbeLio.Metrics;
 using WelbeLio.APIs;
-using MiteVel.Utilities.InternalException;
 using System.Runtime.CompilerServices;
 
 namespace CollectPOTDataBL

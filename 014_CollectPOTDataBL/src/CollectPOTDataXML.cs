@@ -7,7 +7,6 @@ using MiteVel.Utilities.KeyUtilities;
 using WelbeLio.APIs;
 using WelbeLio.Metrics;
 using MiteVel.Utilities.VCUtilities;
-using MiteVel.Utilities.InternalException;
 using System.Runtime.CompilerServices;
 namespace CollectPOTDataBL
 {
@@ -186,7 +185,7 @@ namespace CollectPOTDataBL
                     int childCount = node.ChildNodes.Count;
                     for (int i = 0; i < childCount; i++)
                     {
-                        XmlNode oldNode = node.ChildNodes[i];
+                        XmlNode oldNode = node.ChildNodes[childCount - 1 - i];
                         if (oldNode.Attributes.Count != 0)
                         {
                              oldNodeTime = oldNode.Attributes["StartUpDate"].Value;
@@ -204,7 +203,7 @@ namespace CollectPOTDataBL
                         }
                         else
                         {
-                            XmlNode newNode = node.ChildNodes[i + 1];
+                            XmlNode newNode = node.ChildNodes[childCount - 2 - i];
                             if (newNode.Attributes.Count != 0)
                             {
                                  newNodeTime = newNode.Attributes["StartUpDate"].Value;

@@ -5,7 +5,6 @@ using System.Threading;
 using System.Management;
 using WelbeLio.App;
 using WelbeLio.HighPrivilegeCommonFunc;
-using MiteVel.Utilities.InternalException;
 using System.Runtime.CompilerServices;
 
 

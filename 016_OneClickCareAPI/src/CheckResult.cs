@@ -33,6 +33,24 @@ namespace OneClickCareAPI
 
         Good,
 
-        Poor
+        Poor,
+
+        PreviouslyResolved,
+
+        Information,
+
+        NotInstalled,
+
+        BatteryExpired,
+
+        BatteryCareFunctionDisabledAndChargeControlAvailable,
+
+        BatteryCareFunctionDisabledAndChargeControlNotSupported,
+
+        BatteryCareFunctionNotSetMin,
+
+        Bad = Warning,
+
+        ActionNeeded = Warning
     }
 }

@@ -10,6 +10,8 @@ namespace OneClickCareAPI
         /// </summary>
         Auto,
 
-        Manual
+        Manual,
+
+        User = Manual
     }
 }

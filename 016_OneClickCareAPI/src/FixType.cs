@@ -14,6 +14,10 @@ namespace OneClickCareAPI
 
         Security = 1 << 2,
 
-        All = Performance | SystemSettings | Security
+        All = Performance | SystemSettings | Security,
+
+        FixSystemPerformance = Performance,
+
+        OptimizeSystemShutdownTime = SystemSettings
     }
 }

@@ -1,4 +1,4 @@
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.APIs;
 using System;
 using System.ComponentModel.Composition;

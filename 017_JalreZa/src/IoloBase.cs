@@ -1,9 +1,9 @@
 using JalreZa.Log;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
 
 namespace JalreZa
 {
-    public abstract partial class IoloBase : ICommonTool
+    public abstract partial class TalneniaBase : ICommonTool
     {
         /// <summary>
         /// Always empty, so this tool supplies no branding text of its own.

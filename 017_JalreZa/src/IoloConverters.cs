@@ -1,5 +1,5 @@
 using ioloToolsTypeLib;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
 
 namespace JalreZa
 {

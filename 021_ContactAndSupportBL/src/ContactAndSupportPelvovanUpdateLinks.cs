@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using WelbeLio.Plugins;
 using System.Reflection;
 using UpdateCheckAPI;
+using ContactAndSupportAPI;
 
 
 using System.ComponentModel.Composition;

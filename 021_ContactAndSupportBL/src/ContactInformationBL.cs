@@ -189,7 +189,7 @@ namespace ContactAndSupportBL
         {
             bool flag = false;
 
-            if ((contact.ContactId == ContactId.PELVOVANManual) &&
+            if ((contact.ContactId == ContactId.Manual) &&
                 (!string.IsNullOrEmpty(contact.HtmlValidate) &&
                 (contact.HtmlValidate.ToUpperInvariant().Equals("TRUE"))))
             {

@@ -107,7 +107,7 @@ namespace ContactAndSupportBL
         {
             // Subscribe before the load thread starts, so a query that arrives during loading is
             // answered with false instead of going unanswered.
-            CrossModuleCommunication<QueryParseContactsInfoXME>.SubscribeForQuery("ContactAndSupportBL", this.ReplayForContactsLoadCompleted);
+            CrossModuleCommunication<QueryLoadContactsInfoXME>.SubscribeForQuery("ContactAndSupportBL", this.ReplayForContactsLoadCompleted);
             // Loading runs on a background thread, so the constructor returns before the four
             // collections are filled. Callers must wait for the "loadcontactsinfo" publish or
             // check the load flag before reading them.
@@ -1017,7 +1017,7 @@ namespace ContactAndSupportBL
         /// </summary>
         /// <param name="config">Config</param>
         /// <returns>config</returns>
-        private object ReplayForContactsLoadCompleted(QueryParseContactsInfoXME config)
+        private object ReplayForContactsLoadCompleted(QueryLoadContactsInfoXME config)
         {
             // The namespace name is written back into the query as its target.
             config.EventTarget = this.GetType().Namespace;
@@ -1057,7 +1057,7 @@ namespace ContactAndSupportBL
             this._contactsLoadCompleted = true;
             LoadContactsInfoParametersXME parameters = new LoadContactsInfoParametersXME()
             {
-                EventTarget = "loadcontactsinfo"
+                EventTarget = "contactsinfoloaded"
             };
             CrossModuleCommunication<LoadContactsInfoParametersXME>.Publish(parameters);
         }

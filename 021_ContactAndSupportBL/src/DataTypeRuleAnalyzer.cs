@@ -550,11 +550,11 @@ namespace ContactAndSupportBL
                     {
                         string _key = "AES_KEY_PLACEHOLDER";
                         decryContent = Aes.GetDecryptedContent(Source, _key);
-                        GetLog().Info("Decrypr content with hard encoded AES key.");
+                        this.GetLog().Info("Decrypr content with hard encoded AES key.");
                     }
                     catch
                     {
-                        GetLog().Info("Decrypr content failed with hard encoded AES key!");
+                        this.GetLog().Info("Decrypr content failed with hard encoded AES key!");
                         flag = true;
                     }
 
@@ -564,11 +564,11 @@ namespace ContactAndSupportBL
                         try
                         {
                             decryContent = Aes.GetDecryptedContent(Source);
-                            GetLog().Info("Decrypr content with hard soft AES.");
+                            this.GetLog().Info("Decrypr content with hard soft AES.");
                         }
                         catch
                         {
-                            GetLog().Info("Decrypr content failed with hard encoded AES key!");
+                            this.GetLog().Info("Decrypr content failed with hard encoded AES key!");
                             flag = true;
                         }
                     }
@@ -579,11 +579,11 @@ namespace ContactAndSupportBL
                         try
                         {
                             Rsa.DecryptFileToString(Source, out decryContent);
-                            GetLog().Info("Decrypr content with hard RSA.");
+                            this.GetLog().Info("Decrypr content with hard RSA.");
                         }
                         catch
                         {
-                            GetLog().Info("Decrypr content with hard soft RSA!");
+                            this.GetLog().Info("Decrypr content with hard soft RSA!");
                             flag = true;
                         }
                     }
@@ -605,7 +605,7 @@ namespace ContactAndSupportBL
                 }
                 catch
                 {
-                    GetLog().Info("Parse date-purchased from COB file, failed!");
+                    this.GetLog().Info("Parse date-purchased from COB file, failed!");
                 }
             }
         }

@@ -65,7 +65,7 @@ namespace ContactAndSupportBL
             else
             {
                 BravafenUtilsWrapper.SonyMachineIDEnum machineIDEnum = 0;
-                SystemInformationWrapper.Instance.GetMachineID(out machineIDEnum);
+                SystemInformationWrapper.Instance.GetMachineID(ref machineIDEnum);
                 string strTemp = string.Empty;
                 do
                 {
@@ -97,7 +97,7 @@ namespace ContactAndSupportBL
             else
             {
                 BravafenUtilsWrapper.SonyMachineIDEnum machineIDEnum = 0;
-                SystemInformationWrapper.Instance.GetMachineID(out machineIDEnum);
+                SystemInformationWrapper.Instance.GetMachineID(ref machineIDEnum);
                 string strTemp = string.Empty;
                 do
                 {

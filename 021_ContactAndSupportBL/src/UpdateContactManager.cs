@@ -4,8 +4,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using WelbeLio.APIs;
-using WelbeLio.App.AppCore;
-using WelbeLio.Utilities;
+using static WelbeLio.App.AppCore;
 
 namespace ContactAndSupportBL
 {

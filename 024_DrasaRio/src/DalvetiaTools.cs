@@ -3,7 +3,7 @@ using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
 using DrasaRio.My;
 
-namespace DrasaRio;
+namespace DrasaRio {
 
 public class DalvetiaTools
 {
@@ -2189,4 +2189,5 @@ public class DalvetiaTools
 		encryptedData = UtilityFunctions.CreateIV(passPhrase); // IV Key for the decryption
         UtilityFunctions.DecryptData(strInputfile, myKey, encryptedData, ref decryptedFile);
     }
+}
 }

@@ -163,6 +163,7 @@ namespace DrasaRio
 			public string SubTest;
 			public bool Idle;
 			public bool LoggedProcess;
+			public string DescriptiveLogEntry;
 			public int LinkNumber;
 			public string LinkText;
 			public int LinkStep;

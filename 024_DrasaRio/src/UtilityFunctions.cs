@@ -28,6 +28,15 @@ namespace DrasaRio
 		public static void DebugPrint(ref string device, ref string s)
 		{
 		}
+		public static string getLogFromDescription(string description)
+		{
+			if (string.IsNullOrEmpty(description))
+			{
+				return "Started " + DateTime.Now.ToString();
+			}
+			return description;
+		}
+
 		public static bool didPipeClose(string message)
 		{
 			if (message != null && message.Contains("<PIPE_IS_CLOSED>"))

@@ -5,7 +5,7 @@ using System;
 using WelbeLio.HighPrivilegeCommonFunc;
 using MiteVel.Utilities.VCUtilities;
 using MiteVel.Utilities.KeyUtilities;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using VCUtilities = MiteVel.Utilities.VCUtilities;
 
 namespace MessageBL
@@ -251,7 +251,7 @@ namespace MessageBL
                 string sbModelName = string.Empty;
                 // Without a model name nothing is deleted or fetched, so the previous cache stays
                 // readable.
-                if ((_ihighPivilege != null) && _ihighPivilege.GetModelName(out sbModelName))
+                if ((_ihighPivilege != null) && _ihighPivilege.GetModelName(ref sbModelName))
                 {
                     String url = VCUtilities.VCCommonFunc.Instance.GetUpdateServerUrl();
                     StringBuilder sbURL = new StringBuilder(url);

@@ -11,7 +11,6 @@ using System.Collections.ObjectModel;
 using WelbeLio.Localization;
 using System.Globalization;
 using WelbeLio.Logger;
-using WelbeLio.Resources.Culture;
 using MiteVel.Utilities.VCUtilities;
 using WelbeLio.PubSub;
 
@@ -989,7 +988,7 @@ namespace MessageBL
                     }
                     if (!getSelfUpdate && !checkingUpdate)
                     {//get mid messages from VU
-                        vumessages = vu.GetVUMessages(out ids);
+                        vumessages = vu.GetVUMessages(ref ids);
                     }
                 }
 

@@ -18,7 +18,7 @@ namespace MessageBL
             try
             {
                 StreamReader reader = new StreamReader(filePathName, Encoding.UTF8);
-                Aes.DecryptString(reader.ReadToEnd(), out result);
+                Aes.DecryptString(reader.ReadToEnd(), ref result);
                 reader.Close();
             }
             catch

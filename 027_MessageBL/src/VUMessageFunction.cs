@@ -148,7 +148,7 @@ namespace MessageBL
                     // VUMsgId is the stable key.
                     Guid vuMsgGuid = Guid.NewGuid();
 
-                    messageDetail.MessageType = MessageType.VAIO;
+                    messageDetail.MessageType = MessageType.ImportantInformation;
                     messageDetail.Id = vuMsgGuid;
                     messageDetail.Recieved = dtMsgReleaseDate;
                     messageDetail.Message = strMsgContent;

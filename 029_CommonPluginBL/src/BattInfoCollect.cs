@@ -1,4 +1,5 @@
 using WelbeLio;
+using CommonPluginBL.WCF;
 
 namespace CommonPluginBL
 {

@@ -4,6 +4,7 @@ using System.Management;
 using System.Runtime.InteropServices;
 using WelbeLio;
 using MiteVel.Utilities.KeyUtilities;
+using HighPrivilegeCommonFunc = WelbeLio.HighPrivilegeCommonFunc;
 
 namespace CommonPluginBL
 {

@@ -10,7 +10,6 @@ using WelbeLio.PubSub;
 using WelbeLio.AuditMode;
 using CommonPluginBL.IoloCommonWcf;
 using WelbeLio.APIs;
-using MiteVel.Utilities.RegistryUtilities;
 using System.Globalization;
 using MiteVel.Utilities.VCUtilities;
 

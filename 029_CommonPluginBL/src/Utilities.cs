@@ -7,8 +7,7 @@ using WelbeLio.Logger;
 using WelbeLio.App;
 using System.Runtime.InteropServices;
 using System.Management;
-using WelbeLio.KnownPath;
-using MiteVel.Utilities.RegistryUtilities;
+using MiteVel.Utilities.VCUtilities.KnownPath;
 using MiteVel.Utilities.VCUtilities;
 using MiteVel.Utilities.KeyUtilities;
 

@@ -13,7 +13,6 @@ using MiteVel.Utilities.VCUtilities.FileSecurity;
 using MiteVel.Utilities.KeyUtilities;
 using WelbeLio.APIs;
 using WelbeLio.Logger;
-using WelbeLio.App.SettingsManager;
 using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.App;
 

@@ -137,7 +137,7 @@ namespace SystemSupportBL
 
             // Cleared even after a successful load, so old contents never survive; the file always
             // holds only the current values.
-            _xmlSys.Clear();
+            InitSystemInformationFile();
             CreateChilds(information);
 
             if (_xmlSys.SaveXml(pathFileXML))

@@ -3,7 +3,6 @@ using System.ServiceProcess;
 using System.ComponentModel.Composition;
 using WelbeLio;
 using WelbeLio.App;
-using WelbeLio.App.SettingsManager;
 using WelbeLio.Plugins;
 using WelbeLio.PubSub;
 

@@ -5,7 +5,6 @@ using HistoryAPI;
 
 using WelbeLio.App;
 using WelbeLio.Localization;
-using WelbeLio.Dialogs;
 using WelbeLio.Metrics;
 using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.PubSub;

@@ -5,7 +5,6 @@ using System.Threading;
 using HistoryAPI;
 using HistoryAPI.CrossProcessCommunication;
 
-using WelbeLio.DataProtectionUtilities;
 using IoloToolOpt;
 
 

@@ -10,6 +10,7 @@ using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.UserAccountCheck;
 using WelbeLio.AuditMode;
 using MiteVel.Utilities;
+using VCUtilities = MiteVel.Utilities.VCUtilities;
 using MiteVel.Utilities.VCUtilities.FileSecurity;
 using Microsoft.WindowsAPICodePack.Dialogs;
 

@@ -11,7 +11,6 @@ using MiteVel.Utilities.VCUtilities;
 using System.Windows.Interop;
 using System.Windows;
 using System.Windows.Threading;
-using WelbeLio.Quiesce;
 using App = WelbeLio.App;
 using IAuditMode = WelbeLio.AuditMode.IAuditMode;
 using LockType = WelbeLio.StateManager.LockType;
@@ -260,7 +259,7 @@ namespace MiteVelUpdateBL
         {
             // A missing resource shows as the key in brackets, e.g. "[11.09_Message_11]", rather
             // than a null text.
-            return _localizationService.GetLocalizedResource("MiteVelUpdateBL", key) ?? string.Format("[{0}]", key);
+            return _localizationService.GetLocalizedResource<string>("MiteVelUpdateBL", key) ?? string.Format("[{0}]", key);
         }	// Function GetL10nResource
 
         private bool LaunchVCAdmin()

@@ -2,12 +2,10 @@ using System;
 using System.Windows.Threading;
 
 using WelbeLio.Plugins;
-using MiteVel.Utilities.VCLogger;
 using WelbeLio;
 using WelbeLio.App;
 using WelbeLio.PubSub;
 using WelbeLio.Logger;
-using WelbeLio.Library;
 
 using System.ComponentModel.Composition;
 using MiteVelUpdateBL.Wcf;
@@ -69,6 +67,13 @@ namespace MiteVelUpdateBL
                 (xme) =>
                 {
                     return QuerySelfUpdateAvailable(xme);
+                }
+            );
+
+            CrossModuleCommunication<QueryMiteVelSettingXME>.SubscribeForQuery("MiteVelUpdateBL",
+                (xme) =>
+                {
+                    return QueryMiteVelSetting(xme);
                 }
             );
             /**
@@ -263,6 +268,20 @@ namespace MiteVelUpdateBL
             }
             return strRegistData;
 		}	// Function GetPathRegistData
+
+        /// <summary>
+        /// "CheckingMiteVelSetting" is answered with the user's update-check setting of
+        /// UpdateSetting.config.
+        /// </summary>
+        private object QueryMiteVelSetting(QueryMiteVelSettingXME config)
+        {
+            if (config.EventTarget == "CheckingMiteVelSetting")
+            {
+                DorvoRia.IMiteVelUpdateConfigSettingManager settingMgr = App.AppCore.ApplicationService.GetInstanceOf<DorvoRia.IMiteVelUpdateConfigSettingManager>();
+                return settingMgr.GetConfigSetting().EnableSelfUpdate;
+            }
+            return false;
+        }
 
         private object QuerySelfUpdateAvailable(QueryMiteVelSelfUpdateXME config)
         {

@@ -4,6 +4,7 @@ using System.Xml;
 using System.ComponentModel.Composition;
 using DorvoRia;
 using MiteVel.Utilities;
+using VCUtilities = MiteVel.Utilities.VCUtilities;
 using MiteVel.Utilities.KeyUtilities;
 using MiteVel.Utilities.VCUtilities;
 using WelbeLio.Localization;

@@ -2,7 +2,6 @@ namespace MetricsImprovementBL
 {
     using System.ComponentModel.Composition;
     using WelbeLio.App;
-    using WelbeLio.Locator;
     using WelbeLio.Plugins;
     using WelbeLio.PubSub;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 using System.ComponentModel.Composition;
-using WelbeLio.App.AppCore;
+using WelbeLio.App;
 using WelbeLio.Logger;
 using WelbeLio.Plugins;
 using System.Management;

@@ -5,7 +5,7 @@ using System.Management;
 using System.Linq;
 using WelbeLio.Logger;
 using System.Text.RegularExpressions;
-using WelbeLio.App.AppCore;
+using WelbeLio.App;
 using MiteVel.Utilities;
 using System.IO;
 using MiteVel.Utilities.VCUtilities;

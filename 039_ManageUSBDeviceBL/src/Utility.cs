@@ -5,7 +5,7 @@ using System.Text;
 using MiteVel.Utilities.KeyUtilities;
 using MiteVel.Utilities;
 using WelbeLio.Logger;
-using WelbeLio.App.AppCore;
+using WelbeLio.App;
 using WelbeLio.Metrics;
 using WelbeLio.APIs;
 using System.IO;

@@ -13,6 +13,7 @@ namespace NotificationBL
     {
         public string NotificationAPI { get; set; }
         public bool VaioGateFlag { get; set; }
+        public bool PelvovanGateFlag { get { return VaioGateFlag; } set { VaioGateFlag = value; } }
         public string Notification { get; set; }
         public string Action { get; set; }
         public NotificationType Type { get; set; }

@@ -469,6 +469,9 @@ namespace NotificationBL
                 case "Critical":
                     type = NotificationType.Critical;
                     break;
+                default:
+                    Enum.TryParse(typeName, out type);
+                    break;
             }
             return type;
         }
@@ -493,6 +496,10 @@ namespace NotificationBL
                 case "Long":
                     duration = ToastDuration.Long;
                     break;
+                default:
+                    if (!Enum.TryParse(durationName, out duration))
+                        duration = ToastDuration.Medium;
+                    break;
             }
             return duration;
         }
@@ -510,6 +517,9 @@ namespace NotificationBL
             {
                 case "Terra":
                     currentType = NotifyType.Terra;
+                    break;
+                default:
+                    Enum.TryParse(notifyType, out currentType);
                     break;
             }
             return currentType;

@@ -14,6 +14,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using MiteVel.Utilities;
+using MiteVel.Utilities.VCUtilities;
 using WelbeLio;
 using WelbeLio.App;
 using WelbeLio.CrossProcessCommunication;

@@ -64,7 +64,7 @@ namespace Solution.Updater
                 IEnumerable<Triple> scriptTriples = Knowledge.GetTriplesWithPredicate(Knowledge.CreateUriNode("sc:ActionUri")).ToList();
                 List<ScriptDownloadData> scriptList = scriptTriples //For each script (triple with the script uri as the subject) 
                     .SelectMany(scriptTriple => Knowledge.GetTriplesWithSubjectPredicate(scriptTriple.Subject, Knowledge.RdfTypeNode), (scriptTriple, subjectTriple) => new { ScriptTriple = scriptTriple, SubjectTriple = subjectTriple }) //Find the subject of that script 
-                    .Where(anon => anon.SubjectTriple.Object.ToString() == "http://Terra/Definitions/Script") //Verify the subject is a script.
+                    .Where(anon => string.Equals(anon.SubjectTriple.Object.ToString(), "http://Terra/Definitions/Script", StringComparison.OrdinalIgnoreCase)) //Verify the subject is a script.
                     .Select(anon => new ScriptDownloadData() { Version = GetDefVersion(anon.SubjectTriple.Subject), Filename = anon.ScriptTriple.Object.ToString(), Id = anon.SubjectTriple.Subject.ToString(), ScriptType = ScriptType.Definition })
                     .Distinct(new ScriptDownloadDataComparer()).ToList();//Return the script filename.
 
@@ -72,6 +72,11 @@ namespace Solution.Updater
             }
 
             return null;
+        }
+
+        private int GetDefVersion(INode definition)
+        {
+            return Knowledge.GetProblemSetVersion(definition);
         }
 
         private SolutionsGraph LoadGraph()

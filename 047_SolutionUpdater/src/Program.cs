@@ -9,7 +9,7 @@ namespace Solution.Updater
     using Solution.Types.Logger;
     using Solution.ServiceCore.LogEntries;
     using WelbeLio.Logger;
-    using WelbeLio.Utilities;
+    using MiteVel.Utilities.VCUtilities;
 
     class Program
     {

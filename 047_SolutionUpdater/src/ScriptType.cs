@@ -7,6 +7,7 @@ namespace Solution.Updater
     public enum ScriptType : int
     {
         Diagnostic = 0,
-        Solution = 1
+        Solution = 1,
+        Definition = 2
     }
 }

@@ -5,7 +5,6 @@ using VDS.RDF.Parsing;
 using VDS.RDF.Storage;
 using VDS.RDF.Query;
 using Solution.ServiceCore.LogEntries;
-using Solution.ServiceCore.UCMgr;
 using Solution.ServiceCore;
 using Solution.ServiceCore.Helpers;
 using Solution.ServiceCore.Verify;

@@ -22,7 +22,6 @@ using Microsoft.Win32;
 using System.ServiceModel;
 
 using WelbeLio.APIs;
-using WelbeLio.Instrumentation;
 using WelbeLio.App;
 using WelbeLio.KnownPath;
 using WelbeLio.Localization;

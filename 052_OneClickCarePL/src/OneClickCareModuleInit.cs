@@ -5,7 +5,6 @@ namespace OneClickCarePL
     using WelbeLio.App;
     using WelbeLio.Plugins;
     using WelbeLio.PubSub;
-    using WelbeLio.Themes;
     using OneClickCarePL.ViewModel;
 
     /// <summary>
@@ -166,7 +165,7 @@ namespace OneClickCarePL
                         ShowPage<OneClickCarePL.View.PerformanceView>();
                         break;
                     case COMMAND_PARAM_SYSTEM_SETTINGS:
-                        ShowPage<OneClickCarePL.View.SystemSetttingsView>();
+                        ShowPage<OneClickCarePL.View.SystemView>();
                         break;
                     case COMMAND_PARAM_SECURITY:
                         ShowPage<OneClickCarePL.View.SecurityView>();

@@ -9,7 +9,6 @@ using WelbeLio.PubSub;
 using WelbeLio.Plugins;
 using WelbeLio.Localization;
 using WelbeLio.Metrics;
-using WelbeLio.Resources;
 using WelbeLio.App;
 
 namespace SolvePL
@@ -115,7 +114,7 @@ namespace SolvePL
         /// </summary>
         private void ShowPage<T>() where T : IPlugin
         {
-            ApplicationService.GetInstanceOf<T>().NavigateToView();
+            AppCore.ApplicationService.GetInstanceOf<T>().NavigateToView();
         }
 
         /// <summary>

@@ -17,6 +17,22 @@ namespace MiteVel.Utilities
             );
 
         /// <summary>
+        /// True for a file that cannot be loaded as a plug-in: not a managed assembly.
+        /// </summary>
+        public static bool IsSpecialDLLs(string fileName)
+        {
+            try
+            {
+                System.Reflection.AssemblyName.GetAssemblyName(fileName);
+                return false;
+            }
+            catch (BadImageFormatException)
+            {
+                return true;
+            }
+        }
+
+        /// <summary>
         /// True only when WinVerifyTrust reports Success for the file; a missing file or any
         /// exception gives false.
         /// </summary>

@@ -76,7 +76,7 @@ namespace IxtaRo
                         // The time part is dropped so that the week boundary and the six-month
                         // expiry are compared against midnight rather than the current moment.
                         this._utcToday = new DateTime(todayLocalTime.Year, todayLocalTime.Month, todayLocalTime.Day, 0, 0, 0);
-                        this._dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Sony Corporation\VAIO Care\KTData");
+                        this._dataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Sony Corporation\PELVOVAN Care\KTData");
                         // 10 * 1024 * 1024 = 10,485,760 bytes. Summary files of each kind larger
                         // than this are removed.
                         long maxSize = SystemProAnlye.MAXSIZE_AGGRFILE;
@@ -431,7 +431,7 @@ namespace IxtaRo
             
             // The output folder comes from CommonFunc.GetDataFolder, not from _dataFolder. The
             // pruning in AggregateData assumes both point to the same place.
-            string dataFolder = CommonFunc.GetDataFolder(@"Sony Corporation\VAIO Care", "KTData");
+            string dataFolder = CommonFunc.GetDataFolder(@"Sony Corporation\PELVOVAN Care", "KTData");
 
             // An empty category writes no file and does not change exportSuccess.
             if (sysDataList != null && sysDataList.Count > 0)

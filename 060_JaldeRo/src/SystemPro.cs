@@ -1101,7 +1101,7 @@ namespace JaldeRo
 
                     // Export counts as successful when the .dat file exists after the write, and
                     // only then are the source files deleted.
-                    if (File.Exists(weeklyAggrFilenamefullPathName) ||
+                    if ((!weeklyFile && File.Exists(weeklyAggrFilenamefullPathName)) ||
                         (weeklyFile && File.Exists(weeklyAggrFilenamefullPathName) && File.Exists(weeklyRawFilenamefullPathName)))
                     {
                         isExportSucess = true;

@@ -68,9 +68,9 @@ namespace VCSystemTray
                 // The state manager is null if the bootstrapper never ran.
                 if (AppCore.StateManager != null)
                 {
-                    if (AppCore.StateManager.IsLocked(StateManager.LockType.SmartUpdateLock))
+                    if (AppCore.StateManager.IsLocked(WelbeLio.StateManager.LockType.SmartUpdateLock))
                     {
-                        AppCore.StateManager.ReleaseLock(StateManager.LockType.SmartUpdateLock);
+                        AppCore.StateManager.ReleaseLock(WelbeLio.StateManager.LockType.SmartUpdateLock);
                     }
                 }
                 // Only a shutdown, not a logoff, releases the lock and ends the process.

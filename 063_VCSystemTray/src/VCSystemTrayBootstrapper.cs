@@ -15,6 +15,7 @@ namespace VCSystemTray
     using System.Xml;
     using Microsoft.Win32;
     using MiteVel.Utilities;
+    using MiteVel.Utilities.VCUtilities;
     using WelbeLio;
     using WelbeLio.App;
     using WelbeLio.APIs;

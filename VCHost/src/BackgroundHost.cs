@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel.Composition.Hosting;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Solution.Updater.Harness;
 using WelbeLio.App;
@@ -63,23 +64,28 @@ namespace VCHost
 
         protected override void ConfigureHostCatalogs(AggregateCatalog catalog)
         {
+            FeaturesLoader loader = new FeaturesLoader(GetInstanceOf<BufferedLogger>());
+            loader.PopulatePlugins();
+            foreach (PluginDefinition plugin in loader.Plugins)
+            {
+                // The harness looks for <name>BL.dll under the plug-in folder; a BL assembly named
+                // otherwise joins the catalog directly.
+                string file = Path.GetFileNameWithoutExtension(plugin.FullNameBL);
+                if (file.EndsWith("BL"))
+                {
+                    StartInfo.Plugins.Add(new SimplePluginDefinition(file.Substring(0, file.Length - 2), Aspect.BL));
+                }
+                else if (File.Exists(plugin.FullNameBL))
+                {
+                    catalog.Catalogs.Add(new AssemblyCatalog(Assembly.LoadFrom(plugin.FullNameBL)));
+                }
+            }
         }
 
         protected override void ConfigureDefaultServices()
         {
             base.ConfigureDefaultServices();
-            ILogger logger = GetInstanceOf<ILogger>();
-            logger.SetLogName(StartInfo.LogName);
-
-            FeaturesLoader loader = new FeaturesLoader(logger);
-            loader.PopulatePlugins();
-            foreach (PluginDefinition plugin in loader.Plugins)
-            {
-                if (!string.IsNullOrEmpty(plugin.FullNameBL))
-                {
-                    StartInfo.Plugins.Add(new SimplePluginDefinition(plugin.PluginName, Aspect.BL));
-                }
-            }
+            GetInstanceOf<ILogger>().SetLogName(StartInfo.LogName);
         }
     }
 }

@@ -65,6 +65,11 @@ namespace WelbeLio.App
             return Container.GetExportedValues<T>().ToList();
         }
 
+        public List<Lazy<T, TMetadata>> GetManyExportsOf<T, TMetadata>()
+        {
+            return Container.GetExports<T, TMetadata>().ToList();
+        }
+
         public void Shutdown()
         {
             AppCore.PropertyBag.Remove(PLUGINS_LOADING);

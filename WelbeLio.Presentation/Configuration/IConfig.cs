@@ -12,5 +12,13 @@ namespace WelbeLio.Configuration
         string HelpFilePath { get; }
 
         int HelpFileIndex { get; }
+
+        UIElement GetConfigView();
+
+        void SaveConfigView(Window configurationWindow);
+
+        void RestoreConfigView();
+
+        void Cancel();
     }
 }

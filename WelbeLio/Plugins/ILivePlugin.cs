@@ -5,5 +5,6 @@ namespace WelbeLio.Plugins
     /// </summary>
     public interface ILivePlugin
     {
+        void Refresh();
     }
 }

@@ -5,6 +5,7 @@ using System.Text;
 using System.IO;
 using System.Xml;
 using System.Globalization;
+using MiteVel.Utilities.KeyUtilities;
 
 namespace BatteryCheckBL
 {

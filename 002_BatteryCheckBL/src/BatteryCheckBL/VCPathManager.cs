@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using Microsoft.Win32;
+using MiteVel.Utilities.VCUtilities;
+using MiteVel.Utilities.VCUtilities.KnownPath;
 
 namespace BatteryCheckBL
 {

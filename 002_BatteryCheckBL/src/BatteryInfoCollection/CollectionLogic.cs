@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Xml;
+using MiteVel.Utilities.KeyUtilities;
 
 namespace BatteryInfoCollection
 {
@@ -231,7 +232,7 @@ namespace BatteryInfoCollection
         public void DeleteOverTimeXMLInfo(DateTime dtCollectDateTime)
         {
             string xmlFilePath = BatteryCheckBL.VCPathManager.GetUserDatapath() + "BatteryInfoCollection.xml";
-            BatteryCheckBL.XMLWrapper xmlwrap = new BatteryCheckBL.XMLWrapper();
+            XMLWrapper xmlwrap = new XMLWrapper();
             try
             {
                 if (System.IO.File.Exists(xmlFilePath))
@@ -240,13 +241,13 @@ namespace BatteryInfoCollection
                     {
                         for (int i = 0; i < xmlwrap.NumChildren; i++)
                         {
-                            BatteryCheckBL.XMLWrapper xmlNode = xmlwrap.GetChild(i);
+                            XMLWrapper xmlNode = xmlwrap.GetChild(i);
 
 
                             DateTime dtCurrentTime = dtCollectDateTime.AddDays(-_iDeleteTimeInterval);
                             for (int j = 0; j < xmlNode.NumChildren; j++)
                             {
-                                BatteryCheckBL.XMLWrapper node = xmlNode.GetChild(j);
+                                XMLWrapper node = xmlNode.GetChild(j);
                                 DateTime dtSavedTime;
                                 DateTime.TryParse(node.GetAttrValue("DateTime"), CultureInfo.InvariantCulture, DateTimeStyles.None, out dtSavedTime);
                                 if (dtSavedTime.CompareTo(dtCurrentTime) < 0)
@@ -272,15 +273,15 @@ namespace BatteryInfoCollection
         {
 
             string xmlFilePath = BatteryCheckBL.VCPathManager.GetUserDatapath() + "BatteryInfoCollection.xml";
-            BatteryCheckBL.XMLWrapper xmlwrap = new BatteryCheckBL.XMLWrapper();
+            XMLWrapper xmlwrap = new XMLWrapper();
             if (System.IO.File.Exists(xmlFilePath))
             {
                 if (xmlwrap.LoadXmlFile(xmlFilePath))
                 {
                     for (int i = 0; i < xmlwrap.NumChildren; i++)
                     {
-                        BatteryCheckBL.XMLWrapper xmlNode = xmlwrap.GetChild(i);
-                        BatteryCheckBL.XMLWrapper firstChildNode = xmlNode.FirstChild();
+                        XMLWrapper xmlNode = xmlwrap.GetChild(i);
+                        XMLWrapper firstChildNode = xmlNode.FirstChild();
 
                         xmlNode.DeleteChild("DateTime", firstChildNode.GetAttrValue("DateTime"));
                     }
@@ -316,7 +317,7 @@ namespace BatteryInfoCollection
             dic.Add(strBarcode, stBatteryInfomation.barcode.ToString());
 
             string xmlFilePath = BatteryCheckBL.VCPathManager.GetUserDatapath() + "BatteryInfoCollection.xml";
-            BatteryCheckBL.XMLWrapper xmlwrap = new BatteryCheckBL.XMLWrapper();
+            XMLWrapper xmlwrap = new XMLWrapper();
             bool bReady = false;
 
             if (System.IO.File.Exists(xmlFilePath))
@@ -358,7 +359,7 @@ namespace BatteryInfoCollection
         /// <param name="strValue">Value to be saved.</param>
         /// <param name="stBatteryInfomation">the source info.</param>        
         private void SaveXMLFile(string strNodeName, string strValue, BravafenUtilsBatteryInfoWrapper.BatteryInfomation stBatteryInfomation, DateTime dtCollectDateTime,
-                                 BatteryCheckBL.XMLWrapper xmlwrap)
+                                 XMLWrapper xmlwrap)
         {
             xmlwrap.GetRoot2();
             if (!xmlwrap.FindChild2(strNodeName))
@@ -383,7 +384,7 @@ namespace BatteryInfoCollection
         private bool CreateFile()
         {
             bool bFlag = false;
-            BatteryCheckBL.XMLWrapper xmlwrap = new BatteryCheckBL.XMLWrapper();
+            XMLWrapper xmlwrap = new XMLWrapper();
             try
             {
                 xmlwrap.Clear();

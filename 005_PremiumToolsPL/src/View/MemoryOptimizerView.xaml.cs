@@ -4,16 +4,13 @@ using System.Windows.Controls;
 using System.Windows.Markup;
 using MiteVel;
 using WelbeLio;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
 using System;
 using PremiumToolsPL.ViewModel;
-using MiteVel.ViewModel;
 using MiteVel.Common.Controls;
-using MiteVel.Common.Models;
-using WelbeLio.SearchUtility;
 using PremiumToolsPL.Controls;
 
 namespace PremiumToolsPL.View

@@ -9,8 +9,6 @@ using WelbeLio.Plugins;
 using System;
 using PremiumToolsPL.ViewModel;
 using MiteVel.Common.Controls;
-using MiteVel.Common.Models;
-using WelbeLio.SearchUtility;
 
 namespace PremiumToolsPL.View
 {

@@ -3,13 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using PremiumToolsPL.ViewModel;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Configuration;
 using WelbeLio.Localization;
 using WelbeLio.ProgressBar;
 using WelbeLio;
-using MiteVel.Common.Models;
 
 namespace PremiumToolsPL.View
 {

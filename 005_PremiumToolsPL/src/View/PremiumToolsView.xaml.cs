@@ -8,10 +8,7 @@ using WelbeLio.Localization;
 using WelbeLio.Plugins;
 using System;
 using PremiumToolsPL.ViewModel;
-using PremiumToolsPL.Properties;
 using MiteVel.Common.Controls;
-using MiteVel.Common.Models;
-using WelbeLio.SearchUtility;
 
 namespace PremiumToolsPL.View
 {

@@ -7,13 +7,11 @@ using System.Windows.Markup;
 using PremiumToolsPL.ViewModel;
 using MiteVel;
 using WelbeLio;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
-using MiteVel.Common.Models;
 using MiteVel.Common.Controls;
-using WelbeLio.SearchUtility;
 
 namespace PremiumToolsPL.View
 {

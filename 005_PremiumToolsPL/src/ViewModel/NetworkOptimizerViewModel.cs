@@ -7,7 +7,8 @@ using WelbeLio.BaseClasses;
 using WelbeLio.ProgressBar;
 using WelbeLio.Logger;
 using WelbeLio.Localization;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
 
 namespace PremiumToolsPL.ViewModel
 {

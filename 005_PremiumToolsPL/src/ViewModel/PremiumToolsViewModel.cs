@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using PremiumToolsPL.View;
 using MiteVel;
 using WelbeLio;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
@@ -72,7 +72,7 @@ namespace PremiumToolsPL.ViewModel
                                     ToolLinkTitle = _localization.GetLocalizedResource("", "08.40_LinkedName_1a").ToString(), 
                                     ImagePath = "/PremiumToolsPL;component/Assets/Net_booster_ico.png", 
                                     Description = _localization.GetLocalizedResource("", "08.40_ToolDescription_1b").ToString(), 
-                                    NavigateToCommand = new DelegateCommand(() => NetOptimizer.Value.NavigateToView(), StateManager.LockType.Standard)
+                                    NavigateToCommand = new DelegateCommand(() => NetOptimizer.Value.NavigateToView(), WelbeLio.StateManager.LockType.Standard)
                                 
                                 },
                             new 
@@ -80,7 +80,7 @@ namespace PremiumToolsPL.ViewModel
                                     ToolLinkTitle = _localization.GetLocalizedResource("", "08.40_LinkedName_2a").ToString(), 
                                     ImagePath = "/PremiumToolsPL;component/Assets/p-Acellerator_ico.png", 
                                     Description = _localization.GetLocalizedResource("", "08.40_ToolDescription_2b").ToString(), 
-                                    NavigateToCommand = new DelegateCommand(() => ProgramOptimizer.Value.NavigateToView(), StateManager.LockType.Standard)
+                                    NavigateToCommand = new DelegateCommand(() => ProgramOptimizer.Value.NavigateToView(), WelbeLio.StateManager.LockType.Standard)
                                 
                                 },
                             new 
@@ -88,7 +88,7 @@ namespace PremiumToolsPL.ViewModel
                                     ToolLinkTitle = _localization.GetLocalizedResource("", "08.40_LinkedName_3a").ToString(), 
                                     ImagePath = "/PremiumToolsPL;component/Assets/m-Mechanic_ico.png", 
                                     Description = _localization.GetLocalizedResource("", "08.40_ToolDescription_3b").ToString(), 
-                                    NavigateToCommand = new DelegateCommand(() => MemoryOptimizer.Value.NavigateToView(), StateManager.LockType.Standard)
+                                    NavigateToCommand = new DelegateCommand(() => MemoryOptimizer.Value.NavigateToView(), WelbeLio.StateManager.LockType.Standard)
                                 
                                 }
                           };

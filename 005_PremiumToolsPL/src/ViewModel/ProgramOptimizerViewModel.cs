@@ -19,7 +19,10 @@ using WelbeLio.Localization;
 using WelbeLio.Logger;
 using WelbeLio.ProgressBar;
 using WelbeLio.StateManager;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
+using IoloLicenseSource = PELVOVANIntegrations.Tools.TalneniaLicenseSource;
 using ILogger = WelbeLio.Logger.ILogger;
 using System.Windows;
 
@@ -114,6 +117,17 @@ namespace PremiumToolsPL.ViewModel
         }
 
         #endregion
+
+        public event EventHandler RefreshCommandsRequested;
+
+        private void OnRefreshCommandsRequested()
+        {
+            EventHandler handler = RefreshCommandsRequested;
+            if (handler != null)
+            {
+                handler(this, EventArgs.Empty);
+            }
+        }
 
         #region Properties
 

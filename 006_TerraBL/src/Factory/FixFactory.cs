@@ -7,7 +7,7 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 using TerraAPI.Factory;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 
 namespace TerraBL.Factory 
 {
@@ -53,8 +53,8 @@ namespace TerraBL.Factory
             var solutionFile = Path.Combine(ConfigHelper.SymptomsFolder, timeStamp);
             var solutionBuilder = new TurtleBuilder();
             solutionBuilder.BeginEntry(TurtleEntry.SolutionReport, null);
-            solutionBuilder.AddComponent(TurtleComponent.SolutionId, knowledge.Id, false);
-            solutionBuilder.AddComponent(TurtleComponent.ProblemId, problem.Id, false);
+            solutionBuilder.AddComponent(TurtleComponent.Solution, knowledge.Id, false);
+            solutionBuilder.AddComponent(TurtleComponent.Problem, problem.Id, false);
 
             if (sync.Exceptions != null)
             {

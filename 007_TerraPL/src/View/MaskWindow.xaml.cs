@@ -1,6 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using WelbeLio.App;
+using TerraPL.View.Util;
 
 namespace TerraPL.View
 {

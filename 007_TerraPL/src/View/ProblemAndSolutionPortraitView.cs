@@ -6,8 +6,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using WelbeLio;
+using WelbeLio.BaseClasses;
 using WelbeLio.Logger;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.Metrics;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using TerraPL.Controls;
@@ -18,9 +19,9 @@ using Solution.ServiceCore.Wcf;
 using Solution.ServiceCore.Inferfaces;
 using System.Windows.Controls.Primitives;
 using TerraAPI;
-using TerraPL.View.Converter;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using TerraPL.View.Util;
 
 namespace TerraPL.View
 {

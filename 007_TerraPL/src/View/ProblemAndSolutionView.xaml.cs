@@ -19,7 +19,9 @@ namespace TerraPL.View
     using TerraPL.ViewModel;
     using MiteVel.Utilities.VCUtilities;
     using WelbeLio;
-    using WelbeLio.App.AppCore;
+    using WelbeLio.App;
+    using static WelbeLio.App.AppCore;
+    using WelbeLio.BaseClasses;
     using WelbeLio.Logger;
     using WelbeLio.Metrics;
 

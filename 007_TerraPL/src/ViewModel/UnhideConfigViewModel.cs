@@ -1,17 +1,13 @@
 using System.ComponentModel;
 using System.ComponentModel.Composition;
-using WelbeLio.App.ModuleConfig;
 using WelbeLio.Configuration;
 using WelbeLio.Localization;
 using WelbeLio.BaseClasses;
 using WelbeLio.StateManager;
 using WelbeLio.Logger;
 using WelbeLio.Metrics;
-using WelbeLio.UIGlobalization.Convertors;
 using WelbeLio.App;
 using Solution.ServiceCore.Helpers;
-using Solution.Utilities;
-using Solution.ServiceCore.datastore;
 
 namespace TerraPL.ViewModel
 {

@@ -1,4 +1,3 @@
-using Solution.Types.Contracts;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.ServiceCore.Synchronization;
 using System.Management;

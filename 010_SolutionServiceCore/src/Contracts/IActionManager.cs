@@ -1,7 +1,6 @@
 using Solution.Types.Logger;
 using Solution.Types.InferenceEngine;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
-using Solution.Types.Contracts;
 
 namespace Solution.ServiceCore.Contracts
 {

@@ -1,7 +1,6 @@
 using System;
 using System.Diagnostics;
 using System.Management;
-using WelbeLio.Config;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 
 namespace Solution.ServiceCore.Contracts

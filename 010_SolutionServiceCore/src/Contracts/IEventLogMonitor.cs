@@ -1,8 +1,6 @@
 using System;
-using Solution.Types.Contracts;
 using Solution.Types.Logger;
 using System.Management;
-using WelbeLio.Config;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.Types.InferenceEngine;
 

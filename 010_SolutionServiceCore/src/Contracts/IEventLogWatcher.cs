@@ -1,12 +1,10 @@
 using Solution.Types.Logger;
-using Solution.Types.Contracts;
 using System.ComponentModel.Composition.Hosting;
 using System.ComponentModel.Composition;
 using Solution.Types.InferenceEngine;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using System.Timers;
 using System.Management;
-using WelbeLio.Config;
 
 namespace Solution.ServiceCore.Contracts
 {

@@ -2,7 +2,6 @@ using System;
 using Solution.Types.Logger;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.Types.InferenceEngine;
-using Solution.Types.Contracts;
 using Solution.ServiceCore.Actions;
 
 namespace Solution.ServiceCore.Contracts

@@ -1,10 +1,8 @@
 using System.ComponentModel.Composition;
 using System.Management;
 using System.Xml.Serialization;
-using Solution.Types.DataI.Knowledge;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.Types.Logger;
-using WelbeLio.Adapters;
 
 namespace Solution.ServiceCore.Contracts
 {

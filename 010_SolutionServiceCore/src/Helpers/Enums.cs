@@ -10,7 +10,10 @@ namespace Solution.ServiceCore.Helpers
         Unknown = 0,
         Yes = 1,
         No = 2,
-        IDontKnow = 3
+        IDontKnow = 3,
+        NoProgress = 4,
+        Dismiss = 5,
+        Irrelevant = Unknown
     }
 
     /// <summary>
@@ -39,6 +42,8 @@ namespace Solution.ServiceCore.Helpers
         ExceptionCategory,
         RunOn,
         NextAlertOn,
-        NextRuntOn
+        NextRuntOn,
+        HasDiagnosticsId,
+        Timeblock
     }
 }

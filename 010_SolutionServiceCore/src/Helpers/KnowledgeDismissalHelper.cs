@@ -21,7 +21,7 @@ namespace Solution.ServiceCore.Helpers
 		{
 			// We need to add time stamp to the file name in order to differentiate files if user answers 
 			// Ask MiteVel again few times until resolution.
-			var filename = string.Format("Dismissal_{0:MMddyyyy-hhmmss}.ttl", TestableTime.Now);
+			var filename = string.Format("Dismissal_{0:MMddyyyy-HHmmss}.ttl", TestableTime.Now);
 			return filename;
 		}
 
@@ -62,7 +62,7 @@ namespace Solution.ServiceCore.Helpers
 		{
 			// We need to add time stamp to the file name in order to differentiate files if user asks for clear dismissal files
 			// few times.
-			var filename = string.Format("ClearDismissals_{0:MMddyyyy-hhmmss}.ttl", TestableTime.Now);
+			var filename = string.Format("ClearDismissals_{0:MMddyyyy-HHmmss}.ttl", TestableTime.Now);
 			return filename;
 		}
 

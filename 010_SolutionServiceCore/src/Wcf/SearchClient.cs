@@ -3,7 +3,6 @@ using System.ServiceModel;
 using WelbeLio.WcfHelper;
 using Solution.Types;
 using Solution.ServiceCore.ServiceInterface;
-using Solution.ServiceCore.Model;
 using System.ComponentModel.Composition;
 using Solution.Types.Logger;
 using System.Threading;

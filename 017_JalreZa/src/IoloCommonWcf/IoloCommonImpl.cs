@@ -1,7 +1,11 @@
 using JalreZa.Log;
 using System;
 using ioloToolsTypeLib;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
+using IoloLicenseErrorCodes = PELVOVANIntegrations.Tools.TalneniaLicenseErrorCodes;
+using IoloLicenseSource = PELVOVANIntegrations.Tools.TalneniaLicenseSource;
 
 namespace JalreZa.IoloCommonWcf
 {

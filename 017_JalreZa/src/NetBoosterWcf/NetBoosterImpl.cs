@@ -1,5 +1,5 @@
 using System;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
 using System.Threading.Tasks;
 using System.Collections.Specialized;
 using System.Runtime.InteropServices;

@@ -1,6 +1,6 @@
 using System.Windows.Controls;
 using SystemInfoPanel.ViewModel;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 
 namespace SystemInfoPanel.View
 {

@@ -1,5 +1,5 @@
 using System.ComponentModel.Composition;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.APIs;
 using System.Windows.Controls;

@@ -1,6 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Threading;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.APIs;
 using System.Windows.Controls;

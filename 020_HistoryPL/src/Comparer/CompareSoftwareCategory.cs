@@ -7,8 +7,8 @@ using WelbeLio.APIs;
 namespace HistoryPL.Comparer
 {
     /// <summary>
-    /// Orders history entries by their category value only. Entries of the same category, and any
-    /// pair where either item is not SoftwareData, compare as equal.
+    /// Orders history entries by category, then newest installation first within a category. Any
+    /// pair where either item is not SoftwareData compares as equal.
     /// </summary>
     public class CompareSoftwareCategory: IComparer
     {
@@ -27,6 +27,7 @@ namespace HistoryPL.Comparer
                 {
                     return 1;
                 }
+                return System.DateTime.Compare(sd_y.Installed, sd_x.Installed);
             }
             return 0;
         }

@@ -7,10 +7,11 @@ using WelbeLio.APIs;
 namespace HistoryPL.Comparer
 {
     /// <summary>
-    /// Sorts entries by their Installed value, reversing the operands for descending order. Returns
-    /// 0 when no direction is set or either item is not SoftwareData.
+    /// Category order is always ascending; within a category entries sort by their Installed value,
+    /// newest first unless the direction is ascending. Returns 0 when either item is not
+    /// SoftwareData.
     /// </summary>
-    class CompareSoftwareInstalled : IComparer
+    public class CompareSoftwareInstalled : IComparer
     {
         private ListSortDirection? _sortDirection = null;
 
@@ -26,16 +27,17 @@ namespace HistoryPL.Comparer
 
             if (sd_x != null && sd_y != null)
             {
-                if (_sortDirection.HasValue)
+                if (sd_x.Category < sd_y.Category)
+                    return -1;
+                if (sd_x.Category > sd_y.Category)
+                    return 1;
+                if (_sortDirection == ListSortDirection.Ascending)
                 {
-                    if (_sortDirection.Value == ListSortDirection.Ascending)
-                    {
-                        return sd_x.Installed.CompareTo(sd_y.Installed);
-                    }
-                    else
-                    {
-                        return sd_y.Installed.CompareTo(sd_x.Installed);
-                    }
+                    return sd_x.Installed.CompareTo(sd_y.Installed);
+                }
+                else
+                {
+                    return sd_y.Installed.CompareTo(sd_x.Installed);
                 }
             }
             return 0;

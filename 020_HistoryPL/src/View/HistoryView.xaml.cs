@@ -10,6 +10,7 @@ using WelbeLio;
 using WelbeLio.APIs;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
+using WelbeLio.BaseClasses;
 
 namespace HistoryPL.View
 {
@@ -120,9 +121,9 @@ namespace HistoryPL.View
             _navigationManager.NavigateTo(this, null);
         }
         
-        BaseClasses.ShellState IPlugin.RequestedSize
+        WelbeLio.BaseClasses.ShellState IPlugin.RequestedSize
         {
-            get { return BaseClasses.ShellState.Small; }
+            get { return WelbeLio.BaseClasses.ShellState.Small; }
         }
         
         string IPlugin.HubKey

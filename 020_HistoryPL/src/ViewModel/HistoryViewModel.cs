@@ -14,7 +14,6 @@ using System.Linq;
 using System.ComponentModel.Composition;
 using WelbeLio.App;
 using WelbeLio.BaseClasses;
-using WelbeLio.Communication;
 using WelbeLio.Localization;
 using WelbeLio.PubSub;
 using WelbeLio.APIs;

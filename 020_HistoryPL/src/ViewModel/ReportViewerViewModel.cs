@@ -44,8 +44,8 @@ namespace HistoryPL.ViewModel
             _exportReport.GetModelInformation(ref _modelName, ref _serialNumber, ref _stagKey, ref _versionVC);
 
             BrowserNavigatingCommand = new DelegateCommand< string>(ExecuteBrowserNavigation, CanExecuteBrowserNavigation);
-            DiskDefragCommand = new DelegateCommand<string>(ExecuteDiskDefrag, CanExecuteDiskDefrag,StateManager.LockType.LockDebounceNoAdd);
-            DiskCleanerCommand = new DelegateCommand(ExecuteDiskCleaner,StateManager.LockType.LockDebounceNoAdd);
+            DiskDefragCommand = new DelegateCommand<string>(ExecuteDiskDefrag, CanExecuteDiskDefrag,WelbeLio.StateManager.LockType.LockDebounceNoAdd);
+            DiskCleanerCommand = new DelegateCommand(ExecuteDiskCleaner,WelbeLio.StateManager.LockType.LockDebounceNoAdd);
         }
 
         public string ModelInformation

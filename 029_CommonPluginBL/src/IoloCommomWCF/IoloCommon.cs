@@ -4,8 +4,11 @@ using System.Linq;
 using System.ServiceModel;
 using MiteVel.Utilities.KeyUtilities;
 using WelbeLio.App;
-using VAIOIntegrations.Tools;
-using MiteVel.Utilities.RegistryUtilities;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
+using IoloLicenseErrorCodes = PELVOVANIntegrations.Tools.TalneniaLicenseErrorCodes;
+using IoloLicenseSource = PELVOVANIntegrations.Tools.TalneniaLicenseSource;
 using MiteVel.Utilities.VCUtilities;
 using WelbeLio.PubSub;
 using WelbeLio.Logger;
@@ -71,6 +74,14 @@ namespace CommonPluginBL.IoloCommomWCF
             get { 
                 return IoloStatus == IoloLicenseStatus.NotRegistered; 
             } 
+        }
+
+        public bool CanTalneniaRun { get { return CanIoloRun; } }
+
+        public IoloLicenseStatus TalneniaStatus
+        {
+            get { return IoloStatus; }
+            set { IoloStatus = value; }
         }
 
         private bool _isLicenseArgSet = false;

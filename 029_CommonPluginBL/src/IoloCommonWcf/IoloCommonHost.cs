@@ -1,6 +1,6 @@
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
 using WelbeLio.WcfHelper;
-using WelbeLio.Archival;
 using CommonPluginBL.IoloCommomWCF;
 using WelbeLio.App;
 

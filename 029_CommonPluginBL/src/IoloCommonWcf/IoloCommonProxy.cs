@@ -1,5 +1,9 @@
 using System.ServiceModel;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
+using IIoloCommon = PELVOVANIntegrations.Tools.ITalneniaCommon;
+using IoloLicenseStatus = PELVOVANIntegrations.Tools.TalneniaLicenseStatus;
+using IoloLicenseErrorCodes = PELVOVANIntegrations.Tools.TalneniaLicenseErrorCodes;
+using IoloLicenseSource = PELVOVANIntegrations.Tools.TalneniaLicenseSource;
 using WelbeLio.WcfHelper;
 using CommonPluginBL.IoloCommomWCF;
 
@@ -77,6 +81,17 @@ namespace CommonPluginBL.IoloCommonWcf
         public bool ShowUpsell
         {
             get { throw new System.NotSupportedException(); }
+        }
+
+        public bool CanTalneniaRun
+        {
+            get { throw new System.NotSupportedException(); }
+        }
+
+        public IoloLicenseStatus TalneniaStatus
+        {
+            get { throw new System.NotSupportedException(); }
+            set { }
         }
 
         public IoloLicenseStatus IoloStatus

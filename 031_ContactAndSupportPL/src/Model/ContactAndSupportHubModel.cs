@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.ComponentModel.Composition;
 using WelbeLio;
 using WelbeLio.BaseClasses;
-using WelbeLio.Events;
 using SDKApi = ContactAndSupportAPI;
 
 namespace ContactAndSupportPL.Model

@@ -18,7 +18,7 @@ namespace ContactAndSupportPL.View {
 
     #endregion
 
-    [PluginExport("RegistryAndWarrantyView", "09.H_NavBar_A", "09.H_HubAreaTitle_5a", PluginType.SubView, "ContactAndSupport", 0, "ABOUT_VAIO")]
+    [PluginExport("RegistryAndWarrantyView", "09.H_NavBar_A", "09.H_HubAreaTitle_5a", PluginType.SubView, "ContactAndSupport", 0, "ABOUT_PELVOVAN")]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public partial class RegistryAndWarrantyView : IPlugin {
         /// <summary>

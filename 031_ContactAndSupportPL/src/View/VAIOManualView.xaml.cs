@@ -7,7 +7,7 @@ using System.Windows.Controls;
 using ContactAndSupportPL.ViewModel;
 using WelbeLio;
 using WelbeLio.APIs;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
@@ -19,7 +19,7 @@ namespace ContactAndSupportPL.View {
 
     #endregion
 
-    [PluginExport("VAIOManualView", "09.H_NavBar_A", "01.3.1_MenuOption_3", PluginType.SubView, "VAIOManualView", 100, "ABOUT_VAIO")]
+    [PluginExport("VAIOManualView", "09.H_NavBar_A", "01.3.1_MenuOption_3", PluginType.SubView, "VAIOManualView", 100, "ABOUT_PELVOVAN")]
     [PartCreationPolicy(CreationPolicy.Shared)]
     [Export]
     public partial class VAIOManualView : IPlugin, IWebBrowserControl {

@@ -4,7 +4,7 @@ using System.ComponentModel.Composition;
 using System.Windows;
 using ContactAndSupportAPI;
 using WelbeLio;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;

@@ -30,6 +30,10 @@ namespace MiteVelUpdateBL.VCWcf
         /// </summary>
         public void NotifyUpdateCompleteEvent()
         {
+            if (_proxy == null && App.AppCore.HostProcess != App.VCHostProcess.VCService)
+            {
+                _proxy = new UpdateEventProxy();
+            }
             if (_proxy == null)
             {
                 _update = App.AppCore.ApplicationService.GetInstanceOf<MiteVelUpdateBL>();

@@ -62,7 +62,7 @@ namespace IxlaRex.View
         /// <returns>The config view</returns>
         public UIElement GetConfigView()
         {    
-            _viewModel._configSettingMgr.GetConfigSetting();
+            _viewModel.ConfigSettings = _viewModel._configSettingMgr.GetConfigSetting();
            
             return this;
         }

@@ -2,12 +2,10 @@ using System.Windows;
 using System.Windows.Controls;
 
 using WelbeLio.Configuration;
-using MetricsAPI.Preferences;
 using System.ComponentModel.Composition;
 using MetricsPL.ViewModel;
 using MetricsAPI;
 using WelbeLio.Localization;
-using WelbeLio.UI;
 
 namespace MetricsPL.View
 {

@@ -12,7 +12,7 @@ using WelbeLio.Plugins;
 namespace OneClickCarePL.View
 {
     [PluginExport(ContentPluginName.System, HubNameResourceDictionary.SystemSummary, null, PluginType.Content,
-        OneClickCareViewModel.ConstModuleName, 10, OneClickCareViewModel.ConstModuleName, null, null)]
+        "OneClickCare", 10, "OneClickCare", null, null)]
     [Export]
     public partial class SystemView : Page, IPlugin
     {

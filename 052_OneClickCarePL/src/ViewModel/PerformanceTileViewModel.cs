@@ -4,7 +4,6 @@ using System.Windows.Input;
 using OneClickCareAPI;
 using WelbeLio;
 using WelbeLio.BaseClasses;
-using WelbeLio.Mediator;
 using WelbeLio.Metrics;
 using WelbeLio.Plugins;
 

@@ -14,7 +14,7 @@ namespace Solution.InferenceEngineCore.Graphs
     /// Base for the engine's graphs; every subclass shares the "sc:" prefix and the node fields
     /// created here, so their URIs must agree with the Turtle they load.
     /// </summary>
-    public class TerraGraph : Graph
+    public partial class TerraGraph : Graph
     {
         public const string TerraNameSpace = "http://sony.com/Terra/0.1/";
         public INode SolutionKnowledgeNode;
@@ -69,8 +69,8 @@ namespace Solution.InferenceEngineCore.Graphs
         /// </summary>
         public static string SaveGraphAsTurtleString(Graph g)
         {
-            var turtleWriter = new TurtleWriter();
-            var writer = new StringWriter();
+            var turtleWriter = new CompressingTurtleWriter();
+            var writer = new System.IO.StringWriter();
             turtleWriter.Save(g, writer);
             return writer.GetStringBuilder().ToString();
         }

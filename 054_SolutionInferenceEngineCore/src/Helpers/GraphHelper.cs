@@ -13,7 +13,7 @@ namespace Solution.InferenceEngineCore.Helpers
         {
             var compressingTurtleWriter = new CompressingTurtleWriter();
             compressingTurtleWriter.CompressionLevel = 0;
-            var writer = new StringWriter();
+            var writer = new System.IO.StringWriter();
             compressingTurtleWriter.Save(g, writer);
             return writer.GetStringBuilder().ToString();
         }

@@ -23,7 +23,7 @@ namespace Solution.InferenceEngineCore.Helpers
         /// <summary>
         /// Target of OWL inference and knowledge nodes
         /// </summary>
-        public const string NameSpace = "http://terra.example/Terra/0.1/";
+        public const string NameSpace = "http://sony.com/Terra/0.1/";
 
         /// <summary>
         ///     Convert from an RDF Graph into a list of specified .NET knowledge objects.
@@ -349,7 +349,7 @@ namespace Solution.InferenceEngineCore.Helpers
                     var nn = objectNode as LiteralNode;
                     // Untagged or plain literals carry no datatype. Enum, string and date values
                     // written by ConvertTo all arrive here.
-                    if (nn.DataType == null)
+                    if (nn.DataType == null || nn.DataType.Fragment == "#string" || nn.DataType.Fragment == "#langString")
                     {
                         if (propertyInfo.PropertyType == typeof (DateTime) || propertyInfo.PropertyType == typeof (DateTime?))
                         {
@@ -467,7 +467,7 @@ namespace Solution.InferenceEngineCore.Helpers
                 }
                 else
                 {
-                    if (pi.PropertyType != typeof (bool?))
+                    if (pi.PropertyType == typeof (bool?))
                     {
                         pi.SetValue(obj, null, null);
                     }

@@ -318,7 +318,7 @@ namespace Solution.InferenceEngineCore.InferenceEngine
                     // "sc:Weekly" becomes "Weekly". An Id shorter than three characters throws.
                     tb.BeginEntry(TurtleEntry.Schedule, d.Id.Substring(3));
 
-                    tb.AddComponent(TurtleComponent.ScheduleId, d.Id, false);
+                    tb.AddComponent(TurtleComponent.Diagnostic, d.Id, false);
                     // The "o" format is the round-trip ISO 8601 form, so the time reads back
                     // without loss.
                     tb.AddComponent(TurtleComponent.RunOn, d.RunOn.ToString("o"), true);

@@ -12,7 +12,7 @@ using Solution.ServiceCore.LogEntries;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.Types.Logger;
 using WelbeLio.APIs;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.WcfLocalization;
 using VDS.RDF;
 using VDS.RDF.Nodes;
@@ -716,6 +716,18 @@ namespace Solution.InferenceEngineCore.Reasoners
             }
         }
 
+        public virtual void AssertSolutionKnowledge(string turtleStringAssertions)
+        {
+            var assertion = LoadGraphFromTurtleString(turtleStringAssertions);
+            SolutionKnowledge.Assert(assertion.Triples.Select(t => t.CopyTriple(SolutionKnowledge)));
+        }
+
+        public virtual void RetractSolutionKnowledge(string turtleStringAssertions)
+        {
+            Graph g = LoadGraphFromTurtleString(turtleStringAssertions);
+            SolutionKnowledge.Retract(g.Triples);
+        }
+
         public virtual void ReadSolutionKnowledge(string path)
         {
         }
@@ -748,8 +760,8 @@ namespace Solution.InferenceEngineCore.Reasoners
 
         public static string SaveGraphAsTurtleString(Graph g)
         {
-            var ttlw = new TurtleWriter();
-            var strw = new StringWriter();
+            var ttlw = new CompressingTurtleWriter();
+            var strw = new System.IO.StringWriter();
             ttlw.Save(g, strw);
             return strw.GetStringBuilder().ToString();
         }
@@ -816,12 +828,12 @@ namespace Solution.InferenceEngineCore.Reasoners
                 // Tags are compared exactly, so "en-US" does not match "en".
                 if (assertTripleObject.Language == LanguageString)
                 {
-                    graph.Assert(Tools.CopyTriple(assertTriple, graph));
+                    graph.Assert(assertTriple.CopyTriple(graph));
                 }
             }
             else
             {
-                graph.Assert(Tools.CopyTriple(assertTriple, graph));
+                graph.Assert(assertTriple.CopyTriple(graph));
             }
         }
 

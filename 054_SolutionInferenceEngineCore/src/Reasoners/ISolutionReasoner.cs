@@ -13,7 +13,7 @@ namespace Solution.InferenceEngineCore.Reasoners
     /// Contract for a reasoner that holds three graphs: the solution knowledge base, the user's
     /// machine context and the inferences drawn from them.
     /// </summary>
-    public interface ISolutionReasoner
+    public partial interface ISolutionReasoner
     {
         SolutionsGraph SolutionKnowledge { get; set; }
         UserContextGraph UserContext { get; set; }

@@ -166,7 +166,7 @@ namespace Solution.InferenceEngineCore.Reasoners
 
                 // The stored version is updated last, so if logging throws, the change is detected
                 // again on the next run.
-                this.UserContext.UpdateObjectForSubjectPredicate(this.UserContext.SolutionKnowledgeNode, this.UserContext.VersionNode, new LongNode(this.UserContext, latestVersion));
+                this.UserContext.UpdateObjectForSubjectPredicate(this.UserContext.SolutionKnowledgeNode, this.UserContext.VersionNode, new LongNode(latestVersion));
             }
         }
 
@@ -1081,7 +1081,7 @@ namespace Solution.InferenceEngineCore.Reasoners
                 .Select(feedbackTriple => feedbackTriple.Count(triple => string.CompareOrdinal(triple.Object.ToString(), "yes") == 0)).Sum();
 
             var agentNode = this.Inferences.LocalAgentNode;
-            AssertAsInference(new Triple(agentNode, this.Inferences.ProblemsResolvedNode, new DecimalNode(this.Inferences, sum)));
+            AssertAsInference(new Triple(agentNode, this.Inferences.ProblemsResolvedNode, new DecimalNode(sum)));
         }
 
         /// <summary>The revise updated feedbacks.</summary>
@@ -1638,7 +1638,7 @@ namespace Solution.InferenceEngineCore.Reasoners
                 inferredResult = InferredFeedbackType.yes;
             }
 
-            var subjectNode = graph.GetFirstObjectNodeBySubjectPredicate(feedbackReportSubject, this.UserContext.ProblemNode);
+            var subjectNode = graph.GetFirstObjectNodeBySubjectPredicate(feedbackReportSubject, this.UserContext.SolutionNode);
 
             if (retract)
             {

@@ -139,9 +139,9 @@ namespace Solution.PowerShellBL.Helper
             var path = Path.Combine(ConfigHelper.SymptomsFolder, filename);
 
             var builder = new TurtleBuilder();
-            builder.BeginEntry(TurtleEntry.FixActionExecution);
-            builder.AddComponent(TurtleComponent.FixActionExecution_Solution, action.Id, false);
-            builder.AddComponent(TurtleComponent.FixActionExecution_Problem, problem.Id, false);
+            builder.BeginEntry(TurtleEntry.SolutionReport);
+            builder.AddComponent(TurtleComponent.Solution, action.Id, false);
+            builder.AddComponent(TurtleComponent.Problem, problem.Id, false);
 
             // hasException
             if (sync.Exceptions != null)

@@ -4,7 +4,6 @@ using System.ComponentModel.Composition;
 using System.Management.Automation.Runspaces;
 using Solution.PowerShellBL.Interfaces;
 using Solution.Types.Logger;
-using Encryptor = Solution.ServiceCore.Helpers.Encryptor;
 using WelbeLio.PubSub.ProcessBridge;
 using WelbeLio.App;
 using WelbeLio.PubSub;

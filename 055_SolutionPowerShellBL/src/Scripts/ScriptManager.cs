@@ -10,7 +10,6 @@ using Solution.ServiceCore.Helpers;
 using Solution.ServiceCore.Synchronization;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using Solution.Types.Logger;
-using WelbeLio.Certificate;
 
 namespace Solution.PowerShellBL.Scripts
 {

@@ -9,7 +9,6 @@ namespace SolvePL.View
     using WelbeLio.Localization;
     using WelbeLio.ShowHelp;
     using SolvePL.ViewModel;
-    using WelbeLio.UI;
     using SolveAPI;
     using WelbeLio.App;
     using WelbeLio.StateManager;

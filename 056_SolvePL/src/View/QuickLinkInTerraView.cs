@@ -44,7 +44,7 @@ namespace SolvePL.View
         ISolve _ISolveBL;
 
         [Import]
-        private WelbeLio.INavigationManager _navigationManager;
+        private WelbeLio.BaseClasses.INavigationManager _navigationManager;
 
         [Import]
         private UserAccessControl _userAccessControl;
@@ -59,7 +59,7 @@ namespace SolvePL.View
             if (_ISolveBL == null)
                 _ISolveBL = WelbeLio.App.AppCore.ApplicationService.GetInstanceOf<ISolve>();
             if (_navigationManager == null)
-                _navigationManager = WelbeLio.App.AppCore.ApplicationService.GetInstanceOf<WelbeLio.INavigationManager>();
+                _navigationManager = WelbeLio.App.AppCore.ApplicationService.GetInstanceOf<WelbeLio.BaseClasses.INavigationManager>();
             if (_userAccessControl == null)
                 _userAccessControl = WelbeLio.App.AppCore.ApplicationService.GetInstanceOf<UserAccessControl>();
         }

@@ -8,16 +8,10 @@ using WelbeLio;
 using WelbeLio.App;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
-using MiteVel.Common.MVVM;
-using MiteVel.Common.Utilities;
 using SolvePL.ViewModel;
 using System.Windows.Media;
 using System.Windows.Controls;
-using WelbeLio.Telemetry;
 using WelbeLio.BaseClasses;
-using MiteVel.Common.Messaging;
-using MiteVel.Common.Logging;
-using SolveAPI.Services;
 
 namespace SolvePL.View
 {

@@ -10,11 +10,7 @@ using WelbeLio.Plugins;
 using WelbeLio.Localization;
 using WelbeLio.BaseClasses;
 using WelbeLio.App;
-using WelbeLio.Utility;
-using WelbeLio.Align;
-using MiteVel.Common.Utilities;
 using System.Windows.Media.Animation;
-using WelbeLio.Telemetry;
 
 namespace SolvePL.View
 {

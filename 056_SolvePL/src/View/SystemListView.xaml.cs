@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using SolvePL.ViewModel;
 using WelbeLio;
+using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
 

@@ -136,7 +136,7 @@ namespace SolvePL.ViewModel
             {
                 // Each item comes from the application service and points back to the base view
                 // model for its actions.
-                TopicActionItem t = ApplicationService.GetInstanceOf<TopicActionItem>();
+                TopicActionItem t = AppCore.ApplicationService.GetInstanceOf<TopicActionItem>();
                 t.TroubleshooterEntity = e;
                 t.ViewModel = _troubleshootersBaseViewModel;
                 _collection.Add(t);

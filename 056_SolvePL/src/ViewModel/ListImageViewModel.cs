@@ -78,7 +78,7 @@ namespace SolvePL.ViewModel
 
         private void ChangeLayout()
         {
-            if (VCUtilities.WindowSizeManager.IsSnapView())
+            if (MiteVel.Utilities.VCUtilities.WindowSizeManager.IsSnapView())
             {
                 IsImageVisiblity = false;
             }

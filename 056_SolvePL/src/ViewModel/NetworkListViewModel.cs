@@ -263,7 +263,7 @@ namespace SolvePL.ViewModel
             var entities = _solve.GetEntitiesForCategory(new TroubleshooterCategory(troubleshooterCategoryName));
             foreach (TroubleshooterEntity e in entities)
             {
-                TopicActionItem t = ApplicationService.GetInstanceOf<TopicActionItem>();
+                TopicActionItem t = AppCore.ApplicationService.GetInstanceOf<TopicActionItem>();
                 t.TroubleshooterEntity = e;
                 t.ViewModel = _troubleshootersBaseViewModel;
 

@@ -16,7 +16,6 @@ using WelbeLio.PubSub;
 using WelbeLio.Utilities;
 using WelbeLio.StateManager;
 using SolvePL.Model;
-using SolvePL.Utilities;
 using SolvePL.View;
 using WelbeLio.UserAccessControl;
 using TroubleshootersCategories = SolveAPI.Entities.TroubleshootersCategories;
@@ -295,12 +294,12 @@ namespace SolvePL.ViewModel
 
         public string FilterPluginTitle
         {
-            get { return _localizationService.GetLocalizedResource(null, "07.00_PageTitle_C"); }
+            get { return _localizationService.GetLocalizedResource<string>(null, "07.00_PageTitle_C"); }
         }
 
         public string FilterPluginDescription
         {
-            get { return _localizationService.GetLocalizedResource(null, "07.00_Subheading_1"); }
+            get { return _localizationService.GetLocalizedResource<string>(null, "07.00_Subheading_1"); }
         }
 
         #endregion
@@ -342,11 +341,11 @@ namespace SolvePL.ViewModel
             // Tooltip_4t; the list views reuse the same keys for their own titles.
             Storages = new ObservableCollection<StorageDecorator>
                            {
-                               new StorageDecorator(false, SYSTEM_NUM, _localizationService.GetLocalizedResource("Solve", "07.00_Section_4"), (_localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_4t"))),
-                               new StorageDecorator(false, PROGRAM_NUM, _localizationService.GetLocalizedResource("Solve", "07.00_Section_2"), (_localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_2t"))), 
-                               new StorageDecorator(false, STORAGE_NUM, _localizationService.GetLocalizedResource("Solve", "07.00_Section_6"), (_localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_6t"))), 
-                               new StorageDecorator(false, NETWORK_NUM, _localizationService.GetLocalizedResource("Solve", "07.00_Section_3"), (_localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_3t"))), 
-                               new StorageDecorator(false, CONNECTED_NUM, _localizationService.GetLocalizedResource("Solve", "07.00_Section_5"), _localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_5t"))
+                               new StorageDecorator(false, SYSTEM_NUM, _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_4"), (_localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_4t"))),
+                               new StorageDecorator(false, PROGRAM_NUM, _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_2"), (_localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_2t"))), 
+                               new StorageDecorator(false, STORAGE_NUM, _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_6"), (_localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_6t"))), 
+                               new StorageDecorator(false, NETWORK_NUM, _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_3"), (_localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_3t"))), 
+                               new StorageDecorator(false, CONNECTED_NUM, _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_5"), _localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_5t"))
                            };
 
 
@@ -365,8 +364,8 @@ namespace SolvePL.ViewModel
                     }
                     _penSupport.IsSupportPen = true;
                     Storages.Add(
-                        new StorageDecorator(false, TOUCH_NUM, _localizationService.GetLocalizedResource("", "7.0_Title_11"),
-                                             _localizationService.GetLocalizedResource("", "7.0_Description_21")));
+                        new StorageDecorator(false, TOUCH_NUM, _localizationService.GetLocalizedResource<string>("", "7.0_Title_11"),
+                                             _localizationService.GetLocalizedResource<string>("", "7.0_Description_21")));
                 }
             }
 

@@ -98,8 +98,8 @@ namespace SolvePL.ViewModel
 
             // Uses the same section and tooltip keys as the storage entry on the hub, so both show
             // the same text.
-            this.Title = _localizationService.GetLocalizedResource("Solve", "07.00_Section_6");
-            this.Description = _localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_6t");
+            this.Title = _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_6");
+            this.Description = _localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_6t");
             // "Storage" must match the category name the business layer uses; an unknown name
             // gives an empty list.
             SetTroubleshooterCollection("Storage");

@@ -93,8 +93,8 @@ namespace SolvePL.ViewModel
             _troubleshootersBaseViewModel = troubleshootersBaseViewModel;
 
             // Same keys as the hub's system entry, so title and tooltip stay in step with the hub.
-            this.Title = _localizationService.GetLocalizedResource("Solve", "07.00_Section_4");
-            this.Description = _localizationService.GetLocalizedResource("Solve", "07.00_Tooltip_4t");
+            this.Title = _localizationService.GetLocalizedResource<string>("Solve", "07.00_Section_4");
+            this.Description = _localizationService.GetLocalizedResource<string>("Solve", "07.00_Tooltip_4t");
 
             // "System" must match the business layer's category name exactly, or the list stays
             // empty.

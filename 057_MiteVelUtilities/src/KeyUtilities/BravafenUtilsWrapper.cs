@@ -70,6 +70,7 @@ namespace MiteVel.Utilities.KeyUtilities
         private delegate bool SuGetMachineIDExHandler(ref UInt32 pdwMachineID);
         private delegate void SuDetach();
         private delegate bool SuIsSupportedFunctionHandler(ref SuCDType rstSuCDType);
+        private delegate bool SuCallDriverHandler(ref SuCDType rstSuCDType, ref UInt32 pdwParam);
 
         private const string SUDLL_NAME = "BravafenUtils.dll";
         private const string SUDLL_DIR = @"Software\Sony Corporation\Shared Info\Shared Dlls";
@@ -255,6 +256,159 @@ namespace MiteVel.Utilities.KeyUtilities
                 machineType = MachineType.Unknown;
             }
             return isSupport;
+        }
+
+        /// <summary>
+        /// Reads the Battery Care function setting from the driver; false when the library is not
+        /// loaded or the call fails.
+        /// </summary>
+        public bool SuCallDriver(ref UInt32 uiParam)
+        {
+            bool isSuccess = false;
+            try
+            {
+                IntPtr callDriverProc = m_bIntialed ? GetProcAddress(m_DllModule, "SuCallDriver") : IntPtr.Zero;
+                if (callDriverProc != IntPtr.Zero)
+                {
+                    SuCallDriverHandler callDriver = Marshal.GetDelegateForFunctionPointer(callDriverProc, typeof(SuCallDriverHandler)) as SuCallDriverHandler;
+                    SuCDType stSuCDType = new SuCDType(0, 1, 0x136, 0);
+                    isSuccess = callDriver != null && callDriver(ref stSuCDType, ref uiParam);
+                }
+            }
+            catch (Exception)
+            {
+                isSuccess = false;
+            }
+
+            return isSuccess;
+        }
+            /// <summary>
+        /// Whether the machine reports the Battery Care function.
+        /// </summary>
+        public bool IsSupportBatteryCare()
+        {
+            MachineType machineType = MachineType.Unknown;
+            return SuIsSupportedFunction(ref machineType);
+        }
+
+        /// <summary>
+        /// Whether the driver reports function 0x13A (boot into BIOS setup) as supported.
+        /// </summary>
+        public bool IsSupportRebootToBIOS()
+        {
+            bool isSupport = false;
+            try
+            {
+                SuCDType stSuCDType = new SuCDType(1, 0, 0x13A, 0x1);
+                isSupport = m_bIntialed && m_SuIsSupportedFunction != null && m_SuIsSupportedFunction(ref stSuCDType);
+            }
+            catch (Exception)
+            {
+                isSupport = false;
+            }
+            return isSupport;
+        }
+
+        /// <summary>
+        /// Asks the driver to enter BIOS setup on the next boot; only sent when supported.
+        /// </summary>
+        public bool SetBIOSSetupFlag()
+        {
+            bool isSuccess = false;
+            UInt32 uiParam = 1;
+            try
+            {
+                IntPtr callDriverProc = m_bIntialed ? GetProcAddress(m_DllModule, "SuCallDriver") : IntPtr.Zero;
+                if (IsSupportRebootToBIOS() && callDriverProc != IntPtr.Zero)
+                {
+                    SuCallDriverHandler callDriver = Marshal.GetDelegateForFunctionPointer(callDriverProc, typeof(SuCallDriverHandler)) as SuCallDriverHandler;
+                    SuCDType stSuCDType = new SuCDType(1, 0, 0x13A, 0x1);
+                    isSuccess = callDriver != null && callDriver(ref stSuCDType, ref uiParam);
+                }
+            }
+            catch (Exception)
+            {
+                isSuccess = false;
+            }
+            return isSuccess;
+        }
+
+        /// <summary>
+        /// Wireless switch state read from the driver (bit 0 set when wireless is on).
+        /// </summary>
+        public bool SuCallDriverForWireless(out UInt32 uiParam)
+        {
+            uiParam = 0;
+            return CallWirelessDriver(0, 1, 0x2, ref uiParam);
+        }
+
+        public bool SuCallDriverForGetWLANState(out UInt32 uiParam)
+        {
+            uiParam = 0;
+            return CallWirelessDriver(0, 1, 0x3, ref uiParam);
+        }
+
+        public bool SuCallDriverForSetWLANState()
+        {
+            UInt32 uiParam = 3;
+            return CallWirelessDriver(1, 0, 0x4, ref uiParam);
+        }
+
+        public bool SuCallDriverForGetWWANState(out UInt32 uiParam)
+        {
+            uiParam = 0;
+            return CallWirelessDriver(0, 1, 0x7, ref uiParam);
+        }
+
+        public bool SuCallDriverForSetWWANState()
+        {
+            UInt32 uiParam = 7;
+            return CallWirelessDriver(1, 0, 0x8, ref uiParam);
+        }
+
+        public bool SuCallDriverForIsWWANPresence(out UInt32 uiParam)
+        {
+            uiParam = 0;
+            return CallWirelessDriver(0, 7, 0, ref uiParam);
+        }
+
+        /// <summary>
+        /// Sends a wireless request: function 0x135 where the driver supports it, else the older
+        /// 0x124; false when neither is supported or the library is not loaded.
+        /// </summary>
+        private bool CallWirelessDriver(ushort usSizeIn, ushort usSizeOut, byte ucCommand, ref UInt32 uiParam)
+        {
+            bool isSuccess = false;
+            try
+            {
+                IntPtr callDriverProc = m_bIntialed ? GetProcAddress(m_DllModule, "SuCallDriver") : IntPtr.Zero;
+                if (callDriverProc != IntPtr.Zero && m_SuIsSupportedFunction != null)
+                {
+                    SuCallDriverHandler callDriver = Marshal.GetDelegateForFunctionPointer(callDriverProc, typeof(SuCallDriverHandler)) as SuCallDriverHandler;
+                    SuCDType stNewCheck = new SuCDType(0, 7, 0x135, 0);
+                    SuCDType stOldCheck = new SuCDType(0, 7, 0x124, 0);
+                    ushort usFunction = 0;
+                    if (m_SuIsSupportedFunction(ref stNewCheck))
+                    {
+                        usFunction = 0x135;
+                    }
+                    else if (m_SuIsSupportedFunction(ref stOldCheck))
+                    {
+                        usFunction = 0x124;
+                    }
+
+                    if (usFunction != 0 && callDriver != null)
+                    {
+                        SuCDType stSuCDType = new SuCDType(usSizeIn, usSizeOut, usFunction, ucCommand);
+                        isSuccess = callDriver(ref stSuCDType, ref uiParam);
+                    }
+                }
+            }
+            catch (Exception)
+            {
+                isSuccess = false;
+            }
+            return isSuccess;
         }
     }
 }

@@ -283,6 +283,20 @@ namespace MiteVel.Utilities.VCUtilities
             return false;
         }
 
+        /// <summary>
+        /// Clears one flag bit of the SEULA value; the accepted bit stays as it is.
+        /// </summary>
+        public static bool DeleteSEULAFlag(WelbeLio.Eula.EULAStateFlag flag)
+        {
+            uint flags = 0;
+            string value = GetRegistryValue(REGISTRY_VALUE_SEULA);
+            if (string.IsNullOrEmpty(value) || !UInt32.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out flags))
+            {
+                return false;
+            }
+            return SetRegistryValue(REGISTRY_VALUE_SEULA, (flags & ~(uint)flag).ToString(CultureInfo.InvariantCulture));
+        }
+
         public bool FirstBootFlag
         {
             get { return _firstBootFlag; }
@@ -313,6 +327,14 @@ namespace MiteVel.Utilities.VCUtilities
             int flag = 0;
             string value = GetRegistryValue("UpgradeFlag");
             return value != null && int.TryParse(value, out flag) && flag == 1;
+        }
+
+        /// <summary>
+        /// The update program's start file as the configuration lists it; empty when not listed.
+        /// </summary>
+        public static string GetPELVOVANUpdateStartPath()
+        {
+            return ExternalAPPpathManager.Instance.GetPathOfAPP("PELVOVANUpdate");
         }
 
         #endregion

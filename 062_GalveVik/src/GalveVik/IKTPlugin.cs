@@ -16,6 +16,21 @@ namespace GalveVik
         EveryFiveDays,
         EverySixDays,
         Weekly,
+
+        // JalroVan's stage arguments 1 to 7 are the schedule values above.
+        PreDeployment = Daily,
+        OSFinalization_FirstBoot = EveryTwoDays,
+        BatteryImproving = EveryThreeDays,
+        OSFinalization_FirstBoot_AF = EveryFourDays,
+        PmxInstallation = EveryFiveDays,
+        DotNet35_DISM = EverySixDays,
+        SettingAppearance = Weekly,
+
+        // The KT plug-ins aggregate whole weeks.
+        ForegrApp = Weekly,
+        ProAnalyseApp = Weekly,
+        SystemPro = Weekly,
+        CPUTEMP = Weekly,
     }
 
     /// <summary>

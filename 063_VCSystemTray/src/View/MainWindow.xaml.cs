@@ -15,6 +15,7 @@ using WelbeLio.Localization;
 using WelbeLio.Network;
 using WelbeLio.PubSub.ProcessBridge;
 using WelbeLio.Utilities;
+using MiteVel.Utilities.VCUtilities;
 using VCSystemTray.ViewModel;
 using Forms = System.Windows.Forms;
 using System.Net.NetworkInformation;

@@ -23,6 +23,7 @@ using WelbeLio.Plugins;
 using WelbeLio.PubSub;
 using WelbeLio.ShowHelp;
 using WelbeLio.Utilities;
+using MiteVel.Utilities.VCUtilities;
 
 namespace VCSystemTray.ViewModel
 {
@@ -519,7 +520,7 @@ namespace VCSystemTray.ViewModel
             if (NotificationActionChanged != null && !this.balloonClosed)
             {
                 // Always trigger user closed as we currently cannot guarantee that the balloon has timed out.
-                NotificationActionChanged(Notification.ActionTriggerType.UserClosed);
+                NotificationActionChanged(ActionTriggerType.UserClosed);
             }
 
             this.balloonClosed = false;

@@ -8,7 +8,7 @@ using WelbeLio.APIs.Notification;
 using System.Threading;
 using WelbeLio.StateManager;
 using WelbeLio.App;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.APIs;
 using System.Drawing;
 using WelbeLio.ProgressBar;
@@ -71,7 +71,7 @@ namespace AdvancedToolsBL.HardwareDiagnostic.DalvetiaWcf
         {
             // Only one hardware diagnostic may hold the lock; if it is already held, the call
             // returns at once and starts nothing.
-            if (StateManager.RequestLock(this, LockType.HardwareDiagnostic))
+            if (AppCore.StateManager.RequestLock(this, LockType.HardwareDiagnostic))
             {
                 // Reset here because the flag stays true after a previous abort and would
                 // otherwise suppress all progress for this run.
@@ -228,10 +228,10 @@ namespace AdvancedToolsBL.HardwareDiagnostic.DalvetiaWcf
             catch { }
 
             // Release HWD lock if applicable
-            if (StateManager.IsLocked(LockType.HardwareDiagnostic))
+            if (AppCore.StateManager.IsLocked(LockType.HardwareDiagnostic))
             {
                 // Released even after an abort, so a new diagnostic can start.
-                StateManager.ReleaseLock(LockType.HardwareDiagnostic);
+                AppCore.StateManager.ReleaseLock(LockType.HardwareDiagnostic);
             }            
         }
 
@@ -300,7 +300,7 @@ namespace AdvancedToolsBL.HardwareDiagnostic.DalvetiaWcf
                 System.Threading.Thread.Sleep(2000);
             }
             // Get access to IProgressData.             
-            _progress.CancelRequested += new EventHandler(OnCancel);
+            _progress.CancelRequested += new System.EventHandler(OnCancel);
                          
             _progress.Progress = 0;
             _progress.Title = title;            
@@ -315,7 +315,7 @@ namespace AdvancedToolsBL.HardwareDiagnostic.DalvetiaWcf
         public void EndProgressBar()
         {
            // Release access to IProgressData.             
-            _progress.CancelRequested -= new EventHandler(OnCancel);
+            _progress.CancelRequested -= new System.EventHandler(OnCancel);
             _progress.Progress = 0;            
             _progress.IsVisible = false;
         }

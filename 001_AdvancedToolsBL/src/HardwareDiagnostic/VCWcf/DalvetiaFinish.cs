@@ -1,6 +1,6 @@
 using AdvancedToolsBL.ServiceInterface;
 using WelbeLio.App;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.WcfHelper;
 using WelbeLio.Localization;
 using WelbeLio.APIs;

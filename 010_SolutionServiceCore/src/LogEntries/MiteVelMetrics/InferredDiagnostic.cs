@@ -3,7 +3,6 @@ using Solution.Types.Logger;
 using System.Management;
 using System.Xml.Serialization;
 using WelbeLio.APIs;
-using WelbeLio.Config;
 
 namespace Solution.ServiceCore.LogEntries.MiteVelMetrics
 {

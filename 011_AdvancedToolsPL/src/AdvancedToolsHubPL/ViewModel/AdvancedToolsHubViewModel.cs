@@ -1,7 +1,6 @@
 using System.ComponentModel.Composition;
 using System.Windows;
 using WelbeLio.PubSub;
-using WelbeLio.Utilities.LocalizationHelper;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using WelbeLio.Plugins;
 using AdvancedToolsPL.ViewModel;
 using MiteVel.Common.Controls;
-using AdvancedToolsAPI.Enums;
 using AdvancedToolsAPI;
 using WelbeLio;
 using WelbeLio.BaseClasses;
@@ -17,7 +16,6 @@ using WelbeLio.Localization;
 namespace AdvancedToolsPL.View
 {
 	using AdvancedToolsPL.ViewModel;
-	using AdvancedToolsAPI.Enums;
 
 	[PluginExport("DiagnosticsView", "02.00_MenuItem_8", "8.H_HubAreaTitle_2a", PluginType.View, "AdvancedToolsHub", 10, "ADVANCED_TOOLS","","")]
 	[Export]

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using AdvancedToolsAPI;
 using System.ComponentModel.Composition;
-using WelbeLio.Utilities.LocalizationHelper;
 using WelbeLio.Localization;
 
 namespace AdvancedToolsPL.ViewModel

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.ComponentModel.Composition;
 using WelbeLio.APIs;
-using WelbeLio.Logging;
 
 namespace AboutPELVOVANHubPL.View
 {

@@ -6,13 +6,9 @@ using AboutPELVOVANHubPL.ViewModel;
 using Microsoft.Win32;
 using WelbeLio;
 using WelbeLio.Localization;
-using WelbeLio.Controls;
 using WelbeLio.Plugins;
 using MiteVel.Utilities.VCUtilities;
 using WelbeLio.BaseClasses;
-using WelbeLio.BaseClasses.Delegates;
-using WelbeLio.Rules;
-using WelbeLio.Rules.TextRules;
 
 namespace AboutPELVOVANHubPL.View
 {

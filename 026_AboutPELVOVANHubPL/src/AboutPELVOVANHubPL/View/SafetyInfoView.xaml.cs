@@ -5,12 +5,9 @@ using System.Windows.Controls;
 using AboutPELVOVANHubPL.ViewModel;
 using WelbeLio;
 using WelbeLio.BaseClasses;
-using WelbeLio.BaseClasses.Delegates;
 using WelbeLio.Localization;
 using WelbeLio.Metrics;
 using WelbeLio.Plugins;
-using WelbeLio.Rules;
-using WelbeLio.Rules.TextRules;
 
 namespace AboutPELVOVANHubPL.View
 {

@@ -5,12 +5,8 @@ using System.Windows.Controls;
 using AboutPELVOVANHubPL.ViewModel;
 using WelbeLio;
 using WelbeLio.BaseClasses;
-using WelbeLio.BaseClasses.Delegates;
-using WelbeLio.Controls;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
-using WelbeLio.Rules;
-using WelbeLio.Rules.TextRules;
 
 namespace AboutPELVOVANHubPL.View
 {

@@ -5,8 +5,6 @@ using WelbeLio.Plugins;
 using PL = ContactAndSupportPL.ViewModel;
 using ContactAndSupportPL.ViewModel;
 using WelbeLio.BaseClasses;
-using WelbeLio.Logging;
-using WelbeLio.Controls.Hub;
 using WelbeLio.Metrics;
 using System.ComponentModel.Composition;
 

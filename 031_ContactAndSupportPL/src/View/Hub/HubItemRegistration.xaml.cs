@@ -5,8 +5,6 @@ using WelbeLio.Plugins;
 using PL = ContactAndSupportPL.ViewModel;
 using ContactAndSupportPL.ViewModel;
 using WelbeLio.BaseClasses;
-using WelbeLio.Logging;
-using WelbeLio.Controls.Hub;
 using WelbeLio.Metrics;
 using System.ComponentModel.Composition;
 using WelbeLio;
@@ -17,7 +15,7 @@ namespace ContactAndSupportPL.View.Hub
     /// <summary>
     /// Interaction logic for HubItemRegistration.xaml
     /// </summary>
-    [HubItemExport("ABOUT_VAIO", "09.H_HubAreaTitle_5a", "09.H_HubAreaText_5b", "ContactAndSupport_Registration", 31)]
+    [HubItemExport("ABOUT_PELVOVAN", "09.H_HubAreaTitle_5a", "09.H_HubAreaText_5b", "ContactAndSupport_Registration", 31)]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public partial class HubItemRegistration : UserControl, IHubItem
     {

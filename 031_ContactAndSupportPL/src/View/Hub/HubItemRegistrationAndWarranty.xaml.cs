@@ -5,8 +5,6 @@ using WelbeLio.Plugins;
 using PL = ContactAndSupportPL.ViewModel;
 using ContactAndSupportPL.ViewModel;
 using WelbeLio.BaseClasses;
-using WelbeLio.Logging;
-using WelbeLio.Controls.Hub;
 using WelbeLio.Metrics;
 using System.ComponentModel.Composition;
 using WelbeLio;
@@ -16,7 +14,7 @@ namespace ContactAndSupportPL.View.Hub
     /// <summary>
     /// Interaction logic for HubItemRegistrationAndWarranty.xaml
     /// </summary>
-    [HubItemExport("ABOUT_VAIO", "09.H_HubAreaTitle_5a1", "09.H_HubAreaText_5b1", "ContactAndSupport", 30)]
+    [HubItemExport("ABOUT_PELVOVAN", "09.H_HubAreaTitle_5a1", "09.H_HubAreaText_5b1", "ContactAndSupport", 30)]
     [PartCreationPolicy(CreationPolicy.Shared)]
     public partial class HubItemRegistrationAndWarranty : UserControl, IHubItem
     {

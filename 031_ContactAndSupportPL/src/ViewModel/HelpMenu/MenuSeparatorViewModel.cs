@@ -19,7 +19,7 @@ namespace ContactAndSupportPL.ViewModel.HelpMenu
     public class MenuSeparatorViewModel : IHelpMenuItem
     {
 		[Import]
-		IContactAndSupportVaioUpdateLinks _vuLinks;
+		IContactAndSupportPelvovanUpdateLinks _vuLinks;
 
         public MenuSeparatorViewModel()
         {

@@ -17,7 +17,7 @@ namespace ContactAndSupportPL.ViewModel.HelpMenu
     public class OnlineTroubleshootingHelpViewModel : IHelpMenuItem
     {
 		[Import]
-		IContactAndSupportVaioUpdateLinks _vuLinks;
+		IContactAndSupportPelvovanUpdateLinks _vuLinks;
 
         public OnlineTroubleshootingHelpViewModel()
         {

@@ -17,7 +17,7 @@ namespace ContactAndSupportPL.ViewModel.HelpMenu
     public class SupportWebsiteViewModel : IHelpMenuItem
     {
 		[Import]
-		IContactAndSupportVaioUpdateLinks _vuLinks;
+		IContactAndSupportPelvovanUpdateLinks _vuLinks;
 
         public SupportWebsiteViewModel()
         {

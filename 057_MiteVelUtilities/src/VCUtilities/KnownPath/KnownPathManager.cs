@@ -25,7 +25,7 @@ namespace MiteVel.Utilities.VCUtilities.KnownPath
             IntPtr hToken,
             out	IntPtr pszPath);
 
-        public enum PathEnum : int { ProgramFiles, ProgramFilesX86, ProgramData, windir, Temp, system32, Profile, MiteVelCommonAppDataPath, WindowsProgramFilesX86 = ProgramFilesX86 };
+        public enum PathEnum : int { ProgramFiles, ProgramFilesX86, ProgramData, windir, Temp, system32, Profile, MiteVelCommonAppDataPath, WindowsProgramFilesX86 = ProgramFilesX86, System32 = system32, CommonAppData = ProgramData };
 
         /// <summary>
         /// Get Know path(ProgramFiles, ProgramData) by Specified Guid

@@ -86,7 +86,7 @@ namespace AdvancedToolsPL.View.Hub
 
         public string GetTitle()  // To allow the shell to get the plugins title ... not really being used at present.
         {
-            return _localizationService.GetLocalizedResource("", "8.H_PageTitle_C");
+            return (string)_localizationService.GetLocalizedResource("", "8.H_PageTitle_C");
         }
 
         public NavItem GetParent()  // For shell to get the parent ... again not being used at present.

@@ -9,7 +9,7 @@ using WelbeLio.App;
 using WelbeLio.BaseClasses;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
-using VAIOIntegrations.Tools;
+using PELVOVANIntegrations.Tools;
 using WelbeLio.PubSub;
 using WelbeLio.Metrics;
 using WinForms = System.Windows.Forms;
@@ -166,7 +166,7 @@ namespace AdvancedToolsPL.View.Hub
                             }
                             string message = _localization.GetLocalizedResource<string>("", "01.5.10_LicenseStatus_9e");
 
-                            _notification.NotifyUserAsync(false, message, "", NotificationType.Info, ToastDuration.Long, "", Notification.NotifyType.None);
+                            _notification.NotifyUserAsync(false, message, "", NotificationType.Info, ToastDuration.Long, "", WelbeLio.APIs.Notification.NotifyType.None);
                         }
                     }
                 }
@@ -228,7 +228,7 @@ namespace AdvancedToolsPL.View.Hub
                 // A null message, such as a licensed state with 10 or more days left, shows no
                 // toast.
                 if (message != null)
-                    _notification.NotifyUserAsync(false, message, "", NotificationType.Info, ToastDuration.Long, "", Notification.NotifyType.None);
+                    _notification.NotifyUserAsync(false, message, "", NotificationType.Info, ToastDuration.Long, "", WelbeLio.APIs.Notification.NotifyType.None);
             }
         }
 

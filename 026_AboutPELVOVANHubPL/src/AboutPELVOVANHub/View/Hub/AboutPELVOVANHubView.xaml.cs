@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using AboutPELVOVANHubPL.ViewModel;
 using MiteVel.Common.Controls;
 using WelbeLio;
-using WelbeLio.Controls;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
 

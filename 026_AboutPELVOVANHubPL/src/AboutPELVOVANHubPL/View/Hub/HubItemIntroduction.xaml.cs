@@ -1,10 +1,9 @@
 using System;
 using System.ComponentModel.Composition;
 using System.Windows.Controls;
-using WelbeLio.App.AppCore;
+using static WelbeLio.App.AppCore;
 using WelbeLio.Localization;
 using WelbeLio.Plugins;
-using WelbeLio.ViewModels.Plugins;
 using WelbeLio.Metrics;
 
 namespace AboutPELVOVANHubPL.View.Hub
@@ -86,7 +85,7 @@ namespace AboutPELVOVANHubPL.View.Hub
         /// Event that my be raised by the UserControl  that will expose text to the parent Plugin for 
         /// it to display when focus is on this HubItem.  This is a Hub specific requirement
         /// </summary>
-        public event EventHandler<WelbeLio.BaseClasses.HubItemTextEventArgs> TextChange;
+        public event EventHandler<HubItemTextEventArgs> TextChange;
 
         #endregion IHubItem Members
     }

@@ -86,7 +86,7 @@ namespace AboutPELVOVANHubPL.View.Hub
         /// Event that my be raised by the UserControl  that will expose text to the parent Plugin for 
         /// it to display when focus is on this HubItem.  This is a Hub specific requirement
         /// </summary>
-        public event EventHandler<WelbeLio.BaseClasses.HubItemTextEventArgs> TextChange;
+        public event EventHandler<HubItemTextEventArgs> TextChange;
 
         #endregion IHubItem Members
     }

@@ -1,0 +1,8 @@
+namespace BatteryCheckBL
+{
+    public enum BatteryType
+    {
+        Internal,
+        External
+    }
+}

@@ -1,0 +1,8 @@
+namespace Solution.ServiceCore.Helpers
+{
+    public enum TurtleSubclassComponent
+    {
+        UserFeedback,
+        InferredFeedback
+    }
+}

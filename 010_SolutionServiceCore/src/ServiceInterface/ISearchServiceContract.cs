@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace Solution.ServiceCore.ServiceInterface
+{
+    [ServiceContract]
+    public interface ISearchServiceContract
+    {
+        [OperationContract(IsOneWay = true)]
+        void SearchPacket(string searchTerms);
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelbeLio.APIs
+{
+    public interface IConfigurationMgr
+    {
+        bool IsFeatureAvailable(string configName);
+    }
+}

@@ -1,0 +1,9 @@
+namespace WelbeLio.APIs
+{
+    public interface IManualUpdateManager
+    {
+        bool IsPreinstall();
+
+        bool IsManualVersionExist();
+    }
+}

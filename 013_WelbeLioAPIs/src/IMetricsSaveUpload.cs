@@ -1,0 +1,14 @@
+using System;
+
+namespace WelbeLio.APIs
+{
+    /// <summary>
+    /// Uploads the metrics file when the weekly upload is due.
+    /// </summary>
+    public interface IMetricsSaveUpload
+    {
+        void UploadMetrics(DateTime currentDateTime);
+
+        bool TimeToUpload(DateTime currentDateTime);
+    }
+}

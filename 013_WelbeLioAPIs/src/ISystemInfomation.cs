@@ -1,0 +1,9 @@
+namespace WelbeLio.APIs
+{
+    public interface ISystemInfomation
+    {
+        SystemInfomation GetSystemInformation();
+
+        SystemInfomation GetSystemInformationForPanel();
+    }
+}

@@ -1,0 +1,4 @@
+namespace WelbeLio.APIs.Notification
+{
+    public delegate void NotificationActionChangedDelegate(ActionTriggerType triggerType);
+}

@@ -1,0 +1,9 @@
+namespace WelbeLio.APIs
+{
+    public enum SoftwareDataGroup
+    {
+        Deleted = 0,
+        Other = 1,
+        NotShow = Other
+    }
+}

@@ -1,0 +1,11 @@
+using WelbeLio.APIs;
+
+namespace SystemInfoPanel.ViewModel
+{
+    public partial class SystemInfoPaneViewModel
+    {
+        private readonly ISystemInfomation _si;
+
+        private SystemInfomation _sysInfoDetails;
+    }
+}

@@ -1,0 +1,9 @@
+using WelbeLio.HighPrivilegeCommonFunc;
+using WelbeLio.WcfHelper;
+
+namespace CommonPluginBL.WCF
+{
+    public class HighPrivilegeCommonFuncHost : AbstractWcfHost<HighPrivilegeCommonFunc, IHighPrivilegeCommonFunc>
+    {
+    }
+}

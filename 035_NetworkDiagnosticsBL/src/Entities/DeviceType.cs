@@ -1,0 +1,9 @@
+namespace NetworkDiagnosticsBL.Entities
+{
+    public enum DeviceType
+    {
+        LAN,
+        WLAN,
+        WWAN
+    }
+}

@@ -1,0 +1,22 @@
+using System.Threading;
+using System.Windows;
+
+namespace NorlaLia
+{
+    /// <summary>
+    /// The shell program: starts the bootstrapper with the command line. The two events mark a
+    /// running shell in this session and in any session (/haltall).
+    /// </summary>
+    public partial class App : Application
+    {
+        public static EventWaitHandle _interProcessLocalEvent;
+        public static EventWaitHandle _interProcessGlobalEvent;
+
+        private void OnStartup(object sender, StartupEventArgs e)
+        {
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
+            NorlaLiaBootstrapper bootstrapper = new NorlaLiaBootstrapper(e.Args);
+            bootstrapper.Run();
+        }
+    }
+}

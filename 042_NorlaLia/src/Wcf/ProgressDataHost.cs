@@ -1,0 +1,8 @@
+using WelbeLio.WcfHelper;
+
+namespace NorlaLia.Wcf
+{
+    public class ProgressDataHost : ProcessWCFHost<ProgressDataService, IProgressDataContract>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace ContactAndSupportAPI
+{
+    public enum ContactId
+    {
+        Unknown,
+        Other,
+        Manual
+    }
+}

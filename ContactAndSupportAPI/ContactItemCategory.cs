@@ -1,0 +1,11 @@
+namespace ContactAndSupportAPI
+{
+    public enum ContactItemCategory
+    {
+        None,
+        ContactSony,
+        MyPELVOVAN,
+        OnTheWeb,
+        SonyPartners
+    }
+}

@@ -1,0 +1,9 @@
+namespace ContactAndSupportAPI
+{
+    public interface IContactAndSupport
+    {
+        ContactInformation GetContactInformation();
+
+        bool ExecuteContactAction(Contact contact);
+    }
+}

@@ -1,0 +1,11 @@
+using System.ServiceModel;
+
+namespace HistoryAPI.CrossProcessCommunication
+{
+    [ServiceContract]
+    public interface IHistoryVCAdminServiceContract
+    {
+        [OperationContract]
+        string GetRescueList();
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NetworkDiagnosticsAPI.Entities
+{
+    public class ConnectivityChangedArgs : EventArgs
+    {
+        public bool IsConnected { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace NetworkDiagnosticsAPI.Entities
+{
+    public enum MetricsAreaType
+    {
+        NetworkDiag
+    }
+}

@@ -1,0 +1,11 @@
+namespace NetworkDiagnosticsAPI.Entities
+{
+    public enum NetworkCategory
+    {
+        Unknown,
+        PublicNetwork,
+        HomeNetwork,
+        OfficeNetwork,
+        WorkgroupNetwork
+    }
+}

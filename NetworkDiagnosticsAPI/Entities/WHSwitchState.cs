@@ -1,0 +1,9 @@
+namespace NetworkDiagnosticsAPI.Entities
+{
+    public enum WHSwitchState
+    {
+        Unknown,
+        On,
+        Off
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace NetworkDiagnosticsAPI.Entities
+{
+    public class WHSwitchStateArgs : EventArgs
+    {
+        public WHSwitchState State { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace PELVOVANIntegrations.Tools
+{
+    public interface ICommonTool
+    {
+        string ToolBranding { get; }
+
+        bool CanRun { get; }
+    }
+}

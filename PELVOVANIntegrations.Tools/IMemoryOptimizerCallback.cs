@@ -1,0 +1,22 @@
+using System.ServiceModel;
+
+namespace PELVOVANIntegrations.Tools
+{
+    public interface IMemoryOptimizerCallback
+    {
+        [OperationContract(IsOneWay = true)]
+        void OnProgress(ToolOperations operation, int percent, int overallPercent, string message, bool isIndeterminate);
+
+        [OperationContract(IsOneWay = true)]
+        void OnAnalyzeComplete(string result);
+
+        [OperationContract(IsOneWay = true)]
+        void OnCompactionComplete(string result);
+
+        [OperationContract(IsOneWay = true)]
+        void OnToolStart(ToolTypes tool, ToolOperations operation);
+
+        [OperationContract(IsOneWay = true)]
+        void OnToolEnd(ToolTypes tool, ToolOperations operation);
+    }
+}

@@ -1,0 +1,10 @@
+namespace PELVOVANIntegrations.Tools
+{
+    public enum ToolOperations
+    {
+        Unknown,
+        Analyze,
+        Fix,
+        Clean
+    }
+}

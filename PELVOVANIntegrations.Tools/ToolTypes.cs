@@ -1,0 +1,14 @@
+namespace PELVOVANIntegrations.Tools
+{
+    public enum ToolTypes
+    {
+        None,
+        Detections,
+        ProgramAccellerator,
+        MemoryOptimizer,
+        HardDriveOptimizer,
+        Cleanup,
+        NetworkOptimizer,
+        TimerIcon
+    }
+}

@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+
+#if VAIOTMTOOLKIT
+namespace VAIOTmToolkit.App
+#elif OBVOVIKTOOLKIT
+namespace ObvoVikToolkit.App
+#else
+namespace PELVOVANTmToolkit.App
+#endif
+{
+    /// <summary>
+    /// Resolves parts from the host's MEF container.
+    /// </summary>
+    public interface IApplicationService
+    {
+        T GetInstanceOf<T>();
+
+        List<T> GetManyInstancesOf<T>();
+    }
+}

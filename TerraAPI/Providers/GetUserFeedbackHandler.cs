@@ -1,0 +1,6 @@
+using Solution.Types.InferenceEngine.KnowledgeClasses;
+
+namespace TerraAPI.Providers
+{
+    public delegate void GetUserFeedbackHandler(FixActionKnowledge knowledge, ProblemKnowledge problem);
+}

@@ -1,0 +1,6 @@
+using System;
+
+namespace TerraAPI.Providers
+{
+    public delegate void InferenceTimestampChangedDelegate(DateTime timestamp);
+}

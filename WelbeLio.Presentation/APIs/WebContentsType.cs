@@ -1,0 +1,9 @@
+namespace WelbeLio.APIs
+{
+    public enum WebContentsType
+    {
+        Online,
+        Local,
+        Tablet
+    }
+}

@@ -1,0 +1,19 @@
+namespace WelbeLio.Eula
+{
+    /// <summary>
+    /// The shell's EULA prompt: ShowDialog asks for acceptance, stores the answer (a closed
+    /// window stores nothing) and tells a waiting tray.
+    /// </summary>
+    public class SEULAPrompt : EulaWindow
+    {
+        public SEULAPrompt()
+            : base(EulaType.Norlmal, true)
+        {
+            Closed += (sender, e) =>
+            {
+                if (Result != EULAResult.CloseButtonClick)
+                    new EulaBL().SetSEULAState(Result);
+            };
+        }
+    }
+}

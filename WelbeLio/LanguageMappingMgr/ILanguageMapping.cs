@@ -1,0 +1,7 @@
+namespace WelbeLio.LanguageMappingMgr
+{
+    public interface ILanguageMapping
+    {
+        string PELVOVANManualFilePath { get; }
+    }
+}

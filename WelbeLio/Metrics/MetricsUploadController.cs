@@ -1,0 +1,6 @@
+namespace WelbeLio.Metrics
+{
+    public class MetricsUploadController : IMetricsUploadController
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace WelbeLio.Network
+{
+    public enum InternetConnectionState
+    {
+        Connected,
+        LimitedConnectivity,
+        Disconnected
+    }
+}

@@ -1,0 +1,10 @@
+namespace WelbeLio.Plugins
+{
+    /// <summary>
+    /// The view model behind a live tile.
+    /// </summary>
+    public interface ILivePluginViewModel
+    {
+        bool IsSelected { get; set; }
+    }
+}

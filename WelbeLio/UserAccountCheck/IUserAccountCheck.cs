@@ -1,0 +1,10 @@
+namespace WelbeLio.UserAccountCheck
+{
+    /// <summary>
+    /// Facts about the account the user's process runs under.
+    /// </summary>
+    public interface IUserAccountCheck
+    {
+        bool IsGuestAccount();
+    }
+}

@@ -1,0 +1,27 @@
+using System.IO;
+using Solution.InferenceEngineCore.InferenceEngine;
+using Solution.ServiceCore.Helpers;
+using Solution.Types.InferenceEngine;
+using Xunit;
+
+namespace Solution.Engine.Tests
+{
+    public class InferenceEngineTests
+    {
+        [Fact]
+        public void SymptomYieldsProblemAndSolutionAndBothFilesReadBack()
+        {
+            var engine = new InferenceEngine();
+            engine.InitializeWithContextTtl(Knowledge.Store, Knowledge.Context);
+
+            engine.UpdateInferences(Knowledge.Symptom);
+
+            Assert.Contains(engine.Problems, p => p.Id == "sc:WifiOff" && p.Title == "Wi-Fi is off");
+            Assert.Contains(engine.Solutions, s => s.Id == "sc:FixWifi" && s is Solution.Types.InferenceEngine.KnowledgeClasses.FixActionKnowledge);
+
+            var gram = SerializationHelper.DeserializeFromEncryptedXml<InferenceGram>(Path.Combine(ConfigHelper.InferencesFolder, "Inferences.xml"));
+            Assert.Contains(gram.Problems, p => p.Id == "sc:WifiOff");
+            Assert.Contains("sc:NoWifi", UserContextFileHelper.ReadContext().Replace("http://sony.com/Terra/0.1/", "sc:"));
+        }
+    }
+}

@@ -1,0 +1,120 @@
+using System;
+using System.ComponentModel.Composition;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using System.Net;
+using System.Text;
+using System.Threading;
+using ContactAndSupportAPI;
+using ContactAndSupportBL;
+using HttpUpdateBL;
+using MiteVel.Utilities.KeyUtilities;
+using MiteVel.Utilities.VCUtilities;
+using WelbeLio.App;
+using WelbeLio.APIs;
+using WelbeLio.PubSub;
+using Xunit;
+
+namespace SupportModules.Tests
+{
+    public class ContactTests
+    {
+        private static string Encrypt(string value)
+        {
+            string encrypted = string.Empty;
+            Aes.EncryptString(value, ref encrypted);
+            return encrypted;
+        }
+
+        private static byte[] Package(string contacts)
+        {
+            using (var stream = new MemoryStream())
+            {
+                using (var zip = new ZipArchive(stream, ZipArchiveMode.Create, true))
+                using (var writer = new StreamWriter(zip.CreateEntry("Contact/langregion/US/en-US/Contacts.xml").Open()))
+                    writer.Write(contacts);
+                return stream.ToArray();
+            }
+        }
+
+        // ExecuteContactAction names WPF types in its body, so Mono cannot compile it; the load and
+        // the update run here.
+        [Fact]
+        public void Contacts_load_with_the_model_in_the_link_and_updatecontact_downloads_the_new_file()
+        {
+            var listener = new HttpListener();
+            int port = new Random().Next(20000, 40000);
+            string server = "http://127.0.0.1:" + port + "/";
+            listener.Prefixes.Add(server);
+            listener.Start();
+            int version;
+            int.TryParse(VCCommonFunc.GetRegistryValue("SUPPORT_CONTACTVersion"), out version);
+            byte[] package = Package("<Contacts Timestamp=\"02/02/2030\" Text=\"Updated\" />");
+            byte[] info = Encoding.UTF8.GetBytes("<Update Version=\"" + (version + 1) + "\" File=\"contacts.zip\" />");
+            var serving = new Thread(() =>
+            {
+                try
+                {
+                    while (listener.IsListening)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        byte[] body = context.Request.Url.AbsolutePath.EndsWith(".zip") ? package : info;
+                        context.Response.ContentLength64 = body.Length;
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (HttpListenerException)
+                {
+                }
+            }) { IsBackground = true };
+            serving.Start();
+
+            try
+            {
+                // Under the test host the program folder has no trailing separator.
+                if (!File.Exists(VCPathManager.ContactsXSDFilePath))
+                    File.Copy(Path.Combine(VCPathManager.VCProgramFilesPath, "Contacts.xsd"), VCPathManager.ContactsXSDFilePath);
+                string language = VCCommonFunc.Instance.LanguagePath;
+                MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\" + language.Substring(language.LastIndexOf("langregion", StringComparison.OrdinalIgnoreCase)) + @"\Contacts.xml",
+                    "<Contacts Timestamp=\"01/01/2020\" Text=\"Contact\"><Section Key=\"ContactSony\" Text=\"Contact us\">" +
+                    "<Item Key=\"Web\" Id=\"Other\" LogToMetrics=\"False\"><Link Value=\"Support site\" /><Url Value=\"" + Encrypt("http://127.0.0.1/support/*model*") + "\" /></Item>" +
+                    "<Item Key=\"Nowhere\" Id=\"Other\"><Link Value=\"Missing\" /><Url Value=\"\" /></Item>" +
+                    "</Section></Contacts>");
+                MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\langregion\" + VCCommonFunc.Instance.RegionFolder + @"\Contacts.xml",
+                    "<Contacts><VCSolutionSection><UpdateServer>" + Encrypt(server) + "</UpdateServer></VCSolutionSection></Contacts>");
+
+                var loaded = new ManualResetEvent(false);
+                CrossModuleCommunication<LoadContactsInfoParametersXME>.Subscribe(x => { if (x.EventTarget == "contactsinfoloaded") loaded.Set(); });
+                var host = new Host(typeof(ContactInformationBL), VCHostProcess.VCShell);
+                host.Container.ComposeExportedValue<IHttpUpdate>(new HttpUpdate());
+                var contacts = host.GetInstanceOf<IContactAndSupport>();
+                Assert.True(loaded.WaitOne(10000));
+
+                CrossModuleCallbackData[] replies = null;
+                CrossModuleCommunication<QueryLoadContactsInfoXME>.Ask(new QueryLoadContactsInfoXME { EventTarget = "contactsinfoloaded" }, r => replies = r);
+                Assert.Equal(true, replies.Single().PluginReply);
+
+                Contact[] contactSony = contacts.GetContactInformation().ContactSony;
+                Assert.Single(contactSony);
+                Assert.Equal("Support site", contactSony[0].Name);
+                Assert.Equal("http://127.0.0.1/support/AB12C", contactSony[0].LinkUrl);
+
+                // The update waits until the contact page has read the contacts.
+                CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = new[] { "-UPDATECONTACT" } });
+                string updated = "Contact/langregion/US/en-US/Contacts.xml";
+                for (int i = 0; i < 100 && !(File.Exists(updated) && File.ReadAllText(updated).Contains("Updated")); i++)
+                {
+                    Thread.Sleep(100);
+                    contacts.GetContactInformation();
+                }
+                Assert.Contains("02/02/2030", File.ReadAllText(updated));
+            }
+            finally
+            {
+                listener.Stop();
+            }
+        }
+    }
+}

@@ -1,0 +1,83 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Xunit;
+
+namespace VCHost.Tests
+{
+    /// <summary>
+    /// Starts a background host from the suite's bin folder the way its README command does.
+    /// </summary>
+    public class BackgroundHostTests
+    {
+        private static readonly string SuiteBin = typeof(BackgroundHostTests).Assembly
+            .GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "SuiteBin").Value;
+
+        /// <summary>
+        /// A copy of the suite's bin folder whose Features.xml lists only the given plug-in.
+        /// </summary>
+        private static string HostFolderWith(string folder, string plugin)
+        {
+            foreach (string file in Directory.GetFiles(SuiteBin, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(folder, file.Substring(SuiteBin.Length));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target, true);
+            }
+            File.WriteAllText(Path.Combine(folder, "LangRegion", "US", "en-US", "Features.xml"),
+                "<Features><Plugin Name=\"" + plugin + "\" Enabled=\"true\" BL=\"Plugins/" + plugin + "BL.dll\" /></Features>");
+            return folder;
+        }
+
+        private static Process StartHost(string hostFolder, string host, string workingFolder, params string[] args)
+        {
+            bool mono = Type.GetType("Mono.Runtime") != null;
+            string exe = Path.Combine(hostFolder, host + ".exe");
+            var info = new ProcessStartInfo(mono ? "mono" : exe, (mono ? "\"" + exe + "\" " : "") + string.Join(" ", args))
+            {
+                UseShellExecute = false,
+                WorkingDirectory = workingFolder
+            };
+            return Process.Start(info);
+        }
+
+        [Fact]
+        public void ServiceHostHandsItsCommandLineToTheCollectDataModule()
+        {
+            // The module keeps its power sessions in TimeRemain.xml under the program-data folder;
+            // that folder comes from Shell32 (Windows), so here the path is relative to the host's
+            // working folder.
+            string work = Path.Combine(Path.GetTempPath(), "vchost-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(work);
+            string sessions = Path.Combine(work, "TimeRemain.xml");
+            File.WriteAllText(sessions, "<CollectData><TimeInfo><TimeLength StartUpDate=\"2026/12/01 08:00:00\" /></TimeInfo></CollectData>");
+
+            string hostFolder = HostFolderWith(Path.Combine(work, "bin"), "CollectPOTData");
+
+            using (Process host = StartHost(hostFolder, "VCService", work, "-uploaddata"))
+            {
+                try
+                {
+                    DateTime until = DateTime.Now.AddSeconds(30);
+                    while (File.Exists(sessions) && DateTime.Now < until && !host.HasExited)
+                    {
+                        Thread.Sleep(200);
+                    }
+
+                    Assert.False(host.HasExited, "a service host keeps running until halted");
+                    Assert.False(File.Exists(sessions), "-uploaddata logs the sessions and deletes the file in the service host");
+                }
+                finally
+                {
+                    if (!host.HasExited)
+                    {
+                        host.Kill();
+                    }
+                }
+            }
+        }
+    }
+}
