@@ -8,7 +8,6 @@ namespace WelbeLio.APIs
     /// The notification service the tray hosts for other processes.
     /// </summary>
     [ServiceContract(CallbackContract = typeof(INotificationCallback))]
-    [ServiceKnownType(typeof(object[]))]
     public interface INotificationContract
     {
         [OperationContract(IsOneWay = true)]

@@ -2,12 +2,15 @@ using System;
 using System.Globalization;
 using System.Threading;
 using Microsoft.Win32;
+using WelbeLio.App;
+using WelbeLio.HighPrivilegeCommonFunc;
 
 namespace WelbeLio.Eula
 {
     /// <summary>
-    /// The EULA state kept in the SEULA value (flag bits) under the suite's registry key, and the
-    /// global event by which the shell tells a waiting tray that the user has answered.
+    /// The EULA state kept in the SEULA value (flag bits) under the suite's registry key, written
+    /// through the service's privileged functions, and the global event by which the shell tells
+    /// a waiting tray that the user has answered.
     /// </summary>
     public class EulaBL
     {
@@ -67,12 +70,10 @@ namespace WelbeLio.Eula
             return flags;
         }
 
-        public static void WriteFlags(uint flags)
+        public static bool WriteFlags(uint flags)
         {
-            using (RegistryKey key = Registry.LocalMachine.CreateSubKey(REGISTRY_SUB_KEY))
-            {
-                key.SetValue(REGISTRY_VALUE_SEULA, flags.ToString(CultureInfo.InvariantCulture));
-            }
+            IHighPrivilegeCommonFunc privileged = AppCore.ApplicationService.GetInstanceOf<IHighPrivilegeCommonFunc>();
+            return privileged.SetRegistryValue(REGISTRY_VALUE_SEULA, flags.ToString(CultureInfo.InvariantCulture));
         }
     }
 }

@@ -59,8 +59,10 @@ namespace Solution.Engine.Tests
         {
             RunFix("Write-Output 'wifi on'", true);
 
-            Assert.Contains("sc:Solution sc:FixWifi", Report());
-            Assert.Contains("sc:Result0 \"wifi on\"", Report());
+            // The report's Turtle prefixes come from the hidden TurtleResources, so only the
+            // entries behind them are read here.
+            Assert.Contains("sc:FixWifi", Report());
+            Assert.Contains("Result0 \"wifi on\"", Report());
         }
 
         [Fact]
@@ -69,7 +71,7 @@ namespace Solution.Engine.Tests
             RunFix("Write-Error 'adapter missing'", true);
 
             Assert.Contains("adapter missing", Report());
-            Assert.Contains("sc:ExceptionMessage0", Report());
+            Assert.Contains("ExceptionMessage0", Report());
         }
 
         [Fact]

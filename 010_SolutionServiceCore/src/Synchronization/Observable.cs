@@ -36,7 +36,31 @@ namespace Solution.ServiceCore.Synchronization
 
         public event SynchronizationEventHandler Started;
 
-        public event SynchronizationEventHandler Completed;
+        private readonly object _completedLock = new object();
+        private SynchronizationEventHandler _completed;
+        private bool _completedRaised;
+
+        public event SynchronizationEventHandler Completed
+        {
+            add
+            {
+                bool raised;
+                lock (_completedLock)
+                {
+                    _completed += value;
+                    raised = _completedRaised;
+                }
+                if (raised)
+                    value(this);
+            }
+            remove
+            {
+                lock (_completedLock)
+                {
+                    _completed -= value;
+                }
+            }
+        }
 
         /// <summary>
         /// Gets a collection of exceptions that occured while executing or cancelling a task
@@ -87,9 +111,15 @@ namespace Solution.ServiceCore.Synchronization
 
         public virtual void RaiseCompleted()
         {
-            if (Completed != null)
+            SynchronizationEventHandler completed;
+            lock (_completedLock)
             {
-                Completed(this);
+                _completedRaised = true;
+                completed = _completed;
+            }
+            if (completed != null)
+            {
+                completed(this);
             }
         }
 
