@@ -79,5 +79,18 @@ namespace VCHost.Tests
                 }
             }
         }
+
+        [Fact]
+        public void HaltAllStopsARunningHost()
+        {
+            int code = -1;
+            var running = new Thread(() => code = BackgroundHost.Run(WelbeLio.App.VCHostProcess.VCAgent, "VCAgentHaltTest", new string[0]));
+            running.Start();
+
+            Assert.False(running.Join(2000), "a host keeps running until halted");
+            Assert.Equal(0, BackgroundHost.Run(WelbeLio.App.VCHostProcess.VCAgent, "VCAgentHaltTest", new[] { "/HaltAll" }));
+            Assert.True(running.Join(10000));
+            Assert.Equal(0, code);
+        }
     }
 }

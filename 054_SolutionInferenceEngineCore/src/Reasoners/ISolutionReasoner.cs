@@ -4,6 +4,8 @@ using Solution.InferenceEngineCore.Graphs;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using VDS.RDF;
 using Solution.Types.InferenceEngine;
+using System;
+using WelbeLio;
 
 #endregion
 
@@ -65,5 +67,27 @@ namespace Solution.InferenceEngineCore.Reasoners
         List<string> GetAlertedProblemIds();
 
         #endregion
+    }
+}
+
+namespace Solution.InferenceEngineCore.Reasoners
+{
+    /// <summary>
+    /// Base interface for a product reasoning engine.
+    /// </summary>
+    public partial interface ISolutionReasoner
+    {
+
+        /// <summary>
+        /// Appends solution knowledge assertions.  Used to add solution knowledge in the case where
+        /// the application has multiple agent knowledge graph.
+        /// </summary>
+        /// <param name="turtleStringAssertions">turtle string assertions to append to the solution graph</param>
+        void AssertSolutionKnowledge(String turtleStringAssertions);
+
+        /// <summary>
+        /// Retracts solution knowledge using passed in string resource.
+        /// </summary>
+        void RetractSolutionKnowledge(String turtleStringAssertions);
     }
 }
