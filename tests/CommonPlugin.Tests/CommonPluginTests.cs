@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CommonPluginBL;
 using MiteVel.Utilities.KeyUtilities;
+using Tests.Shared;
 using WelbeLio.APIs;
 using WelbeLio.App;
 using WelbeLio.AuditMode;

@@ -3,6 +3,7 @@ using System.Threading;
 using CommonPluginBL.IoloCommomWCF;
 using OneClickCareAPI;
 using PELVOVANIntegrations.Tools;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.Localization;
 using WelbeLio.PubSub;

@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using System.Linq;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using WelbeLio.APIs;
 using WelbeLio.APIs.Notification;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.HighPrivilegeCommonFunc;
 using WelbeLio.Logger;
@@ -17,30 +17,22 @@ namespace MessageBL.Tests
     /// The message plug-in composed with the framework services, as the given host process; the
     /// privileged functions and the notification service of the other processes are doubles.
     /// </summary>
-    public class MessageHost : IApplicationService
+    public class MessageHost : ContainerService
     {
-        public readonly CompositionContainer Container;
         public readonly PrivilegedFunctions Privileged = new PrivilegedFunctions();
         public readonly List<string> Notified = new List<string>();
 
         public MessageHost(VCHostProcess hostProcess)
+            : base(new CompositionContainer(new AggregateCatalog(
+                new AssemblyCatalog(typeof(MessageBLModuleInit).Assembly),
+                new TypeCatalog(typeof(WelbeLio.Configuration.ConfigManager), typeof(WelbeLio.Localization.LocalizationService), typeof(WelbeLio.Localization.LocalizationSupport)))))
         {
             AppCore.HostProcess = hostProcess;
-            AggregateCatalog catalog = new AggregateCatalog(
-                new AssemblyCatalog(typeof(MessageBLModuleInit).Assembly),
-                new TypeCatalog(typeof(WelbeLio.Configuration.ConfigManager), typeof(WelbeLio.Localization.LocalizationService), typeof(WelbeLio.Localization.LocalizationSupport)));
-            Container = new CompositionContainer(catalog);
             Container.ComposeExportedValue<ILogger>(new BufferedLogger());
             Container.ComposeExportedValue<IHighPrivilegeCommonFunc>(Privileged.Functions);
             Container.ComposeExportedValue<INotification>(new RecordedNotification(Notified));
             AppCore.ApplicationService = this;
         }
-
-        public T GetInstanceOf<T>() { return Container.GetExportedValue<T>(); }
-        public T GetInstanceOf<T>(string contractName) { return Container.GetExportedValue<T>(contractName); }
-        public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return Container.GetExport<T, TMetadata>(contractName); }
-        public List<T> GetManyInstancesOf<T>() { return Container.GetExportedValues<T>().ToList(); }
-        public void Shutdown() { Container.Dispose(); }
 
         private class RecordedNotification : INotification
         {

@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using OneClickCareAPI;
 using OneClickCareBL;
+using Tests.Shared;
 using WelbeLio.App;
 using Xunit;
 

@@ -12,6 +12,7 @@ using Solution.ServiceCore.Helpers;
 using Solution.ServiceCore.Synchronization;
 using Solution.Types.InferenceEngine.KnowledgeClasses;
 using TerraAPI.Factory;
+using Tests.Shared;
 using TerraBL.Factory;
 using WelbeLio.App;
 using Xunit;

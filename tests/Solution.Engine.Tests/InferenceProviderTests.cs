@@ -5,6 +5,7 @@ using Solution.InferenceEngineCore.InferenceEngine;
 using Solution.Types.InferenceEngine;
 using TerraAPI.Providers;
 using TerraBL.Providers;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.Logger;
 using Xunit;

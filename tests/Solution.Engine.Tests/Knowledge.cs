@@ -1,6 +1,8 @@
 using System.IO;
 using Solution.ServiceCore.Helpers;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Solution.Engine.Tests
 {
     internal static class Knowledge

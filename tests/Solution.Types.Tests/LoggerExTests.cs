@@ -1,13 +1,12 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel.Composition.Hosting;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Reflection;
 using Microsoft.Win32;
 using MiteVel.Utilities.KeyUtilities;
 using Solution.Types.Logger;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.Localization;
 using WelbeLio.Logger;
@@ -22,22 +21,6 @@ namespace Solution.Types.Tests
     {
         private static readonly string SettingsKey = (string)typeof(LoggerEx).GetField("RegistrySubKeyMitevel", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         private static readonly string LogFolder = (string)typeof(BufferedLogger).GetField("_logFolder", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-
-        private class ContainerService : IApplicationService
-        {
-            private readonly CompositionContainer _container;
-
-            public ContainerService(CompositionContainer container)
-            {
-                _container = container;
-            }
-
-            public T GetInstanceOf<T>() { return _container.GetExportedValue<T>(); }
-            public T GetInstanceOf<T>(string contractName) { return _container.GetExportedValue<T>(contractName); }
-            public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return _container.GetExport<T, TMetadata>(contractName); }
-            public List<T> GetManyInstancesOf<T>() { return _container.GetExportedValues<T>().ToList(); }
-            public void Shutdown() { }
-        }
 
         private static void LogInFreshDomain()
         {

@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Threading;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.APIs;
 using WelbeLio.HighPrivilegeCommonFunc;
@@ -20,18 +21,16 @@ namespace SupportModules.Tests
     /// Composes one plug-in assembly with the framework the way the host does, with the
     /// privileged agent and the browser (both Windows-side) replaced by recorders.
     /// </summary>
-    internal class Host : IApplicationService
+    internal class Host : ContainerService
     {
-        public readonly CompositionContainer Container;
         public readonly Agent Agent = new Agent();
         public readonly Browser Browser = new Browser();
 
         public Host(Type pluginType, VCHostProcess hostProcess)
+            : base(new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(pluginType.Assembly),
+                new FilteredCatalog(new AssemblyCatalog(typeof(AppCore).Assembly),
+                    part => !part.ExportDefinitions.Any(e => e.ContractName == typeof(IHighPrivilegeCommonFunc).FullName)))))
         {
-            var framework = new FilteredCatalog(new AssemblyCatalog(typeof(AppCore).Assembly),
-                part => !part.ExportDefinitions.Any(e => e.ContractName == typeof(IHighPrivilegeCommonFunc).FullName));
-            var catalog = new AggregateCatalog(new AssemblyCatalog(pluginType.Assembly), framework);
-            Container = new CompositionContainer(catalog);
             Container.ComposeExportedValue<IHighPrivilegeCommonFunc>(Agent);
             Container.ComposeExportedValue<ILaunchBrowser>(Browser);
             AppCore.ApplicationService = this;
@@ -40,12 +39,6 @@ namespace SupportModules.Tests
             foreach (IModuleInit init in Container.GetExportedValues<IModuleInit>().Where(m => m.GetType().Assembly == pluginType.Assembly))
                 init.Initialize();
         }
-
-        public T GetInstanceOf<T>() { return Container.GetExportedValue<T>(); }
-        public T GetInstanceOf<T>(string contractName) { return Container.GetExportedValue<T>(contractName); }
-        public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return Container.GetExport<T, TMetadata>(contractName); }
-        public List<T> GetManyInstancesOf<T>() { return Container.GetExportedValues<T>().ToList(); }
-        public void Shutdown() { }
     }
 
     internal static class MonoPaths

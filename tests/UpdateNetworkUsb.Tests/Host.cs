@@ -1,8 +1,7 @@
 using System;
-using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
-using System.Linq;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.APIs;
 using WelbeLio.APIs.Notification;
@@ -18,27 +17,20 @@ namespace UpdateNetworkUsb.Tests
     /// processes provide (tray notifications, the progress bar) and the vendor updater are
     /// recorders.
     /// </summary>
-    internal class Host : IApplicationService
+    internal class Host : ContainerService
     {
-        public readonly CompositionContainer Container;
         public readonly Updater Updater = new Updater();
         public readonly ProgressBar Progress = new ProgressBar();
 
         public Host(Type pluginType)
+            : base(new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(pluginType.Assembly), new AssemblyCatalog(typeof(AppCore).Assembly)), true))
         {
-            Container = new CompositionContainer(new AggregateCatalog(new AssemblyCatalog(pluginType.Assembly), new AssemblyCatalog(typeof(AppCore).Assembly)), true);
             Container.ComposeExportedValue<ISelfUpdate>(Updater);
             Container.ComposeExportedValue<INotification>(new Tray());
             Container.ComposeExportedValue<IProgressData>(Progress);
             AppCore.ApplicationService = this;
             AppCore.StateManager = new WelbeLio.StateManager.StateManager();
         }
-
-        public T GetInstanceOf<T>() { return Container.GetExportedValue<T>(); }
-        public T GetInstanceOf<T>(string contractName) { return Container.GetExportedValue<T>(contractName); }
-        public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return Container.GetExport<T, TMetadata>(contractName); }
-        public List<T> GetManyInstancesOf<T>() { return Container.GetExportedValues<T>().ToList(); }
-        public void Shutdown() { }
     }
 
     internal class Updater : ISelfUpdate

@@ -1,11 +1,12 @@
 using System;
 using System.Collections.Generic;
-using System.Threading;
-using OneClickCareAPI;
 using WelbeLio.App;
 
-namespace OneClickCare.Tests
+namespace Tests.Shared
 {
+    /// <summary>
+    /// The application service with only the parts a test adds, one a type.
+    /// </summary>
     internal class Services : IApplicationService
     {
         private readonly Dictionary<Type, object> _parts = new Dictionary<Type, object>();
@@ -16,22 +17,5 @@ namespace OneClickCare.Tests
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
         public List<T> GetManyInstancesOf<T>() { return new List<T>(); }
         public void Shutdown() { }
-    }
-
-    /// <summary>
-    /// Stands where the one-click view model receives the end of each operation.
-    /// </summary>
-    internal class Presentation : IOneClickCarePresentation
-    {
-        public readonly AutoResetEvent Done = new AutoResetEvent(false);
-        public int Result;
-        public OCCOperation Operation;
-
-        public void UpdateCompletedOperation(int result, OCCOperation operation, FixType fix = FixType.All)
-        {
-            Result = result;
-            Operation = operation;
-            Done.Set();
-        }
     }
 }

@@ -2,22 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
-using WelbeLio.App;
 
 namespace CommonPlugin.Tests
 {
-    internal class Services : IApplicationService
-    {
-        private readonly Dictionary<Type, object> _parts = new Dictionary<Type, object>();
-
-        public Services Add<T>(T part) { _parts[typeof(T)] = part; return this; }
-        public T GetInstanceOf<T>() { object p; return _parts.TryGetValue(typeof(T), out p) ? (T)p : default(T); }
-        public T GetInstanceOf<T>(string contractName) { return GetInstanceOf<T>(); }
-        public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
-        public List<T> GetManyInstancesOf<T>() { return new List<T>(); }
-        public void Shutdown() { }
-    }
-
     /// <summary>
     /// Any interface whose calls are only written down; a bool call answers the given value, any
     /// other the default.
