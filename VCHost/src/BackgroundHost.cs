@@ -19,12 +19,10 @@ namespace VCHost
     public class BackgroundHost : MiteVelPluginHarness
     {
         private readonly VCHostProcess _process;
-        private readonly string _name;
 
-        private BackgroundHost(VCHostProcess process, string name)
+        private BackgroundHost(VCHostProcess process)
         {
             _process = process;
-            _name = name;
         }
 
         public static int Run(VCHostProcess process, string name, string[] args)
@@ -41,7 +39,7 @@ namespace VCHost
                     return 0;
                 }
 
-                var host = new BackgroundHost(process, name);
+                var host = new BackgroundHost(process);
                 host.Run(new HarnessStartInfo
                 {
                     LogName = name + ".log",
