@@ -14,8 +14,8 @@ using WelbeLio.PubSub;
 namespace WelbeLio.App
 {
     /// <summary>
-    /// Starts a WPF plug-in host: builds the MEF container, registers the default services, lets
-    /// the host check for other instances and configure itself, shows the shell window and then
+    /// Starts a WPF plug-in host: builds the MEF container, lets the host configure itself,
+    /// registers the default services, lets the host check for other instances, shows the shell window and then
     /// loads the plug-ins. After the plug-ins are loaded the command line is published as a
     /// CommandLineParametersXME.
     /// </summary>
@@ -86,6 +86,9 @@ namespace WelbeLio.App
             ConfigureDefaultCatalogs(_catalog);
             AppCore.StateManager = new WelbeLio.StateManager.StateManager();
 
+            // The host process is set first: the default services start the host's WCF
+            // endpoints, which read it.
+            ConfigureHost();
             ConfigureDefaultServices();
 
             if (!ValidateRunningHostProcesses())
@@ -94,7 +97,6 @@ namespace WelbeLio.App
                 return;
             }
 
-            ConfigureHost();
             ConfigureHostCatalogs(_catalog);
 
             // Created before any plug-in loads, so it is subscribed when PluginInitialization
