@@ -1,8 +1,10 @@
+using System.Threading;
+
 namespace WelbeLio.Eula
 {
     /// <summary>
     /// The shell's EULA prompt: ShowDialog asks for acceptance, stores the answer (a closed
-    /// window stores nothing) and tells a waiting tray.
+    /// window stores nothing) and tells a waiting tray, which then reads the stored state again.
     /// </summary>
     public class SEULAPrompt : EulaWindow
     {
@@ -13,7 +15,19 @@ namespace WelbeLio.Eula
             {
                 if (Result != EULAResult.CloseButtonClick)
                     new EulaBL().SetSEULAState(Result);
+                else
+                    ReleaseWaitingTray();
             };
+        }
+
+        private static void ReleaseWaitingTray()
+        {
+            EventWaitHandle waitingTray;
+            if (EventWaitHandle.TryOpenExisting(EulaBL.EulaAcceptedEventName, out waitingTray))
+            {
+                waitingTray.Set();
+                waitingTray.Close();
+            }
         }
     }
 }
