@@ -1,4 +1,4 @@
-// Stand-in for the Windows Runtime toast types VCDesktopToast calls; Windows shows the toasts, so Show throws elsewhere.
+// Stand-in for the Windows Runtime toast types VCDesktopToast calls; Windows shows the toasts, so Show here returns as Windows does once a toast is queued.
 using System;
 
 namespace Windows.Foundation
@@ -69,9 +69,12 @@ namespace Windows.UI.Notifications
 
         public string ApplicationId { get; private set; }
 
+        /// <summary>
+        /// The user's answer comes later through the toast's Activated, Dismissed or Failed event;
+        /// none comes here.
+        /// </summary>
         public void Show(ToastNotification notification)
         {
-            throw new PlatformNotSupportedException("Toast notifications are shown by Windows.");
         }
     }
 
