@@ -13,7 +13,8 @@ namespace WelbeLio.Localization
     /// Resource lookup over the host's resources (plug-in name null or empty) and each plug-in's
     /// resources: the ones assigned, else the "&lt;plug-in name&gt;.Properties.Resources" of a loaded
     /// assembly. With LocalizationScope.Plugin a named lookup tries the plug-in first and then the
-    /// host; with LocalizationScope.Host the other way round.
+    /// host; with LocalizationScope.Host the other way round. A key that no resources hold answers
+    /// "[key]", the form the callers test for and fall back to.
     /// </summary>
     [Export(typeof(ILocalizationService))]
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -47,7 +48,7 @@ namespace WelbeLio.Localization
 
         public object GetLocalizedResource(string pluginName, string key)
         {
-            return GetLocalizedResource(pluginName, key, _uiCulture);
+            return GetLocalizedResource(pluginName, key, _uiCulture) ?? string.Format("[{0}]", key);
         }
 
         public T GetLocalizedResource<T>(string pluginName, string key)
