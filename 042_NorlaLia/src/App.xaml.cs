@@ -14,9 +14,12 @@ namespace NorlaLia
 
         private void OnStartup(object sender, StartupEventArgs e)
         {
-            ShutdownMode = ShutdownMode.OnMainWindowClose;
+            // The licence or intro window can be the first window: closing it must not end the
+            // shell before the main window opens, so the main window ends it only once it is shown.
+            ShutdownMode = ShutdownMode.OnExplicitShutdown;
             NorlaLiaBootstrapper bootstrapper = new NorlaLiaBootstrapper(e.Args);
             bootstrapper.Run();
+            ShutdownMode = ShutdownMode.OnMainWindowClose;
         }
     }
 }

@@ -8,8 +8,8 @@ namespace WelbeLio.BaseClasses
     public static class NavigationManagerExtensions
     {
         /// <summary>
-        /// The hub pages of the shell (plug-ins exported as PluginType.Page), keyed by their menu
-        /// resource key (PluginId).
+        /// The hub pages of the shell (the plug-ins exported in the hub form, by plug-in id and without
+        /// a plug-in name), keyed by their menu resource key (PluginId).
         /// </summary>
         public static Dictionary<string, Lazy<IPlugin, IPluginMetadata>> GetHubPlugins(this INavigationManager navigationManager)
         {
@@ -20,7 +20,7 @@ namespace WelbeLio.BaseClasses
 
             foreach (Lazy<IPlugin, IPluginMetadata> plugin in bootstrapper.GetManyExportsOf<IPlugin, IPluginMetadata>())
             {
-                if (plugin.Metadata.PluginType == PluginType.Page && !string.IsNullOrEmpty(plugin.Metadata.PluginId) && !hubs.ContainsKey(plugin.Metadata.PluginId))
+                if (string.IsNullOrEmpty(plugin.Metadata.PluginName) && !string.IsNullOrEmpty(plugin.Metadata.PluginId) && !hubs.ContainsKey(plugin.Metadata.PluginId))
                     hubs.Add(plugin.Metadata.PluginId, plugin);
             }
             return hubs;

@@ -1,4 +1,5 @@
 using System.ComponentModel.Composition;
+using System.Windows;
 using static WelbeLio.App.AppCore;
 using WelbeLio.BaseClasses;
 using WelbeLio.APIs;
@@ -10,6 +11,11 @@ namespace SystemInfoPanel.View
     /// <summary>
     /// Interaction logic for SystemInfoPanel.xaml
     /// </summary>
+    /// <remarks>
+    /// The shell takes it by this contract from Libraries\SystemInfoPanel.dll, once the plug-ins
+    /// that give the system information are loaded.
+    /// </remarks>
+    [Export("SystemInfoPane", typeof(UIElement))]
     public partial class SystemInfoPane : UserControl
     {
         /// <summary>
