@@ -1,12 +1,9 @@
 namespace WelbeLio.APIs
 {
     /// <summary>
-    /// A page that hosts the shell's embedded browser window and shows or hides it with the page.
+    /// A page that hosts the shell's embedded browser.
     /// </summary>
     public interface IWebBrowserControl
     {
-        void VisibleWindow();
-
-        void HideWindow();
     }
 }

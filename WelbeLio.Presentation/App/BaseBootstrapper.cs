@@ -50,11 +50,6 @@ namespace WelbeLio.App
             return Container.GetExportedValue<T>();
         }
 
-        public T GetInstanceOf<T>(string contractName)
-        {
-            return Container.GetExportedValue<T>(contractName);
-        }
-
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName)
         {
             return Container.GetExport<T, TMetadata>(contractName);
@@ -68,11 +63,6 @@ namespace WelbeLio.App
         public List<Lazy<T, TMetadata>> GetManyExportsOf<T, TMetadata>()
         {
             return Container.GetExports<T, TMetadata>().ToList();
-        }
-
-        public void Shutdown()
-        {
-            AppCore.PropertyBag.Remove(PLUGINS_LOADING);
         }
 
         public void Run()

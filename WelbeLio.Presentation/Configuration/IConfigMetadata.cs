@@ -5,16 +5,10 @@ namespace WelbeLio.Configuration
     /// </summary>
     public interface IConfigMetadata
     {
-        string TitleId { get; }
-
         string MenuTextId { get; }
 
         string PluginName { get; }
 
         int Order { get; }
-
-        string ParentMenuId { get; }
-
-        string SecurityKey { get; }
     }
 }

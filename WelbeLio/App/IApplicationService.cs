@@ -10,12 +10,8 @@ namespace WelbeLio.App
     {
         T GetInstanceOf<T>();
 
-        T GetInstanceOf<T>(string contractName);
-
         Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName);
 
         List<T> GetManyInstancesOf<T>();
-
-        void Shutdown();
     }
 }

@@ -10,7 +10,5 @@ namespace WelbeLio.HelpMenu
         string MenuTextId { get; }
 
         int Order { get; }
-
-        bool IsDynamic { get; }
     }
 }

@@ -9,10 +9,6 @@ namespace WelbeLio.Plugins
 
         string HubItemTitleId { get; }
 
-        string HubItemTextId { get; }
-
-        string GroupName { get; }
-
         int Order { get; }
     }
 }

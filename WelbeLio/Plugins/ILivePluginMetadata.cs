@@ -5,8 +5,6 @@ namespace WelbeLio.Plugins
     /// </summary>
     public interface ILivePluginMetadata
     {
-        string Key { get; }
-
         int Priority { get; }
     }
 }

@@ -5,6 +5,5 @@ namespace WelbeLio.Plugins
     /// </summary>
     public interface ILivePluginViewModel
     {
-        bool IsSelected { get; set; }
     }
 }

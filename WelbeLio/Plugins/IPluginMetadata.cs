@@ -9,18 +9,6 @@ namespace WelbeLio.Plugins
 
         string PluginId { get; }
 
-        string PluginDescription { get; }
-
-        PluginType PluginType { get; }
-
-        string PluginCategory { get; }
-
         int PluginOrder { get; }
-
-        string PluginSecurityKey { get; }
-
-        string PluginGroup { get; }
-
-        string PluginReadmeTextId { get; }
     }
 }

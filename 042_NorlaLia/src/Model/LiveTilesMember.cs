@@ -15,11 +15,6 @@ namespace NorlaLia.Model
 
         public Lazy<ILivePlugin, ILivePluginMetadata> Tile { get; private set; }
 
-        public string Key
-        {
-            get { return Tile.Metadata.Key; }
-        }
-
         public object Content
         {
             get { return Tile.Value; }

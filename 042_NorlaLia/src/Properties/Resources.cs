@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Resources;
 
 namespace NorlaLia.Properties
@@ -21,7 +20,5 @@ namespace NorlaLia.Properties
                 return _resourceManager;
             }
         }
-
-        internal static CultureInfo Culture { get; set; }
     }
 }

@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using NorlaLia.Core;
 using NorlaLia.Model;
 using NorlaLia.ViewModel;
 
@@ -33,11 +34,7 @@ namespace NorlaLia.View
             menuItemStyle.Setters.Add(new Setter(Selector.IsSelectedProperty, new Binding("IsSelected") { Mode = BindingMode.TwoWay }));
             menu.ItemContainerStyle = menuItemStyle;
             menu.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("ConfigMenuItems"));
-            menu.SelectionChanged += (sender, e) =>
-            {
-                if (menu.SelectedIndex >= 0)
-                    _configViewModel.SetSelectedTab(menu.SelectedIndex);
-            };
+            menu.SelectionChanged += (sender, e) => ShowConfig(menu.SelectedItem as ConfigMenuMember);
 
             ContentControl page = new ContentControl();
             page.SetBinding(ContentControl.ContentProperty, new Binding("ConfigViewItem"));
@@ -74,16 +71,27 @@ namespace NorlaLia.View
         /// </summary>
         public void ShowPage(string pluginName)
         {
-            ConfigMenuMember member = _configViewModel.ConfigMenuItems.FirstOrDefault(m => m.Config.Metadata.PluginName == pluginName);
+            ConfigMenuMember member = _configViewModel.ConfigMenuItems.FirstOrDefault(m => m.Config.Metadata.PluginName == pluginName)
+                                      ?? _configViewModel.ConfigMenuItems.FirstOrDefault();
             if (member != null)
             {
-                _configViewModel.SetSelectedMenuByTitle(member.Title);
-            }
-            else
-            {
-                _configViewModel.SetSelectedTab(0);
+                _configViewModel.ConfigurationNavigationManager.SwapConfig(member.Title, member.Config.Value);
             }
             ShowDialog();
+        }
+
+        /// <summary>
+        /// The navigation manager swaps the page in: it keeps it as the current page (for Restore
+        /// and Help), and the view model selects its menu entry and shows it. Selecting the entry
+        /// of the current page swaps nothing.
+        /// </summary>
+        private void ShowConfig(ConfigMenuMember member)
+        {
+            ConfigNavigationManager navigationManager = _configViewModel.ConfigurationNavigationManager;
+            if (member != null && member.Config.Value != navigationManager.GetCurrentPluginConfig())
+            {
+                navigationManager.SwapConfig(member.Title, member.Config.Value);
+            }
         }
 
         private static Button CommandButton(string text, string commandPath)
