@@ -11,6 +11,7 @@ using WelbeLio.App;
 using WelbeLio.BaseClasses;
 using WelbeLio.HelpMenu;
 using WelbeLio.Localization;
+using WelbeLio.Logger;
 using WelbeLio.Plugins;
 using WelbeLio.ProgressBar;
 using WelbeLio.PubSub;
@@ -197,9 +198,17 @@ namespace NorlaLia.View
                 _menu.Items.Insert(position++, hubItem);
             }
 
-            if (_systemInfoPane != null)
+            // Optional like its catalog: a panel that cannot be made is logged and left out.
+            try
             {
-                _systemInfo.Content = _systemInfoPane.Value;
+                if (_systemInfoPane != null)
+                {
+                    _systemInfo.Content = _systemInfoPane.Value;
+                }
+            }
+            catch (Exception ex)
+            {
+                AppCore.ApplicationService.GetInstanceOf<ILogger>().Log("System information panel failed: " + ex.Message, Category.Error, Priority.High);
             }
         }
 
