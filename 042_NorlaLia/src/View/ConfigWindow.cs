@@ -55,6 +55,8 @@ namespace NorlaLia.View
             {
                 if (DialogResult != true)
                     _configViewModel.Cancel();
+                // The pages are shared: the next settings window shows them again.
+                page.Content = null;
             };
 
             DockPanel root = new DockPanel();
