@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
+using System.Windows.Navigation;
 using WelbeLio.App;
 using WelbeLio.BaseClasses;
 using WelbeLio.HelpMenu;
@@ -38,7 +39,7 @@ namespace NorlaLia.View
         private readonly NavigationManager _navigationManager;
         private readonly ILocalizationService _localizationService;
         private readonly ScrollViewer _liveTiles;
-        private readonly ContentControl _content = new ContentControl();
+        private readonly Frame _content = new Frame { NavigationUIVisibility = NavigationUIVisibility.Hidden };
         private readonly StackPanel _hubItems = new StackPanel();
         private readonly ContentControl _systemInfo = new ContentControl();
         private readonly MenuItem _helpMenu = new MenuItem { Header = "Help" };
@@ -71,7 +72,10 @@ namespace NorlaLia.View
             tiles.ItemTemplate = new DataTemplate { VisualTree = tile };
             tiles.SetBinding(ItemsControl.ItemsSourceProperty, new Binding("LiveTilesItems"));
             _liveTiles = new ScrollViewer { Content = tiles };
-            _content.Content = _liveTiles;
+            // Plug-in pages (Page) can only be hosted by a window or a frame; the frame keeps no
+            // history, the menus and the hub tiles lead back.
+            _content.Navigated += (sender, e) => _content.RemoveBackEntry();
+            _content.Navigate(_liveTiles);
 
             MenuItem home = new MenuItem { Header = "Home" };
             home.Click += (sender, e) => _navigationManager.NavigateTo(null);
@@ -147,7 +151,7 @@ namespace NorlaLia.View
         private void ShowCurrentView()
         {
             UIElement view = _navigationManager.CurrentView;
-            _content.Content = view ?? _liveTiles;
+            _content.Navigate(view ?? _liveTiles);
 
             _hubItems.Children.Clear();
             FrameworkElement page = view as FrameworkElement;
