@@ -34,10 +34,8 @@ namespace AdvancedTools.Tests
         private class NoPlugins : IApplicationService
         {
             public T GetInstanceOf<T>() { return default(T); }
-            public T GetInstanceOf<T>(string contractName) { return default(T); }
             public System.Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
             public List<T> GetManyInstancesOf<T>() { return new List<T>(); }
-            public void Shutdown() { }
         }
 
         [Fact]

@@ -76,10 +76,8 @@ namespace AdvancedTools.Tests
         }
 
         public T GetInstanceOf<T>() { return Container.GetExportedValueOrDefault<T>(); }
-        public T GetInstanceOf<T>(string contractName) { return Container.GetExportedValueOrDefault<T>(contractName); }
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return Container.GetExport<T, TMetadata>(contractName); }
         public List<T> GetManyInstancesOf<T>() { return Container.GetExportedValues<T>().ToList(); }
-        public void Shutdown() { }
 
         public void Dispose()
         {

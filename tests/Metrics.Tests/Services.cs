@@ -24,10 +24,8 @@ namespace Metrics.Tests
         }
 
         public T GetInstanceOf<T>() { return _parts.OfType<T>().FirstOrDefault(); }
-        public T GetInstanceOf<T>(string contractName) { return GetInstanceOf<T>(); }
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
         public List<T> GetManyInstancesOf<T>() { return _parts.OfType<T>().ToList(); }
-        public void Shutdown() { }
     }
 
     internal class CapturedLog : IMetricsLog

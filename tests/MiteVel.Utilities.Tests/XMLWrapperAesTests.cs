@@ -146,10 +146,8 @@ namespace MiteVel.Utilities.Tests
         private class NoServices : IApplicationService
         {
             public T GetInstanceOf<T>() { return default(T); }
-            public T GetInstanceOf<T>(string contractName) { return default(T); }
             public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
             public List<T> GetManyInstancesOf<T>() { return new List<T>(); }
-            public void Shutdown() { }
         }
     }
 }

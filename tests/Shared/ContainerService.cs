@@ -17,9 +17,7 @@ namespace Tests.Shared
         public ContainerService(CompositionContainer container) { Container = container; }
 
         public T GetInstanceOf<T>() { return Container.GetExportedValue<T>(); }
-        public T GetInstanceOf<T>(string contractName) { return Container.GetExportedValue<T>(contractName); }
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return Container.GetExport<T, TMetadata>(contractName); }
         public List<T> GetManyInstancesOf<T>() { return Container.GetExportedValues<T>().ToList(); }
-        public void Shutdown() { Container.Dispose(); }
     }
 }

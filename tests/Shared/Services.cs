@@ -13,9 +13,7 @@ namespace Tests.Shared
 
         public Services Add<T>(T part) { _parts[typeof(T)] = part; return this; }
         public T GetInstanceOf<T>() { object p; return _parts.TryGetValue(typeof(T), out p) ? (T)p : default(T); }
-        public T GetInstanceOf<T>(string contractName) { return GetInstanceOf<T>(); }
         public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return null; }
         public List<T> GetManyInstancesOf<T>() { return new List<T>(); }
-        public void Shutdown() { }
     }
 }

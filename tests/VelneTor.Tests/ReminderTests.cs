@@ -63,10 +63,8 @@ namespace VelneTor.Tests
             private readonly CompositionContainer _container;
             public Service(CompositionContainer container) { _container = container; }
             public T GetInstanceOf<T>() { return _container.GetExportedValueOrDefault<T>(); }
-            public T GetInstanceOf<T>(string contractName) { return _container.GetExportedValue<T>(contractName); }
             public Lazy<T, TMetadata> GetInstanceOf<T, TMetadata>(string contractName) { return _container.GetExport<T, TMetadata>(contractName); }
             public List<T> GetManyInstancesOf<T>() { return _container.GetExportedValues<T>().ToList(); }
-            public void Shutdown() { }
         }
 
         [Fact]

@@ -153,6 +153,9 @@ namespace NorlaLia.View
             UIElement view = _navigationManager.CurrentView;
             _content.Navigate(view ?? _liveTiles);
 
+            // The tiles are shared parts: each leaves its old button before it is shown again.
+            foreach (Button old in _hubItems.Children)
+                old.Content = null;
             _hubItems.Children.Clear();
             FrameworkElement page = view as FrameworkElement;
             BaseHubViewModel hub = page == null ? null : page.DataContext as BaseHubViewModel;
@@ -162,7 +165,10 @@ namespace NorlaLia.View
             foreach (Lazy<IHubItem, IHubItemMetadata> item in hub.HubItems)
             {
                 Lazy<IHubItem, IHubItemMetadata> hubItem = item;
-                Button button = new Button { Content = GetText(null, item.Metadata.HubItemTitleId) };
+                UIElement visual = item.Value.GetHubItemVisual();
+                if (visual == null)
+                    continue;
+                Button button = new Button { Content = visual, ToolTip = GetText(null, item.Metadata.HubItemTitleId) };
                 button.Click += (sender, e) => hubItem.Value.NavigateToContent();
                 _hubItems.Children.Add(button);
             }
