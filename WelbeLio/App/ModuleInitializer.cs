@@ -9,7 +9,8 @@ namespace WelbeLio.App
 {
     /// <summary>
     /// Runs the IModuleInit parts of the loaded plug-ins. The bootstrapper triggers it with the
-    /// PluginLoadXME aimed at "ModuleInitializer"; a module already initialized is skipped.
+    /// PluginLoadXME aimed at "ModuleInitializer". Each module is initialized once, whether or not
+    /// it reports IsInitialized.
     /// </summary>
     [Export]
     [PartCreationPolicy(CreationPolicy.Shared)]
@@ -19,6 +20,7 @@ namespace WelbeLio.App
         private IEnumerable<Lazy<IModuleInit>> _modules = Enumerable.Empty<Lazy<IModuleInit>>();
 
         private readonly object _sync = new object();
+        private readonly HashSet<IModuleInit> _initialized = new HashSet<IModuleInit>();
 
         public ModuleInitializer()
         {
@@ -32,7 +34,7 @@ namespace WelbeLio.App
                 foreach (Lazy<IModuleInit> module in modules)
                 {
                     IModuleInit moduleInit = module.Value;
-                    if (moduleInit.IsInitialized)
+                    if (!_initialized.Add(moduleInit) || moduleInit.IsInitialized)
                         continue;
 
                     moduleInit.ConfigureLocalization();

@@ -17,9 +17,9 @@ namespace VCHost.Tests
             .GetCustomAttributes<AssemblyMetadataAttribute>().Single(a => a.Key == "SuiteBin").Value;
 
         /// <summary>
-        /// A copy of the suite's bin folder whose Features.xml lists only the given plug-in.
+        /// A copy of the suite's bin folder whose Features.xml lists only the given plug-ins.
         /// </summary>
-        private static string HostFolderWith(string folder, string plugin)
+        private static string HostFolderWith(string folder, params string[] plugins)
         {
             foreach (string file in Directory.GetFiles(SuiteBin, "*", SearchOption.AllDirectories))
             {
@@ -28,7 +28,7 @@ namespace VCHost.Tests
                 File.Copy(file, target, true);
             }
             File.WriteAllText(Path.Combine(folder, "LangRegion", "US", "en-US", "Features.xml"),
-                "<Features><Plugin Name=\"" + plugin + "\" Enabled=\"true\" BL=\"Plugins/" + plugin + "BL.dll\" /></Features>");
+                "<Features>" + string.Concat(plugins.Select(p => "<Plugin Name=\"" + p + "\" Enabled=\"true\" BL=\"Plugins/" + p + "BL.dll\" />")) + "</Features>");
             return folder;
         }
 
@@ -53,9 +53,11 @@ namespace VCHost.Tests
             string work = Path.Combine(Path.GetTempPath(), "vchost-" + Path.GetRandomFileName());
             Directory.CreateDirectory(work);
             string sessions = Path.Combine(work, "TimeRemain.xml");
-            File.WriteAllText(sessions, "<CollectData><TimeInfo><TimeLength StartUpDate=\"2026/12/01 08:00:00\" /></TimeInfo></CollectData>");
+            File.WriteAllText(sessions, "<CollectData><TimeInfo>" + Session("2026/12/02 08:00:00") + Session("2026/12/01 08:00:00") + "</TimeInfo></CollectData>");
 
-            string hostFolder = HostFolderWith(Path.Combine(work, "bin"), "CollectPOTData");
+            // The probe plug-in's metrics log writes each entry the host logs to metrics.txt.
+            string hostFolder = HostFolderWith(Path.Combine(work, "bin"), "CollectPOTData", "HarnessProbe");
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "HarnessProbeBL.dll"), Path.Combine(hostFolder, "Plugins", "HarnessProbeBL.dll"), true);
 
             using (Process host = StartHost(hostFolder, "VCService", work, "-uploaddata"))
             {
@@ -69,6 +71,10 @@ namespace VCHost.Tests
 
                     Assert.False(host.HasExited, "a service host keeps running until halted");
                     Assert.False(File.Exists(sessions), "-uploaddata logs the sessions and deletes the file in the service host");
+                    Thread.Sleep(1000);
+                    string[] entries = File.ReadAllLines(Path.Combine(work, "metrics.txt"));
+                    Assert.Equal(12, entries.Length);
+                    Assert.Equal(12, entries.Distinct().Count());
                 }
                 finally
                 {
@@ -78,6 +84,12 @@ namespace VCHost.Tests
                     }
                 }
             }
+        }
+
+        private static string Session(string startUp)
+        {
+            return "<TimeLength StartUpDate=\"" + startUp + "\"><PowerOnTime AwakeTime=\"01:00:00\" SleepTime=\"00:10:00\" ConnectedStandBy=\"00:00:00\" TotalLength=\"01:10:00\" />"
+                + "<PowerOffTime FastStartUpTime=\"00:01:00\" HibernateTime=\"00:00:00\" /></TimeLength>";
         }
 
         [Fact]
