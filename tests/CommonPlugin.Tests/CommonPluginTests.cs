@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using CommonPluginBL;
 using MiteVel.Utilities.KeyUtilities;
+using MiteVel.Utilities.VCUtilities;
 using Tests.Shared;
 using WelbeLio.APIs;
 using WelbeLio.App;
@@ -19,7 +20,6 @@ namespace CommonPlugin.Tests
     public class CommonPluginTests : IDisposable
     {
         private readonly Recorder<IHighPrivilegeCommonFunc> _highPrivilege = new Recorder<IHighPrivilegeCommonFunc>();
-        private readonly Recorder<IManualUpdateManager> _manualUpdate = new Recorder<IManualUpdateManager>();
         private readonly Recorder<IAuditMode> _auditMode = new Recorder<IAuditMode>(false);
 
         public void Dispose()
@@ -51,12 +51,20 @@ namespace CommonPlugin.Tests
             }
         }
 
+        // The update agent is preinstalled (Features.xml option) and the manual update's version is recorded.
         private void InitializeInPluginHost()
         {
+            var localization = new LocalizationSupport();
+            string folder = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, localization.GetLangPath());
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Features.xml"), "<Features><Plugin Name=\"MiteVelUpdate\"><ConfigOptions><PreInstall Value=\"true\" /></ConfigOptions></Plugin></Features>");
+            VCCommonFunc.SetRegistryValue("OptionVersion", "1");
+
             AppCore.HostProcess = VCHostProcess.MiteVelPluginHost;
             AppCore.ApplicationService = new Services()
                 .Add(_highPrivilege.Instance)
-                .Add(_manualUpdate.Instance)
+                .Add<IManualUpdateManager>(new ManualUpdateManager())
+                .Add<IConfigManager>(new WelbeLio.Configuration.ConfigManager())
                 .Add(_auditMode.Instance);
             new ModuleInit().Initialize();
         }
