@@ -81,9 +81,15 @@ namespace SupportModules.Tests
                     "<Contacts Timestamp=\"01/01/2020\" Text=\"Contact\"><Section Key=\"ContactSony\" Text=\"Contact us\">" +
                     "<Item Key=\"Web\" Id=\"Other\" LogToMetrics=\"False\"><Link Value=\"Support site\" /><Url Value=\"" + Encrypt("http://127.0.0.1/support/*model*") + "\" /></Item>" +
                     "<Item Key=\"Nowhere\" Id=\"Other\"><Link Value=\"Missing\" /><Url Value=\"\" /></Item>" +
+                    "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
                     "</Section></Contacts>");
                 MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\langregion\" + VCCommonFunc.Instance.RegionFolder + @"\Contacts.xml",
                     "<Contacts><VCSolutionSection><UpdateServer>" + Encrypt(server) + "</UpdateServer></VCSolutionSection></Contacts>");
+
+                // No manual program is installed, so the manual item opens the language's html manual.
+                string manual = Path.Combine(new WelbeLio.Localization.LocalizationSupport().GetLangPath(), "Manual", "index.html");
+                Directory.CreateDirectory(Path.GetDirectoryName(manual));
+                File.WriteAllText(manual, "<html></html>");
 
                 var loaded = new ManualResetEvent(false);
                 CrossModuleCommunication<LoadContactsInfoParametersXME>.Subscribe(x => { if (x.EventTarget == "contactsinfoloaded") loaded.Set(); });
@@ -97,9 +103,10 @@ namespace SupportModules.Tests
                 Assert.Equal(true, replies.Single().PluginReply);
 
                 Contact[] contactSony = contacts.GetContactInformation().ContactSony;
-                Assert.Single(contactSony);
+                Assert.Equal(2, contactSony.Length);
                 Assert.Equal("Support site", contactSony[0].Name);
                 Assert.Equal("http://127.0.0.1/support/AB12C", contactSony[0].LinkUrl);
+                Assert.Equal(manual, contactSony[1].LinkUrl);
 
                 // The update waits until the contact page has read the contacts.
                 CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = new[] { "-UPDATECONTACT" } });
