@@ -7,6 +7,7 @@ using Solution.Updater.Harness;
 using WelbeLio.App;
 using WelbeLio.Logger;
 using WelbeLio.PubSub;
+using WelbeLio.WcfLocalization;
 
 namespace VCHost
 {
@@ -84,6 +85,20 @@ namespace VCHost
         {
             base.ConfigureDefaultServices();
             GetInstanceOf<ILogger>().SetLogName(StartInfo.LogName);
+
+            // The agent answers its culture and region, the admin host takes the user's UI culture.
+            if (_process == VCHostProcess.VCAgent)
+            {
+                var localizationHost = new LocalizationVCAgentHost();
+                localizationHost.Open();
+                AppCore.WcfHosts.RegisterHost("LocalizationVCAgent", localizationHost);
+            }
+            else if (_process == VCHostProcess.VCAdmin)
+            {
+                var localizationHost = new LocalizationVCAdminHost();
+                localizationHost.Open();
+                AppCore.WcfHosts.RegisterHost("LocalizationVCAdmin", localizationHost);
+            }
         }
     }
 }
