@@ -1,5 +1,3 @@
-using System.Collections.ObjectModel;
-
 namespace WelbeLio.APIs
 {
     /// <summary>
@@ -7,14 +5,5 @@ namespace WelbeLio.APIs
     /// </summary>
     public interface IMessageBusiness
     {
-        void GetMessages(ref ObservableCollection<MessageDetail> details, params MessageType[] types);
-
-        bool UpdateMessageState(MessageDetail message);
-
-        void DeletePLMessage(MessageDetail messageDetail);
-
-        int UnreadMessageCount();
-
-        void StartCheckingForNewMessages();
     }
 }

@@ -1,5 +1,3 @@
-using System;
-
 namespace WelbeLio.APIs
 {
     /// <summary>
@@ -7,8 +5,5 @@ namespace WelbeLio.APIs
     /// </summary>
     public interface IMetricsSaveUpload
     {
-        void UploadMetrics(DateTime currentDateTime);
-
-        bool TimeToUpload(DateTime currentDateTime);
     }
 }

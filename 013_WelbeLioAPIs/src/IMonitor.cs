@@ -1,5 +1,3 @@
-using System;
-
 namespace WelbeLio.APIs
 {
     /// <summary>
@@ -8,10 +6,5 @@ namespace WelbeLio.APIs
     /// </summary>
     public interface IMonitor
     {
-        object ConstructReport(bool constructForMetrics = false);
-
-        void CollectSinglePerfLogs(DateTime currentDateTime);
-
-        bool ToggleCollector(bool onOrOff);
     }
 }

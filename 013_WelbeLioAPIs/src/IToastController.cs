@@ -1,14 +1,10 @@
 namespace WelbeLio.APIs
 {
     /// <summary>
-    /// Controls the toast the tray shows: close it, hold it while hovered, restart its timer.
+    /// Closes the toast the tray shows.
     /// </summary>
     public interface IToastController
     {
         void ToastClosed();
-
-        void StopToastAnimation();
-
-        void RestartToastAnimation();
     }
 }

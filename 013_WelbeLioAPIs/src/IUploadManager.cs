@@ -5,10 +5,5 @@ namespace WelbeLio.APIs
     /// </summary>
     public interface IUploadManager
     {
-        bool UploadToServer(string userAgent, string prePendName, string localFilePath, string urlServerPath);
-
-        bool IsInternetConnected();
-
-        bool IsOnAPayConnection();
     }
 }

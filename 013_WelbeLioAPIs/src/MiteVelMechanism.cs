@@ -37,7 +37,7 @@ namespace WelbeLio.APIs
         {
             if (DownloadPercentChanged != null)
             {
-                DownloadPercentChanged(this, new DownloadPercentChangedEventArgs(args.ID, args.DownloadedBytes, args.TotalBytes));
+                DownloadPercentChanged(this, new DownloadPercentChangedEventArgs());
             }
         }
 
@@ -64,12 +64,12 @@ namespace WelbeLio.APIs
                     {
                         if (DownloadStart != null)
                         {
-                            DownloadStart(this, new DownloadBaseEventArgs(pt.Id));
+                            DownloadStart(this, new DownloadBaseEventArgs());
                         }
                     }
                     else if (DownloadNext != null)
                     {
-                        DownloadNext(this, new DownloadBaseEventArgs(pt.Id));
+                        DownloadNext(this, new DownloadBaseEventArgs());
                     }
 
                     ret = _downloadEngine.DownloadPatch(pt);
@@ -79,7 +79,7 @@ namespace WelbeLio.APIs
                 {
                     if (DownloadFail != null)
                     {
-                        DownloadFail(this, new DownloadFailEventArgs(pt.Id, ret));
+                        DownloadFail(this, new DownloadFailEventArgs());
                     }
                     return ret;
                 }

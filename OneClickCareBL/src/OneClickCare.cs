@@ -65,11 +65,6 @@ namespace OneClickCareBL
             _checks = OCCChecks.Create(_cleanerFolders, () => { _cleaner.Clean(_cleanerFolders()); return true; }, maxCleanableBytes);
         }
 
-        public IList<OCCCheck> Checks
-        {
-            get { return _checks; }
-        }
-
         public bool BeginOneClickCare(FixType type = FixType.All, CheckType check = CheckType.Auto)
         {
             string root = Path.GetPathRoot(Path.GetFullPath(_store.PathOf(1)));

@@ -141,7 +141,7 @@ namespace MessageBL.Tests
                 Directory.CreateDirectory(Path.GetDirectoryName(config.Replace('\\', '/')));
                 File.WriteAllText(config, "<Settings><NotificationSetting><NotifyNewInfoAtRegularIntervals value=\"true\" /><NotifyOnlyHighPriorityInformation value=\"false\" /><NotifyConnectionPay value=\"false\" /></NotificationSetting></Settings>");
                 LinkBackslashName(config);
-                IMessageConfigSettingManager settings = new MessageHost(VCHostProcess.VCShell).GetInstanceOf<IMessageConfigSettingManager>();
+                var settings = (global::MessageBL.MessageConfigSettingManager)new MessageHost(VCHostProcess.VCShell).GetInstanceOf<IMessageConfigSettingManager>();
 
                 MessageConfigSettings loaded = settings.GetConfigSetting();
                 Assert.Equal("True False", loaded.NotifyNewInfoAtRegularIntervals + " " + loaded.NotifyOnlyHighPriorityInformation);

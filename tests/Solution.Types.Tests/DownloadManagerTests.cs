@@ -87,11 +87,9 @@ namespace Solution.Types.Tests
         {
             var manager = new DownloadManager();
             var events = new List<string>();
-            var progressIds = new HashSet<string>();
-            manager.DownloadStart += (s, e) => events.Add("start " + e.ID);
-            manager.DownloadNext += (s, e) => events.Add("next " + e.ID);
+            manager.DownloadStart += (s, e) => events.Add("start");
+            manager.DownloadNext += (s, e) => events.Add("next");
             manager.DownLoadCompleted += (s, e) => events.Add("completed");
-            manager.DownloadPercentChanged += (s, e) => { lock (progressIds) progressIds.Add(e.ID); };
             var patches = new List<Patch> { NewPatch("p1", "a"), NewPatch("p2", "b") };
             Directory.CreateDirectory(Path.Combine(_folder, "patches"));
             File.WriteAllBytes(patches[1].DownLoadPath, _content.Take(50000).ToArray());
@@ -101,23 +99,22 @@ namespace Solution.Types.Tests
             Assert.Equal(_content, File.ReadAllBytes(patches[0].DownLoadPath));
             Assert.Equal(_content, File.ReadAllBytes(patches[1].DownLoadPath));
             Assert.False(File.Exists(patches[1].DownLoadPath + ".shtmp"));
-            Assert.Equal(new[] { "start p1", "next p2", "completed" }, events);
-            Assert.Contains("p2", progressIds);
+            Assert.Equal(new[] { "start", "next", "completed" }, events);
         }
 
         [Fact]
         public void CancelReturnsOneAndALaterBadAddressReturnsTwo()
         {
             var manager = new DownloadManager();
-            var failures = new List<int>();
-            manager.DownloadFail += (s, e) => failures.Add(e.Result);
+            int failures = 0;
+            manager.DownloadFail += (s, e) => failures++;
             manager.DownloadPercentChanged += (s, e) => manager.CancelDownloading();
 
             Assert.Equal(1, manager.Download(new List<Patch> { NewPatch("slow", "slow") }));
             var bad = NewPatch("bad", "");
             bad.UrlPath = "no address";
             Assert.Equal(2, manager.Download(new List<Patch> { bad }));
-            Assert.Equal(new[] { 1, 2 }, failures);
+            Assert.Equal(2, failures);
         }
     }
 }

@@ -9,7 +9,6 @@ namespace TerraPL.Model
     /// </summary>
     public class SolutionKnowledgeDecorator : BaseViewModel
     {
-        private bool _selected;
         private bool _selectedSolution;
         private bool _clickedSolution;
         private bool _displayFeedback;
@@ -19,12 +18,6 @@ namespace TerraPL.Model
         public SolutionKnowledge Knowledge { get; set; }
 
         public MissingFeedbackKnowledge MissingFeedbackknowledge { get; set; }
-
-        public bool Selected
-        {
-            get { return _selected; }
-            set { Set("Selected", ref _selected, value); }
-        }
 
         public bool SelectedSolution
         {

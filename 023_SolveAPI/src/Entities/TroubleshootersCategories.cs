@@ -1,17 +1,9 @@
 namespace SolveAPI.Entities
 {
     /// <summary>
-    /// The troubleshooter groups shown on the hub.
+    /// Named by SolvePL's using alias; the troubleshooter groups are SolvePL's own enum.
     /// </summary>
     public class TroubleshootersCategories
     {
-        public enum TroubleshooterCategoriesEnum
-        {
-            ProgramAndApplications,
-            NetworkAndWireless,
-            System,
-            ExternalDevices,
-            StorageAndMedia
-        }
     }
 }

@@ -23,11 +23,6 @@ namespace PELVOVANTmToolkit.App
             _container = container;
         }
 
-        public T GetInstanceOf<T>()
-        {
-            return _container.GetExportedValue<T>();
-        }
-
         public List<T> GetManyInstancesOf<T>()
         {
             return _container.GetExportedValues<T>().ToList();

@@ -13,8 +13,6 @@ namespace PELVOVANTmToolkit.App
     /// </summary>
     public interface IApplicationService
     {
-        T GetInstanceOf<T>();
-
         List<T> GetManyInstancesOf<T>();
     }
 }

@@ -1,7 +1,0 @@
-namespace WelbeLio.PubSub
-{
-    public class QueryParseContactsInfoXME
-    {
-        public string EventTarget { get; set; }
-    }
-}
