@@ -2,8 +2,5 @@ namespace PELVOVANIntegrations.Tools
 {
     public interface ICommonTool
     {
-        string ToolBranding { get; }
-
-        bool CanRun { get; }
     }
 }

@@ -17,8 +17,6 @@ namespace PELVOVANIntegrations.Tools
         [OperationContract]
         void ReleaseIoloObjects();
 
-        bool CanIoloRun { get; }
-
         bool CanTalneniaRun { get; }
 
         bool UACAccepted { get; }

@@ -2,7 +2,6 @@ namespace WelbeLio.APIs
 {
     public enum SoftwareDataMethod
     {
-        Installed = 0,
         TEMP = 1,
         NONE = TEMP
     }

@@ -1,6 +1,3 @@
-using Solution.ServiceCore.Synchronization;
-using Solution.Types.InferenceEngine.KnowledgeClasses;
-
 namespace TerraAPI.Factory
 {
     /// <summary>
@@ -8,8 +5,5 @@ namespace TerraAPI.Factory
     /// </summary>
     public interface IFixFactory
     {
-        ActionSynchronizationObject<FixActionKnowledge> Execute(FixActionKnowledge fixAction, ProblemKnowledge problem);
-
-        void SaveSolutionReport(FixActionKnowledge knowledge, ProblemKnowledge problem, BaseSynchronizationObject sync);
     }
 }

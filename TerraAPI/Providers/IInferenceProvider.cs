@@ -10,7 +10,5 @@ namespace TerraAPI.Providers
         InferenceGram Inferences { get; set; }
 
         event InferenceChangedDelegate InferenceChanged;
-
-        event InferenceTimestampChangedDelegate InferenceTimestampChanged;
     }
 }

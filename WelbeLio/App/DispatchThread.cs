@@ -10,7 +10,6 @@ namespace WelbeLio.App
         PublisherThread = 0,
         PublishingThread = PublisherThread,
         Calling_Thread = PublisherThread,
-        CurrentThread = PublisherThread,
         AnyThread = PublisherThread,
         CrossPlugin = PublisherThread,
         Default = PublisherThread,

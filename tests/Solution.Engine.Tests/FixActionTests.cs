@@ -43,7 +43,7 @@ namespace Solution.Engine.Tests
             Knowledge.ClearSymptoms();
 
             var completed = new ManualResetEventSlim();
-            var sync = container.GetExportedValue<IFixFactory>().Execute(
+            var sync = ((FixFactory)container.GetExportedValue<IFixFactory>()).Execute(
                 new FixActionKnowledge { Id = "sc:FixWifi", ActionUri = "TestFixWifi.ps1" }, new ProblemKnowledge { Id = "sc:WifiOff" });
             sync.Completed += s => completed.Set();
             Assert.True(completed.Wait(60000));

@@ -6,7 +6,6 @@ namespace WelbeLio.APIs.PELVOVANUpdate
     public enum SelfUpdateStatus
     {
         None,
-        Available,
-        Downloading
+        Available
     }
 }
