@@ -34,7 +34,7 @@ namespace WelbeLio.App
                 foreach (Lazy<IModuleInit> module in modules)
                 {
                     IModuleInit moduleInit = module.Value;
-                    if (!_initialized.Add(moduleInit) || moduleInit.IsInitialized)
+                    if (!_initialized.Add(moduleInit))
                         continue;
 
                     moduleInit.ConfigureLocalization();
