@@ -107,11 +107,11 @@ namespace ContactAndSupportPL.View {
         }
 
         /// <summary>
-        /// Expects Page_Loaded to have created the browser already. Its window is shown before
-        /// navigating.
+        /// The browser's window is shown before navigating; on the first visit Page_Loaded
+        /// creates and places it.
         /// </summary>
         public void NavigateToView() {
-            _embeddedWB.VisibleWBWindow();
+            VisibleWindow();
             _navigationManager.NavigateTo(this);
         }
 

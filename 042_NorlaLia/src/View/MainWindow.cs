@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Navigation;
+using WelbeLio.APIs;
 using WelbeLio.App;
 using WelbeLio.BaseClasses;
 using WelbeLio.HelpMenu;
@@ -35,6 +36,8 @@ namespace NorlaLia.View
         private const string UPDATES = "-updates";
         private const string SOLUTION_CENTER_HUB = "SOLUTION_CENTER_HUB";
         private const string UPDATE_SETTINGS_PLUGIN = "MiteVelUpdate";
+        private const string OPEN_MANUAL = "-openmanualhtml";
+        private const string MANUAL_VIEW = "VAIOManualView";
 
         private readonly NavigationManager _navigationManager;
         private readonly ILocalizationService _localizationService;
@@ -104,6 +107,7 @@ namespace NorlaLia.View
             _navigationManager.PropertyChanged += OnNavigationChanged;
             CrossModuleCommunication<PluginLoadXME>.Subscribe(OnPluginsLoaded, DispatchThread.UIThread);
             CrossModuleCommunication<CommandLineParametersXME>.Subscribe(ParseCommandLine, DispatchThread.UIThread);
+            CrossModuleCommunication<OpenManualXME>.Subscribe(OpenManual, DispatchThread.UIThread);
         }
 
         /// <summary>
@@ -268,6 +272,23 @@ namespace NorlaLia.View
                         break;
                 }
             }
+        }
+
+        /// <summary>
+        /// The contact part asks for the manual's html: the manual page shows it in the embedded
+        /// browser.
+        /// </summary>
+        private void OpenManual(OpenManualXME xme)
+        {
+            if (xme.EventTarget != OPEN_MANUAL)
+                return;
+
+            IPlugin manual = AppCore.ApplicationService.GetInstanceOf<IPlugin, IPluginMetadata>(MANUAL_VIEW).Value;
+            IWebBrowserControl browserPage = manual as IWebBrowserControl;
+            if (browserPage != null)
+                browserPage.URL = xme.HtmlFilePath;
+            manual.SetData(null);
+            manual.NavigateToView();
         }
 
         private void ShowSettings(string pluginName)
