@@ -26,7 +26,6 @@ namespace WelbeLio.BaseClasses
         MaximumPlus = Maximized,
 
         TWO_PANEL = 4,
-        StateTwo = TWO_PANEL,
-        TWO = TWO_PANEL
+        StateTwo = TWO_PANEL
     }
 }
