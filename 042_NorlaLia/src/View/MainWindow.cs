@@ -298,12 +298,12 @@ namespace NorlaLia.View
         }
 
         /// <summary>
-        /// The localized text of a key, or the key itself where no resource holds it.
+        /// The localized text of a key; the localization service answers "[key]" where no resource
+        /// holds it.
         /// </summary>
         private string GetText(string pluginName, string key)
         {
-            object text = _localizationService.GetLocalizedResource(pluginName, key);
-            return text == null ? key : text.ToString();
+            return _localizationService.GetLocalizedResource(pluginName, key).ToString();
         }
     }
 }
