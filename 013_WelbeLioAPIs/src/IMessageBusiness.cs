@@ -1,3 +1,5 @@
+using System.Collections.ObjectModel;
+
 namespace WelbeLio.APIs
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace WelbeLio.APIs
     /// </summary>
     public interface IMessageBusiness
     {
+        void GetMessages(ref ObservableCollection<MessageDetail> details, params MessageType[] types);
+
+        bool UpdateMessageState(MessageDetail message);
+
+        void DeletePLMessage(MessageDetail messageDetail);
     }
 }

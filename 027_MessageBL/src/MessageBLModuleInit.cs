@@ -44,9 +44,9 @@ namespace MessageBL
         public void Initialize()
         {
             IsInitialized = true;
-            // Only the tray and service hosts react to command lines; other hosts only set
-            // IsInitialized.
-            if (AppCore.HostProcess == VCHostProcess.VCTray || AppCore.HostProcess == VCHostProcess.VCService) //Service and tray app will subscribe to registration command events
+            // The tray, the service and the shell (sent -refreshmessagepage) react to command lines;
+            // other hosts only set IsInitialized.
+            if (AppCore.HostProcess == VCHostProcess.VCTray || AppCore.HostProcess == VCHostProcess.VCService || AppCore.HostProcess == VCHostProcess.MainHost) //Service, tray and shell app will subscribe to registration command events
             {
                 if (AppCore.HostProcess == VCHostProcess.VCService)
                 {

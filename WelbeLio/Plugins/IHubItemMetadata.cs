@@ -9,6 +9,8 @@ namespace WelbeLio.Plugins
 
         string HubItemTitleId { get; }
 
+        string HubItemTextId { get; }
+
         int Order { get; }
     }
 }

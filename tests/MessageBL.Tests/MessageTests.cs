@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Text;
 using System.Threading;
@@ -159,6 +160,71 @@ namespace MessageBL.Tests
                 Environment.CurrentDirectory = previous;
                 try { Directory.Delete(folder, true); } catch (IOException) { }
             }
+        }
+
+        // The tips page lists the hot topics of Message.xml, newest first within a level; the message
+        // page lists the important ones only on a pre-installed system (PreInstall in Features.xml).
+        // GetMessages, UpdateMessageState and DeletePLMessage change the lists through
+        // Dispatcher.Invoke(Action), which Mono's WindowsBase lacks, so the lists are read here with
+        // ParseMessage, the step GetMessages builds them with.
+        [Fact]
+        public void MessagePagesListTheHotTopicsNewestFirstAndImportantOnesOnlyWhenPreInstalled()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "MessageBLTests" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            string previous = Environment.CurrentDirectory;
+            Environment.CurrentDirectory = folder;
+            try
+            {
+                var messages = (global::MessageBL.MessageBL)new MessageHost(VCHostProcess.VCShell).GetInstanceOf<IMessageBusiness>();
+                string messageXml = VCPathManager.VCMessageXmlFilePath;
+                WriteEncrypted(messageXml, "<Messages><TipsAndTricks>" +
+                    "<message Id=\"" + Guid.NewGuid() + "\" Recieved=\"2015/03/07\" Message=\"Older tip\" MessageLevel=\"Medium\" Read=\"True\" Archived=\"False\" Link=\"http://example.invalid/1\" />" +
+                    "<message Id=\"" + Guid.NewGuid() + "\" Recieved=\"2015/03/09\" Message=\"Battery care\" MessageLevel=\"Medium\" Read=\"False\" Archived=\"False\" Link=\"http://example.invalid/2\" />" +
+                    "</TipsAndTricks><ImportantInformation>" +
+                    "<message Id=\"" + Guid.NewGuid() + "\" Recieved=\"2015/03/08\" Message=\"Update\" MessageLevel=\"High\" Read=\"False\" VUMsgId=\"vu1\" />" +
+                    "</ImportantInformation></Messages>");
+
+                var tips = new System.Collections.ObjectModel.ObservableCollection<MessageDetail>();
+                messages.ParseMessage(MessageType.TipsAndTricks, ref tips);
+                var important = new System.Collections.ObjectModel.ObservableCollection<MessageDetail>();
+                messages.ParseMessage(MessageType.ImportantInformation, ref important);
+                Assert.Equal(new[] { "Battery care False http://example.invalid/2", "Older tip True http://example.invalid/1" }, tips.Select(t => t.Message + " " + t.Read + " " + t.LinkUrl));
+                Assert.Empty(important);
+            }
+            finally
+            {
+                Environment.CurrentDirectory = previous;
+                try { Directory.Delete(folder, true); } catch (IOException) { }
+            }
+        }
+
+        // A new message check in the tray starts "norlalia.exe -refreshmessagepage", which reaches the
+        // running shell; there the message part asks the message page to read its list again. The
+        // shell runs in a domain of its own, so its module does not take the other tests' switches.
+        [Fact]
+        public void RefreshMessagePageSwitchInTheShellAsksTheMessagePageToReload()
+        {
+            AppDomain shell = AppDomain.CreateDomain("shell", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                shell.DoCallBack(RefreshMessagePageInTheShell);
+                Assert.Equal(1, shell.GetData("refreshes"));
+            }
+            finally
+            {
+                AppDomain.Unload(shell);
+            }
+        }
+
+        private static void RefreshMessagePageInTheShell()
+        {
+            int refreshes = 0;
+            CrossModuleCommunication<RefreshMessageXME>.Subscribe(xme => { if (xme.EventTarget == "RefreshMessagePage") refreshes++; });
+            foreach (IModuleInit module in new MessageHost(VCHostProcess.MainHost).GetManyInstancesOf<IModuleInit>())
+                module.Initialize();
+            CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = new[] { "-refreshmessagepage" } });
+            AppDomain.CurrentDomain.SetData("refreshes", refreshes);
         }
     }
 }

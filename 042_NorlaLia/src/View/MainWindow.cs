@@ -38,6 +38,7 @@ namespace NorlaLia.View
         private const string UPDATE_SETTINGS_PLUGIN = "MiteVelUpdate";
         private const string OPEN_MANUAL = "-openmanualhtml";
         private const string MANUAL_VIEW = "VAIOManualView";
+        private const string VIEW_MESSAGES = "viewmessages";
 
         private readonly NavigationManager _navigationManager;
         private readonly ILocalizationService _localizationService;
@@ -86,6 +87,9 @@ namespace NorlaLia.View
             MenuItem settings = new MenuItem { Header = "Settings" };
             settings.Click += (sender, e) => ShowSettings(null);
             _menu.Items.Add(settings);
+            MenuItem messages = new MenuItem { Header = GetText(null, MessageView.TITLE_KEY) };
+            messages.Click += (sender, e) => ShowMessages();
+            _menu.Items.Add(messages);
             _helpMenu.SubmenuOpened += (sender, e) => FillHelpMenu();
             // An empty menu item opens no submenu: a place holder stands in until it opens.
             _helpMenu.Items.Add(new Separator());
@@ -159,7 +163,7 @@ namespace NorlaLia.View
 
             // The tiles are shared parts: each leaves its old button before it is shown again.
             foreach (Button old in _hubItems.Children)
-                old.Content = null;
+                ((Panel)old.Content).Children.Clear();
             _hubItems.Children.Clear();
             FrameworkElement page = view as FrameworkElement;
             BaseHubViewModel hub = page == null ? null : page.DataContext as BaseHubViewModel;
@@ -172,7 +176,12 @@ namespace NorlaLia.View
                 UIElement visual = item.Value.GetHubItemVisual();
                 if (visual == null)
                     continue;
-                Button button = new Button { Content = visual, ToolTip = GetText(null, item.Metadata.HubItemTitleId) };
+                // The tile's title and text from its export, beside its own visual.
+                StackPanel tile = new StackPanel();
+                tile.Children.Add(new TextBlock { Text = GetText(null, item.Metadata.HubItemTitleId), FontWeight = FontWeights.Bold });
+                tile.Children.Add(new TextBlock { Text = GetText(null, item.Metadata.HubItemTextId), TextWrapping = TextWrapping.Wrap });
+                tile.Children.Add(visual);
+                Button button = new Button { Content = tile, ToolTip = GetText(null, item.Metadata.HubItemTitleId) };
                 button.Click += (sender, e) => hubItem.Value.NavigateToContent();
                 _hubItems.Children.Add(button);
             }
@@ -208,7 +217,7 @@ namespace NorlaLia.View
             {
                 Lazy<IPlugin, IPluginMetadata> hubPlugin = hub;
                 MenuItem hubItem = new MenuItem { Header = GetText(null, hub.Metadata.PluginId) };
-                hubItem.Click += (sender, e) => hubPlugin.Value.NavigateToView();
+                hubItem.Click += (sender, e) => _navigationManager.NavigateTo(hubPlugin.Value);
                 _menu.Items.Insert(position++, hubItem);
             }
 
@@ -248,7 +257,8 @@ namespace NorlaLia.View
 
         /// <summary>
         /// "-solutioncenter[;issueId]" opens the solution center on the issue; "-updates" opens the
-        /// settings window on the update page. The other switches belong to the plug-ins.
+        /// settings window on the update page; "ViewMessages" (the new-messages toast) opens the
+        /// message page. The other switches belong to the plug-ins.
         /// </summary>
         private void ParseCommandLine(CommandLineParametersXME xme)
         {
@@ -270,6 +280,9 @@ namespace NorlaLia.View
                     case UPDATES:
                         ShowSettings(UPDATE_SETTINGS_PLUGIN);
                         break;
+                    case VIEW_MESSAGES:
+                        ShowMessages();
+                        break;
                 }
             }
         }
@@ -289,6 +302,11 @@ namespace NorlaLia.View
                 browserPage.URL = xme.HtmlFilePath;
             manual.SetData(null);
             manual.NavigateToView();
+        }
+
+        private void ShowMessages()
+        {
+            AppCore.ApplicationService.GetInstanceOf<MessageView>().NavigateToView();
         }
 
         private void ShowSettings(string pluginName)
