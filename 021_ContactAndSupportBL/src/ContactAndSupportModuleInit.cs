@@ -135,6 +135,21 @@ namespace ContactAndSupportBL
                         }
                         break;
 
+                    case "-VAIOMANUAL":
+                        {
+                            // UI only: opens the MyPELVOVAN manual item as the Help menu's manual item does.
+                            if (AppCore.HostProcess == VCHostProcess.UI)
+                            {
+                                xme.CommandLineParameters[i] = String.Empty;
+                                Contact manual = Array.Find(ContactsInfo.Instance.GetContactItems().MyPELVOVAN, c => c.ContactId == ContactId.Manual);
+                                if (manual != null)
+                                {
+                                    AppCore.ApplicationService.GetInstanceOf<IContactAndSupport>().ExecuteContactAction(manual);
+                                }
+                            }
+                        }
+                        break;
+
                 }
             }
 

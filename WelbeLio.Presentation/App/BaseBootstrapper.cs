@@ -15,7 +15,7 @@ namespace WelbeLio.App
 {
     /// <summary>
     /// Starts a WPF plug-in host: builds the MEF container, lets the host configure itself,
-    /// registers the default services, lets the host check for other instances, shows the shell window and then
+    /// lets the host check for other instances, registers the default services, shows the shell window and then
     /// loads the plug-ins. After the plug-ins are loaded the command line is published as a
     /// CommandLineParametersXME.
     /// </summary>
@@ -77,15 +77,18 @@ namespace WelbeLio.App
             AppCore.StateManager = new WelbeLio.StateManager.StateManager();
 
             // The host process is set first: the default services start the host's WCF
-            // endpoints, which read it.
+            // endpoints, which read it. Other instances are checked before those endpoints open:
+            // a second start forwards its command line and ends instead of opening the addresses
+            // the running instance holds.
             ConfigureHost();
-            ConfigureDefaultServices();
 
             if (!ValidateRunningHostProcesses())
             {
                 ShutdownApplication();
                 return;
             }
+
+            ConfigureDefaultServices();
 
             ConfigureHostCatalogs(_catalog);
 

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel.Composition;
+using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -11,6 +12,7 @@ using ContactAndSupportBL;
 using HttpUpdateBL;
 using MiteVel.Utilities.KeyUtilities;
 using MiteVel.Utilities.VCUtilities;
+using Tests.Shared;
 using WelbeLio.App;
 using WelbeLio.APIs;
 using WelbeLio.PubSub;
@@ -20,6 +22,14 @@ namespace SupportModules.Tests
 {
     public class ContactTests
     {
+        // The contacts load once a process, so the tests share one host over one contacts file.
+        private static readonly Lazy<Host> Loaded = new Lazy<Host>(LoadContacts);
+
+        private static string ManualPath
+        {
+            get { return Path.Combine(new WelbeLio.Localization.LocalizationSupport().GetLangPath(), "Manual", "index.html"); }
+        }
+
         private static string Encrypt(string value)
         {
             string encrypted = string.Empty;
@@ -36,6 +46,33 @@ namespace SupportModules.Tests
                     writer.Write(contacts);
                 return stream.ToArray();
             }
+        }
+
+        private static Host LoadContacts()
+        {
+            // Under the test host the program folder has no trailing separator.
+            if (!File.Exists(VCPathManager.ContactsXSDFilePath))
+                File.Copy(Path.Combine(VCPathManager.VCProgramFilesPath, "Contacts.xsd"), VCPathManager.ContactsXSDFilePath);
+            string language = VCCommonFunc.Instance.LanguagePath;
+            MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\" + language.Substring(language.LastIndexOf("langregion", StringComparison.OrdinalIgnoreCase)) + @"\Contacts.xml",
+                "<Contacts Timestamp=\"01/01/2020\" Text=\"Contact\"><Section Key=\"ContactSony\" Text=\"Contact us\">" +
+                "<Item Key=\"Web\" Id=\"Other\" LogToMetrics=\"False\"><Link Value=\"Support site\" /><Url Value=\"" + Encrypt("http://127.0.0.1/support/*model*") + "\" /></Item>" +
+                "<Item Key=\"Nowhere\" Id=\"Other\"><Link Value=\"Missing\" /><Url Value=\"\" /></Item>" +
+                "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
+                "</Section><Section Key=\"myvaio\" Text=\"My PELVOVAN\">" +
+                "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"PELVOVAN Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
+                "</Section></Contacts>");
+
+            // No manual program is installed, so the manual items open the language's html manual.
+            Directory.CreateDirectory(Path.GetDirectoryName(ManualPath));
+            File.WriteAllText(ManualPath, "<html></html>");
+
+            var loaded = new ManualResetEvent(false);
+            CrossModuleCommunication<LoadContactsInfoParametersXME>.Subscribe(x => { if (x.EventTarget == "contactsinfoloaded") loaded.Set(); });
+            var host = new Host(typeof(ContactInformationBL), VCHostProcess.VCShell);
+            host.GetInstanceOf<IContactAndSupport>();
+            Assert.True(loaded.WaitOne(10000));
+            return host;
         }
 
         // ExecuteContactAction names WPF types in its body, so Mono cannot compile it; the load and
@@ -73,30 +110,14 @@ namespace SupportModules.Tests
 
             try
             {
-                // Under the test host the program folder has no trailing separator.
-                if (!File.Exists(VCPathManager.ContactsXSDFilePath))
-                    File.Copy(Path.Combine(VCPathManager.VCProgramFilesPath, "Contacts.xsd"), VCPathManager.ContactsXSDFilePath);
-                string language = VCCommonFunc.Instance.LanguagePath;
-                MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\" + language.Substring(language.LastIndexOf("langregion", StringComparison.OrdinalIgnoreCase)) + @"\Contacts.xml",
-                    "<Contacts Timestamp=\"01/01/2020\" Text=\"Contact\"><Section Key=\"ContactSony\" Text=\"Contact us\">" +
-                    "<Item Key=\"Web\" Id=\"Other\" LogToMetrics=\"False\"><Link Value=\"Support site\" /><Url Value=\"" + Encrypt("http://127.0.0.1/support/*model*") + "\" /></Item>" +
-                    "<Item Key=\"Nowhere\" Id=\"Other\"><Link Value=\"Missing\" /><Url Value=\"\" /></Item>" +
-                    "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
-                    "</Section></Contacts>");
+                // Loaded first: this file's folder differs from the language file's only in case, and
+                // Mono writes a path to an existing one that differs only in case.
+                Host host = Loaded.Value;
                 MonoPaths.WriteFile(VCPathManager.ContactXmlFilePath + @"Contact\langregion\" + VCCommonFunc.Instance.RegionFolder + @"\Contacts.xml",
                     "<Contacts><VCSolutionSection><UpdateServer>" + Encrypt(server) + "</UpdateServer></VCSolutionSection></Contacts>");
 
-                // No manual program is installed, so the manual item opens the language's html manual.
-                string manual = Path.Combine(new WelbeLio.Localization.LocalizationSupport().GetLangPath(), "Manual", "index.html");
-                Directory.CreateDirectory(Path.GetDirectoryName(manual));
-                File.WriteAllText(manual, "<html></html>");
-
-                var loaded = new ManualResetEvent(false);
-                CrossModuleCommunication<LoadContactsInfoParametersXME>.Subscribe(x => { if (x.EventTarget == "contactsinfoloaded") loaded.Set(); });
-                var host = new Host(typeof(ContactInformationBL), VCHostProcess.VCShell);
                 host.Container.ComposeExportedValue<IHttpUpdate>(new HttpUpdate());
                 var contacts = host.GetInstanceOf<IContactAndSupport>();
-                Assert.True(loaded.WaitOne(10000));
 
                 CrossModuleCallbackData[] replies = null;
                 CrossModuleCommunication<QueryLoadContactsInfoXME>.Ask(new QueryLoadContactsInfoXME { EventTarget = "contactsinfoloaded" }, r => replies = r);
@@ -106,7 +127,7 @@ namespace SupportModules.Tests
                 Assert.Equal(2, contactSony.Length);
                 Assert.Equal("Support site", contactSony[0].Name);
                 Assert.Equal("http://127.0.0.1/support/AB12C", contactSony[0].LinkUrl);
-                Assert.Equal(manual, contactSony[1].LinkUrl);
+                Assert.Equal(ManualPath, contactSony[1].LinkUrl);
 
                 // The update waits until the contact page has read the contacts.
                 CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = new[] { "-UPDATECONTACT" } });
@@ -122,6 +143,39 @@ namespace SupportModules.Tests
             {
                 listener.Stop();
             }
+        }
+
+        // ExecuteContactAction cannot run here (see above), so a recorder stands for the contact
+        // part and the test checks the contact the switch hands it.
+        [Fact]
+        public void Vaiomanual_switch_executes_the_MyPELVOVAN_manual_contact()
+        {
+            Host host = Loaded.Value;
+            var recorder = new ContactRecorder();
+            var service = new ContainerService(new CompositionContainer());
+            service.Container.ComposeExportedValue<IContactAndSupport>(recorder);
+            AppCore.ApplicationService = service;
+            try
+            {
+                CrossModuleCommunication<CommandLineParametersXME>.Publish(new CommandLineParametersXME { CommandLineParameters = new[] { "-VAIOMANUAL" } });
+
+                Assert.True(recorder.Executed.WaitOne(10000));
+                Assert.Equal("PELVOVAN Manual", recorder.Contact.Name);
+                Assert.Equal(ManualPath, recorder.Contact.LinkUrl);
+            }
+            finally
+            {
+                AppCore.ApplicationService = host;
+            }
+        }
+
+        private class ContactRecorder : IContactAndSupport
+        {
+            public readonly ManualResetEvent Executed = new ManualResetEvent(false);
+            public Contact Contact;
+
+            public ContactInformation GetContactInformation() { return null; }
+            public bool ExecuteContactAction(Contact contact) { Contact = contact; Executed.Set(); return true; }
         }
     }
 }
