@@ -177,11 +177,12 @@ namespace NorlaLia.View
                 if (visual == null)
                     continue;
                 // The tile's title and text from its export, beside its own visual.
+                string title = GetText(null, item.Metadata.HubItemTitleId);
                 StackPanel tile = new StackPanel();
-                tile.Children.Add(new TextBlock { Text = GetText(null, item.Metadata.HubItemTitleId), FontWeight = FontWeights.Bold });
+                tile.Children.Add(new TextBlock { Text = title, FontWeight = FontWeights.Bold });
                 tile.Children.Add(new TextBlock { Text = GetText(null, item.Metadata.HubItemTextId), TextWrapping = TextWrapping.Wrap });
                 tile.Children.Add(visual);
-                Button button = new Button { Content = tile, ToolTip = GetText(null, item.Metadata.HubItemTitleId) };
+                Button button = new Button { Content = tile, ToolTip = title };
                 button.Click += (sender, e) => hubItem.Value.NavigateToContent();
                 _hubItems.Children.Add(button);
             }
