@@ -117,6 +117,8 @@ namespace AdvancedToolsBL
                                 // A decrypted copy of the launch batch file is made here and
                                 // deleted after the launch returns.
                                 var decryptedFilePath = fileSecurityManager.GetDecryptFilePath(VCPathManager.LaunchProcessBatPath);
+                                try
+                                {
                                 LaunchCommonFunctions.Instance.GetProcessParameter(VCRExeType.Crm, ref strCmdLine, ref startuppath);
 
                                 bool isWait         = true;
@@ -130,18 +132,28 @@ namespace AdvancedToolsBL
                                     if (ToolsProxy.WaitForWcf(ref toolsProxyInstance))
                                     {
                                         // The external flag is set only while the privileged
-                                        // launch is waiting. If the launch throws, the flag stays
-                                        // set.
+                                        // launch is waiting. It is cleared even if the launch
+                                        // throws.
                                         ExternalStatus.SetExternalFlag(true);
-                                        toolsProxyInstance.LaunchProgramByVCAdmin(decryptedFilePath, strCmdLine, startuppath, isWait);
-                                        ExternalStatus.SetExternalFlag(false);
-                                        toolsProxyInstance.Close();
+                                        try
+                                        {
+                                            toolsProxyInstance.LaunchProgramByVCAdmin(decryptedFilePath, strCmdLine, startuppath, isWait);
+                                        }
+                                        finally
+                                        {
+                                            ExternalStatus.SetExternalFlag(false);
+                                            toolsProxyInstance.Close();
+                                        }
                                     }
                                     //should not close wcf service - VCAdminService
                                 }
-                                // Not reached when an exception occurs earlier, which leaves the
-                                // decrypted file on disk.
+                                }
+                                finally
+                                {
+                                // Runs even when an exception occurs earlier, so the
+                                // decrypted file is removed from disk.
                                 fileSecurityManager.DeleteDecryptFile(decryptedFilePath);
+                                }
 
                                 if (CRMFinishEvent != null)                                
                                 {
