@@ -63,14 +63,15 @@ namespace AdvancedToolsBL
                             ProcessStartInfo psi = new ProcessStartInfo(ExternalAPPpathManager.Instance.PelvovanDataRestoreToolPath);
                             psi.WorkingDirectory = toolPath;
                             psi.UseShellExecute = false;
-                            // Standard output is redirected but never read, so a tool that writes
-                            // a lot of output could block on a full pipe.
+                            // Standard output is redirected and read asynchronously after start,
+                            // so the pipe keeps draining while the tool runs.
                             psi.RedirectStandardOutput = true;
                             psi.CreateNoWindow = true;
                             psi.WindowStyle = ProcessWindowStyle.Hidden;
 
                             process.StartInfo = psi;
                             process.Start();
+                            process.BeginOutputReadLine();
 
                             // Set only after Start succeeds. If WaitForExit throws, the flag stays
                             // true.
