@@ -116,7 +116,7 @@ namespace AdvancedToolsBL
                     // restore it.
                     CollectContentPanel();
 
-                  // Nothing more happens if the user declines the boot dialog.
+                  // If the user declines the boot dialog, the saved page is restored.
                   if(LaunchCommonFunctions.Instance.ShowBootPEDialog())
                   {
                     //call agenttool to launch checkp1
@@ -151,6 +151,10 @@ namespace AdvancedToolsBL
                         }
                     }
 
+                  }
+                  else
+                  {
+                    RestoreCurrentPage();
                   }
                 }
                 else
