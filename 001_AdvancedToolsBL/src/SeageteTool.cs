@@ -471,6 +471,7 @@ namespace AdvancedToolsBL
             // Marks a run as active. Only the cancel, finish and failure paths clear this flag
             // again.
             _isAlreadyRun = true;
+            _isCancel = false;
 
             // seaCurrentTests is not set here. The caller must assign shortTests or longTests
             // first. OnStartDalvetiaTimer_Tick does nothing while it is null, and it detects a
@@ -837,6 +838,7 @@ namespace AdvancedToolsBL
             // The fragmentation scan is recorded only on slot 0, which is taken to be the system
             // drive.
             arrDiagsStatus[OS_DRIVE_INDEX].auslogicScanTest = TestStatus.InProgress;
+            IoloResultNum = 0;
 
             // StartScan returns at once. The result arrives through _iolo_IoloScanFinishEvent,
             // which continues with the usage check.
