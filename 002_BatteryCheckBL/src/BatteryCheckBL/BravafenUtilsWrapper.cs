@@ -221,6 +221,7 @@ namespace BatteryCheckBL
                                 if ((m_SuInitialize != null) && (m_SuIsSupportedFunction != null)
                                     && (m_SuCallDriver != null) && (m_SuDetach != null))
                                 {
+                                    m_SuInitialize(SU_INIT_SUGETMACHINEID);
                                     // Every public call is gated on this flag, which is set only
                                     // after all four delegates exist.
                                     m_bIntialed = true;
@@ -299,6 +300,7 @@ namespace BatteryCheckBL
 
             //default value
             machineType = MachineType.Unknown;
+            lock (padlock)
             try
             {
                 //check parameter 0/7/309
@@ -356,6 +358,7 @@ namespace BatteryCheckBL
 
             //default value
             machineType = MachineType.Unknown;
+            lock (padlock)
             try
             {
                 //check parameter 1/0/310
@@ -420,6 +423,7 @@ namespace BatteryCheckBL
             // uiParam carries the driver value in and out. An Unknown type sends nothing and
             // returns false.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
                 //call driver parameter
@@ -460,6 +464,7 @@ namespace BatteryCheckBL
             // Same pattern as SuCallDriverForWireless, with command byte 0x3. The state comes back
             // in uiParam.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
 
@@ -500,6 +505,7 @@ namespace BatteryCheckBL
             // Same pattern as SuCallDriverForWireless, with command byte 0x7. The state comes back
             // in uiParam.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
 
@@ -539,6 +545,7 @@ namespace BatteryCheckBL
             // Same pattern as SuCallDriverForWireless, with command byte 0x4. The input value is
             // fixed, not chosen by the caller.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
 
@@ -581,6 +588,7 @@ namespace BatteryCheckBL
             // Same pattern as SuCallDriverForWireless, with command byte 0x8. The input value is
             // fixed, not chosen by the caller.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
 
@@ -624,6 +632,7 @@ namespace BatteryCheckBL
             // Uses the same descriptors as the support check in SuIsSupportedWireless, but sends
             // them through SuCallDriver, so uiParam receives the driver's answer.
             bool isSuccess = false;
+            lock (padlock)
             try
             {
 
@@ -664,6 +673,7 @@ namespace BatteryCheckBL
             // results. uiParam is shared, so afterwards it holds whatever the last successful
             // request left in it. True means at least one request succeeded.
             bool isSupport = false;
+            lock (padlock)
             try
             {
                 //check parameter 1/0/310
@@ -717,6 +727,7 @@ namespace BatteryCheckBL
             // True only when the library is bound and reports function 0x13A with command 1 as
             // supported. Any exception gives false.
             bool isSupport = false;
+            lock (padlock)
             try
             {
                 //check parameter 1/0/314
@@ -741,6 +752,7 @@ namespace BatteryCheckBL
             bool isSuccess = false;
             // Input value sent to the driver along with the flag request.
             UInt32 uiParam = 1;
+            lock (padlock)
             try
             {
                 //call driver parameter
