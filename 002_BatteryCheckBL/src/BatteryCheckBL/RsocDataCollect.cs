@@ -485,9 +485,9 @@ namespace BatteryCheckBL
                 }
 
                 int len = tempList.Count;
-                // tempList always has at least the first point here, because rsocList started with
-                // at least one value.
-                if (tempList.Last() == -1)
+                // tempList is empty here when the interval is over one hour, because then no
+                // point is kept.
+                if (tempList.Count > 0 && tempList.Last() == -1)
                 {
                     // When the latest hourly point is missing, it is replaced with the live charge
                     // of this battery, or else with the last known value. With several batteries
