@@ -9,7 +9,7 @@ namespace MetricsImprovementAPI
     /// </summary>
     public class DllInvoke
     {
-        private readonly IntPtr _HModule = IntPtr.Zero;
+        private IntPtr _HModule = IntPtr.Zero;
 
         public DllInvoke(string dllPath)
         {
@@ -49,7 +49,7 @@ namespace MetricsImprovementAPI
         }
 
         /// <summary>
-        /// Release can be called directly and again by the finalizer. It does not reset the handle
+        /// Release can be called directly and again by the finalizer. It resets the handle
         /// afterwards.
         /// </summary>
         public void Release()
@@ -57,6 +57,7 @@ namespace MetricsImprovementAPI
             if (IntPtr.Zero != this._HModule)
             {
                 NativeMethods.FreeLibrary(this._HModule);
+                this._HModule = IntPtr.Zero;
             }
         }
     }
