@@ -31,8 +31,8 @@ namespace PremiumToolsPL.Controls
         }
 
         /// <summary>
-        /// Registered as bool with a default of true, while the wrapper below casts to string; the
-        /// two types must agree for reads to succeed.
+        /// Registered as bool with a default of true, while the wrapper below exposes it as a string;
+        /// the wrapper converts between the two types.
         /// </summary>
         public static readonly DependencyProperty ShowSonyContentControlProperty =
             DependencyProperty.Register("ShowSonyContentControl",
@@ -41,8 +41,8 @@ namespace PremiumToolsPL.Controls
 
         public string ShowSonyContentControl
         {
-            get { return (string)GetValue(ShowSonyContentControlProperty); }
-            set { SetValue(ShowSonyContentControlProperty, value); }
+            get { return Convert.ToString(GetValue(ShowSonyContentControlProperty)); }
+            set { SetValue(ShowSonyContentControlProperty, Convert.ToBoolean(value)); }
         }
 
         public FilterControl()
