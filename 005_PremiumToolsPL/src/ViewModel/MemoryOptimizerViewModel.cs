@@ -3,6 +3,7 @@ namespace PremiumToolsPL.ViewModel
     using System;
     using System.Collections.Specialized;
     using System.ComponentModel.Composition;
+    using System.Globalization;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;
@@ -500,12 +501,12 @@ namespace PremiumToolsPL.ViewModel
                 // Unlike the analysis path, every attribute must be present here; a missing one
                 // throws NullReferenceException out of this callback after the waiter has already
                 // been released.
-                this.Available = float.Parse(element.Attribute("free_memory").Value) / (1024 * 1024 * 1024);
-                this.InUse = float.Parse(element.Attribute("used_memory").Value) / (1024 * 1024 * 1024);
-                this.Recovered = float.Parse(element.Attribute("recovered_memory").Value) / (1024 * 1024 * 1024);
+                this.Available = float.Parse(element.Attribute("free_memory").Value, CultureInfo.InvariantCulture) / (1024 * 1024 * 1024);
+                this.InUse = float.Parse(element.Attribute("used_memory").Value, CultureInfo.InvariantCulture) / (1024 * 1024 * 1024);
+                this.Recovered = float.Parse(element.Attribute("recovered_memory").Value, CultureInfo.InvariantCulture) / (1024 * 1024 * 1024);
                 // recovered_pct arrives on a 0–100 scale and is kept as a fraction, e.g. "25"
                 // gives 0.25.
-                this.RecoveredPercent = float.Parse(element.Attribute("recovered_pct").Value) / 100;
+                this.RecoveredPercent = float.Parse(element.Attribute("recovered_pct").Value, CultureInfo.InvariantCulture) / 100;
             }
 
             this._running = false;
