@@ -169,8 +169,8 @@ namespace PremiumToolsPL.ViewModel
 
         void OptimizeAsync()
         {
-            // Set before the lock is requested, and cleared only by completion or cancel; a failed
-            // lock leaves it true and Next stays disabled.
+            // Set before the lock is requested, and cleared by completion, cancel, a failed lock
+            // or an error while optimizing.
             _running = true;
 
             StartProgressBar();
@@ -198,7 +198,8 @@ namespace PremiumToolsPL.ViewModel
                     }
                     catch (Exception ex)
                     {
-                        _logger.Log("Catch an exception while performing network optimize.", Category.Exception, Priority.Medium);                    
+                        _logger.Log("Catch an exception while performing network optimize: " + ex, Category.Exception, Priority.Medium);
+                        ResetRunState();
                     }
                     finally
                     {
@@ -210,13 +211,22 @@ namespace PremiumToolsPL.ViewModel
                 }
                 else
                 {
-                    _logger.Log("Unable to acquire exclusive lock for network optimization", Category.Warning, Priority.Medium);   
+                    _logger.Log("Unable to acquire exclusive lock for network optimization", Category.Warning, Priority.Medium);
+                    ResetRunState();
                 }   
             }
             catch
             {
-                _logger.Log("Catch an exception while requesting exclusive lock.", Category.Exception, Priority.Medium);                    
+                _logger.Log("Catch an exception while requesting exclusive lock.", Category.Exception, Priority.Medium);
+                ResetRunState();
             }
+        }
+
+        private void ResetRunState()
+        {
+            _running = false;
+            _progress.InOCC = true;
+            _progress.IsVisible = false;
         }
 
         void StartProgressBar()
