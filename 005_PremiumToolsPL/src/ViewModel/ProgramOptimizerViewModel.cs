@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel.Composition;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -206,6 +207,7 @@ namespace PremiumToolsPL.ViewModel
                         {
                             OptimizeSelectedDrives();
                         }
+                        _isOptimizing = false;
                         FilterPluginDescription = GetString("08.55_InstructionalText_C1");
                         break;
                 }
@@ -237,14 +239,17 @@ namespace PremiumToolsPL.ViewModel
             _progress.Progress = Math.Min(100, percent);
             // Writes to whichever drive the worker last assigned to _currDrive, so this relies on
             // only one drive being processed at a time.
-            _currDrive.PercentComplete = (_progress.Progress  / 100f);
+            if (_currDrive != null)
+                _currDrive.PercentComplete = (_progress.Progress  / 100f);
         }
 
         public void OnAnalyzeComplete(string result)
         {
-            // Signalled before parsing so the worker waiting in AnalyzeAllDrives always resumes,
-            // even when the result cannot be parsed and the drive's figures are left as they were.
-            _completionEvent.Set();
+            // Signalled before parsing so the worker waiting in AnalyzeAllDrives resumes even when
+            // the result cannot be parsed and the drive's figures are left as they were. An empty
+            // result comes only after a failed start, which AnalyzeDrive has already signalled.
+            if (!string.IsNullOrEmpty(result))
+                _completionEvent.Set();
             XElement el;
             try
             {
@@ -260,16 +265,16 @@ namespace PremiumToolsPL.ViewModel
             di.BeingActedOn = false;
             di.MisalignedFiles = Int32.Parse(el.Attribute("misaligned_files_count").Value);
             // Byte counts are divided by Gigabytes (1024^3), so 5368709120 bytes gives 5.0.
-            di.MisalignedFilesSize = float.Parse(el.Attribute("misaligned_files_size").Value) / Gigabytes;
+            di.MisalignedFilesSize = float.Parse(el.Attribute("misaligned_files_size").Value, CultureInfo.InvariantCulture) / Gigabytes;
             // Percent attributes become fractions: an entropy_pct of 37.5 is stored as 0.375.
-            di.Entropy = float.Parse(el.Attribute("entropy_pct").Value) / 100f;
-            di.Fragmentation = float.Parse(el.Attribute("fragmentation_pct").Value) / 100f;
-            di.FreeSpace = float.Parse(el.Attribute("volume_free_space").Value) / Gigabytes;
+            di.Entropy = float.Parse(el.Attribute("entropy_pct").Value, CultureInfo.InvariantCulture) / 100f;
+            di.Fragmentation = float.Parse(el.Attribute("fragmentation_pct").Value, CultureInfo.InvariantCulture) / 100f;
+            di.FreeSpace = float.Parse(el.Attribute("volume_free_space").Value, CultureInfo.InvariantCulture) / Gigabytes;
             // Uses TotalSize from GetLocalDrives and the analyser's free space, e.g. 50 GB of 200
             // GB gives 0.25.
             di.PercentFree = di.FreeSpace / di.TotalSize;
             di.FragmentedFileCount = Int32.Parse(el.Attribute("fragmented_files_count").Value);
-            di.FragmentedFileSize = double.Parse(el.Attribute("fragmented_files_size").Value) / Gigabytes;
+            di.FragmentedFileSize = double.Parse(el.Attribute("fragmented_files_size").Value, CultureInfo.InvariantCulture) / Gigabytes;
             OnRefreshCommandsRequested();
         }
         
@@ -399,10 +404,8 @@ namespace PremiumToolsPL.ViewModel
                 di.FilesDefragmented = Int32.Parse(el.Attribute("files_defragmented").Value);
                 di.FilesMoved = Int32.Parse(el.Attribute("files_moved").Value);
                 di.FileFragmentsEliminated = Int32.Parse(el.Attribute("file_fragments_eliminated").Value);
-                // Unlike the analysis path, this divides by 100 again, so PercentFree here is a
-                // hundredth of the fraction set elsewhere: 50 GB free of 200 GB gives 0.0025, not
-                // 0.25.
-                di.PercentFree = di.FreeSpace / di.TotalSize / 100;
+                // Same fraction as the analysis path: 50 GB free of 200 GB gives 0.25.
+                di.PercentFree = di.FreeSpace / di.TotalSize;
                 List<FragmentedFileInfo> fragFileInfo = null;
 
                 var fragmentedFilesInfo = XElement.Parse(result).Element("fragmented_files");
@@ -427,7 +430,7 @@ namespace PremiumToolsPL.ViewModel
                         }
                         else if (sizeinDouble >= Math.Pow(1024, 2) )
                         {
-                            info.Size = String.Format("{0:f2}", (sizeinDouble / 1024)) + " MB";
+                            info.Size = String.Format("{0:f2}", (sizeinDouble / Math.Pow(1024, 2))) + " MB";
                         }
                         
                         info.Fragments = int.Parse(xmlFileInfo.Attribute("fragments").Value);
@@ -567,6 +570,10 @@ namespace PremiumToolsPL.ViewModel
             if (!success)
             {
                 NotifyUserOfError();
+                // No completion callback may follow a failed start, so the worker is released here.
+                LocalDriveInfo.Where(d => d.Drive == drive).ToList().ForEach(d => d.BeingActedOn = false);
+                OnRefreshCommandsRequested();
+                _completionEvent.Set();
             }
 
         }
@@ -608,7 +615,7 @@ namespace PremiumToolsPL.ViewModel
                     try
                     {                        
                         // The Modal lock is taken on the worker thread; if it cannot be taken, the
-                        // drives stay marked BeingActedOn until a cancel or callback clears them.
+                        // drives are released again.
                         if (WelbeLio.App.AppCore.StateManager.RequestLock(this, WelbeLio.StateManager.LockType.Modal))
                         {
                             try
@@ -617,10 +624,10 @@ namespace PremiumToolsPL.ViewModel
                                 {
                                     _currDrive = fi;
                                     this.AnalyzeDrive(fi.Drive);
-                                    // Blocks the worker until OnAnalyzeComplete signals, so drives
-                                    // are analysed one at a time; if no completion callback
-                                    // arrives for a drive, the loop waits forever and the Modal
-                                    // lock is never released.
+                                    // Blocks the worker until OnAnalyzeComplete, or AnalyzeDrive on
+                                    // a failed start, signals, so drives are analysed one at a time;
+                                    // if no completion callback arrives after a successful start,
+                                    // the loop waits forever and the Modal lock is never released.
                                     _completionEvent.WaitOne();
                                     if (_cancelled)
                                     {
@@ -645,11 +652,15 @@ namespace PremiumToolsPL.ViewModel
                         else
                         {
                             _logger.Log("Unable to acquire exclusive lock during drive analysis.", Category.Debug, Priority.Low);
+                            LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
+                            OnRefreshCommandsRequested();
                         }                        
                     }
                     catch (Exception)
                     {
                         _logger.Log("Catch an exception while requesting exclusive lock.", Category.Exception, Priority.Low);
+                        LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
+                        OnRefreshCommandsRequested();
                     }
                 }
             );
@@ -657,6 +668,9 @@ namespace PremiumToolsPL.ViewModel
         private void OptimizeSelectedDrives()
         {
             _cancelled = false;
+            // Drops a signal left by a completion callback that came after a failed start had
+            // already released the worker.
+            _completionEvent.Reset();
             OptStatus = GetString("05.58_ProcessName_2a");
             
             foreach(var fi in LocalDriveInfo.Where(di => di.IsSelected))
@@ -676,9 +690,9 @@ namespace PremiumToolsPL.ViewModel
                         {
                             _currDrive = fi;
                             this.OptimizeDrive(fi.Drive);
-                            // Same one-drive-at-a-time handshake as analysis; OnOptimizeComplete
-                            // must set the event on every path or this worker hangs holding the
-                            // Modal lock.
+                            // Same one-drive-at-a-time handshake as analysis; OnOptimizeComplete,
+                            // or OptimizeDrive on a failed start, must set the event or this
+                            // worker hangs holding the Modal lock.
                             _completionEvent.WaitOne();
 
                             if (_cancelled)
@@ -702,6 +716,8 @@ namespace PremiumToolsPL.ViewModel
                     else
                     {
                         _logger.Log("Unable to acquire exclusive lock to optimize drive.", Category.Debug, Priority.Low);
+                        LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
+                        OnRefreshCommandsRequested();
                     }
                 }
                 finally
@@ -750,6 +766,12 @@ namespace PremiumToolsPL.ViewModel
             if (!success)
             {
                 NotifyUserOfError();
+                // A failed start ends the run, as a missing result does; no completion callback
+                // may follow, so the worker is released here.
+                _cancelled = true;
+                LocalDriveInfo.ForEach(d => d.BeingActedOn = false);
+                OnRefreshCommandsRequested();
+                _completionEvent.Set();
             }
         }
 
