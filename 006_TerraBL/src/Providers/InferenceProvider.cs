@@ -117,9 +117,9 @@ namespace TerraBL.Providers
                 {
                     newInferences = ReadInferenceFile(fullPath);
 
-                    // Listeners are notified only when the content differs; two nulls also count
-                    // as unchanged.
-                    if ((Inferences == null && newInferences == null) || InferenceGram.Compare(Inferences, newInferences) == 0)
+                    // Listeners are notified only when the content differs; an unreadable file
+                    // leaves the current gram in place.
+                    if (newInferences == null || InferenceGram.Compare(Inferences, newInferences) == 0)
                     {
                         _logger.Log("No new inference(s) were found", Category.Info, Priority.Medium);
                         return;
@@ -159,8 +159,7 @@ namespace TerraBL.Providers
             var trying = true;
             InferenceGram inference = null;            
             var attempt = 0;
-            // Up to ten attempts 250 ms apart, about 2.5 seconds, then null is returned and the
-            // gram may be replaced by null.
+            // Up to ten attempts 250 ms apart, about 2.5 seconds, then null is returned.
             while (trying  && attempt < 10)
             {
                 try
