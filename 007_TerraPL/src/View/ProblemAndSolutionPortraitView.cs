@@ -354,9 +354,9 @@ namespace TerraPL.View
                     if (r.IsEmpty)
                     {
                         rect = GetBounds(border, SolutionsList);
-                        Point point = border.PointToScreen(new Point(rect.X, rect.Y));
+                        Point point = SolutionsList.PointToScreen(new Point(rect.X, rect.Y));
 
-                        rect = new Rect(point, new Size(rect.Width, rect.Height));
+                        rect = new Rect(new Point(point.X / xDPI, point.Y / yDPI), new Size(rect.Width, rect.Height));
                     }
                     else
                     {
@@ -531,7 +531,7 @@ namespace TerraPL.View
 
                         if (GetMaskRect(ref rect))
                         {
-                            ViewModel.mask.SetMaskWindow(rect);
+                            ViewModel.maskPortrait.SetMaskWindow(rect);
                         }
                     };
                     // Invoke returns only after the action has run, so the 500 ms wait and the
