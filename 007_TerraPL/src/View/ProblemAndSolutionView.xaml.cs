@@ -544,7 +544,12 @@ namespace TerraPL.View
                                     {
                                         //deal with the bug #12529, when the solutionknowledge has only the content, no any usful feedback buttons, this bug happen
                                         rect = GetBounds(border, SolutionsList);
-                                        Point point = border.PointToScreen(new Point(rect.X, rect.Y));
+                                        Point point = SolutionsList.PointToScreen(new Point(rect.X, rect.Y));
+                                        if (deviceX != 0 && deviceY != 0)
+                                        {
+                                            point.X = point.X / deviceX;
+                                            point.Y = point.Y / deviceY;
+                                        }
                                         rect = new Rect(point, new System.Windows.Size(rect.Width, rect.Height));
                                         result = true;
                                     }
