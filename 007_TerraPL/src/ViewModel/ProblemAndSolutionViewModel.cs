@@ -210,11 +210,6 @@ namespace TerraPL.ViewModel
             {
                 _inferenceProvider = AppCore.ApplicationService.GetInstanceOf<IInferenceProvider>();
             }
-            _inferenceProvider.InferenceChanged += OnInferenceChanged;
-            if (_inferenceProvider.Inferences != null)
-            {
-                OnInferenceChanged(_inferenceProvider.Inferences);
-            }
 
             if (_localizationService == null)
             {
@@ -241,6 +236,16 @@ namespace TerraPL.ViewModel
                 _logger = AppCore.ApplicationService.GetInstanceOf<ILogger>();
             }
             _pendingFeedbackList = new ObservableCollection<PendingFeedbackItem>();
+
+            if (_localizationSupport == null)
+            {
+                _localizationSupport = AppCore.ApplicationService.GetInstanceOf<ILocalizationSupport>();
+            }
+            _inferenceProvider.InferenceChanged += OnInferenceChanged;
+            if (_inferenceProvider.Inferences != null)
+            {
+                OnInferenceChanged(_inferenceProvider.Inferences);
+            }
         }
 
         #region Public Functions
