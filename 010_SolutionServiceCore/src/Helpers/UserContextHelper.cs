@@ -35,7 +35,15 @@ namespace Solution.ServiceCore.Helpers
             {
                 if (_country == null)
                 {
-                    var regionInfo = new RegionInfo(CultureInfo.LCID);
+                    RegionInfo regionInfo;
+                    try
+                    {
+                        regionInfo = new RegionInfo(CultureInfo.Name);
+                    }
+                    catch (ArgumentException)
+                    {
+                        regionInfo = RegionInfo.CurrentRegion;
+                    }
                     _country = regionInfo.TwoLetterISORegionName;
                 }
                 return _country;
