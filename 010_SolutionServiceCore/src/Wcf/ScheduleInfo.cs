@@ -110,10 +110,15 @@ namespace Solution.ServiceCore.Wcf
         private readonly LoggerEx _logger = LoggerEx.Instance;
 
         /// <summary>
-        /// Static, so every instance pushes through the context captured by the most recent
-        /// service-side instance created inside a call.
+        /// Static, so it holds the context captured by the most recent service-side instance
+        /// created inside a call.
         /// </summary>
         private static OperationContext _context = null;
+
+        /// <summary>
+        /// Contexts of all connected sessions. Every instance pushes to each of them.
+        /// </summary>
+        private static readonly List<OperationContext> _contexts = new List<OperationContext>();
 
         private readonly ScheduleInfoProxy _proxy = null;
 
@@ -137,6 +142,10 @@ namespace Solution.ServiceCore.Wcf
                 if (OperationContext.Current != null)
                 {
                     _context = OperationContext.Current;
+                    lock (_contexts)
+                    {
+                        _contexts.Add(_context);
+                    }
                 }
             }
             else
@@ -188,22 +197,33 @@ namespace Solution.ServiceCore.Wcf
         }
 
         /// <summary>
-        /// Does nothing until a context has been captured. Send failures are logged and not
-        /// rethrown.
+        /// Does nothing until a context has been captured. Sends to every open session; send
+        /// failures are logged and not rethrown.
         /// </summary>
         public void SendScheduleData(ScheduleDataPacket data)
         {
-            try
+            foreach (var context in ContextsSnapshot())
             {
-                if (_context != null)
+                try
                 {
-                    var callback = _context.GetCallbackChannel<IScheduleInfoCallback>();
+                    var callback = context.GetCallbackChannel<IScheduleInfoCallback>();
                     callback.UpdateScheduleData(data);
                 }
+                catch (Exception ex)
+                {
+                    _logger.ErrorException("Unable to send schedule data to Demo Control Panel", ex);
+                }
             }
-            catch (Exception ex)
+        }
+
+        private static List<OperationContext> ContextsSnapshot()
+        {
+            lock (_contexts)
             {
-                _logger.ErrorException("Unable to send schedule data to Demo Control Panel", ex);
+                _contexts.RemoveAll(c => c.Channel.State == CommunicationState.Closed
+                    || c.Channel.State == CommunicationState.Closing
+                    || c.Channel.State == CommunicationState.Faulted);
+                return new List<OperationContext>(_contexts);
             }
         }
 
@@ -232,17 +252,17 @@ namespace Solution.ServiceCore.Wcf
         /// </summary>
         public void SendClearScheduleData()
         {
-            try
+            foreach (var context in ContextsSnapshot())
             {
-                if (_context != null)
+                try
                 {
-                    var callback = _context.GetCallbackChannel<IScheduleInfoCallback>();
+                    var callback = context.GetCallbackChannel<IScheduleInfoCallback>();
                     callback.ClearScheduleData();
                 }
-            }
-            catch (Exception ex)
-            {
-                _logger.ErrorException("Unable to send clear schedule data command to Demo Control Panel", ex);
+                catch (Exception ex)
+                {
+                    _logger.ErrorException("Unable to send clear schedule data command to Demo Control Panel", ex);
+                }
             }
         }
 
