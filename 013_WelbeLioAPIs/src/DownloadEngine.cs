@@ -30,7 +30,7 @@ namespace WelbeLio.APIs
                     {
                         ServicePointManager.ServerCertificateValidationCallback =
                        new System.Net.Security.RemoteCertificateValidationCallback(ValidateServerCertificate);
-                        result = (HttpWebRequest)HttpWebRequest.Create(address);
+                        result = (HttpWebRequest)base.GetWebRequest(address);
                         if (_lStartPos > 0)
                             result.AddRange((int)_lStartPos);
                         _lStartPos = 0;
@@ -44,6 +44,21 @@ namespace WelbeLio.APIs
                     }
                 }
                 return result;
+            }
+
+            private bool _bPartialContent = true;
+            public bool PartialContent
+            {
+                get { return _bPartialContent; }
+            }
+
+            protected override WebResponse GetWebResponse(WebRequest request, IAsyncResult result)
+            {
+                _bPartialContent = true;
+                WebResponse response = base.GetWebResponse(request, result);
+                HttpWebResponse httpResponse = response as HttpWebResponse;
+                _bPartialContent = httpResponse == null || httpResponse.StatusCode == HttpStatusCode.PartialContent;
+                return response;
             }
         }
 
@@ -176,7 +191,8 @@ namespace WelbeLio.APIs
                         {
                             _lastDownloadedFilePath = filename;
                             long lastStartPosition = GetLastDownloadedFileStartPosition();
-                            if (GetTotalSize(uri) > lastStartPosition)
+                            long totalSize = GetTotalSize(uri);
+                            if (totalSize <= 0 || totalSize > lastStartPosition)
                             {
                                 _webClient.StartPos = GetLastDownloadedFileStartPosition();
                                 resumeTempFile = filename + RESUMETEMPFILEEXTENSION;
@@ -197,6 +213,7 @@ namespace WelbeLio.APIs
                         }
 
                         _downloadBeginTime = DateTime.Now;
+                        _lastTime = DateTime.Now;
                         _timer.Enabled = true;
 
                         if (_heartbeatMs > 0)
@@ -240,7 +257,22 @@ namespace WelbeLio.APIs
                 //merge execute result with resume file.
                 bool mergeSuccess = true;
                 if (File.Exists(resumeTempFile))
-                    mergeSuccess = FileMerge(filename, resumeTempFile);
+                {
+                    if (_webClient.PartialContent)
+                        mergeSuccess = FileMerge(filename, resumeTempFile);
+                    else
+                    {
+                        try
+                        {
+                            File.Copy(resumeTempFile, filename, true);
+                            File.Delete(resumeTempFile);
+                        }
+                        catch (Exception)
+                        {
+                            mergeSuccess = false;
+                        }
+                    }
+                }
                 
                 this.RegisterEvent(false);
 
