@@ -177,10 +177,14 @@ namespace CollectPOTDataBL
         private bool StringCMP(string sourseA, string sourseB)
         {
             bool returnValue = false;
-            // Record numbers are compared as strings, so the order is ordinal and culture-based,
-            // not numeric. For example, "9" sorts after "10". Only a CompareTo result of exactly 1
-            // counts as greater.
-            if (1 == sourseA.CompareTo(sourseB))
+            // Record numbers are compared as numbers. Values that are not numbers fall back to
+            // string order, where only a CompareTo result of exactly 1 counts as greater.
+            long numA, numB;
+            if (long.TryParse(sourseA, out numA) && long.TryParse(sourseB, out numB))
+            {
+                returnValue = numA > numB;
+            }
+            else if (1 == sourseA.CompareTo(sourseB))
             {
                 returnValue = true;
             }
@@ -282,11 +286,11 @@ namespace CollectPOTDataBL
                     CollectEventDetailFromEventLog(evLogItem, out  createTime, out  recordNum);
                     // Events are skipped while their record number is above the newest shutdown,
                     // which keeps startups that have no saved shutdown yet out of this run.
-                    if (-1 != _lastNodeToCollected.CompareTo(recordNum))
+                    if (!StringCMP(recordNum, _lastNodeToCollected))
                     {
                         // The scan stops at the first record below the stored number, so it also
                         // assumes newest-first order.
-                        if (-1 == recordNum.CompareTo(_lastNodeHasCollected))
+                        if (StringCMP(_lastNodeHasCollected, recordNum))
                         {
                             break;
                         }
@@ -396,7 +400,7 @@ namespace CollectPOTDataBL
 
 					// if the number of current item is less than the last item which plugin has collected and
 					// more than the last number of current PC power-on.
-					if (-1 != _lastNodeToCollected.CompareTo(recordNum))
+					if (!StringCMP(recordNum, _lastNodeToCollected))
 					{
 						if (!StringCMP(recordNum, _lastNodeHasCollected))
 						{
