@@ -82,8 +82,7 @@ namespace Solution.Types.Helpers
                         }
                     }
 
-                    // When x is null but y is not, nothing here returns false, so a null x matches
-                    // any y.
+                    // When x is null but y is not, the values differ.
                     if (xValue != null || yValue != null)
                     {
                         // ReSharper disable PossibleNullReferenceException
@@ -94,6 +93,10 @@ namespace Solution.Types.Helpers
                             {
                                 return false;
                             }
+                        }
+                        else if (info.GetValue(x, null) == null)
+                        {
+                            return false;
                         }
                         // ReSharper restore PossibleNullReferenceException
                     }
@@ -187,14 +190,14 @@ namespace Solution.Types.Helpers
                                                         };
 
         private static string[] _worldLanguages;
+        private static string[] _twoLetterWorldLanguages;
         /// <summary>
-        /// The first call fixes the cached result, and the flag is ignored on every later call.
-        /// Calling with true first makes a later false call return two-letter codes too. Concurrent
+        /// Each form is cached separately on the first call that asks for it. Concurrent
         /// first calls may each build the list.
         /// </summary>
         public static string[] GetWorldLanguages(bool twoLetterLanguageOnly =false)
         {
-            if (null == _worldLanguages)
+            if (null == (twoLetterLanguageOnly ? _twoLetterWorldLanguages : _worldLanguages))
             {
                 var returnList = new List<string>();
 
@@ -207,10 +210,18 @@ namespace Solution.Types.Helpers
 
                 // Distinct removes cultures shared across regions. In two-letter form, en-US,
                 // en-GB and en-CA all collapse to en.
-                _worldLanguages = returnList.Distinct().ToArray();
+                var languages = returnList.Distinct().ToArray();
+                if (twoLetterLanguageOnly)
+                {
+                    _twoLetterWorldLanguages = languages;
+                }
+                else
+                {
+                    _worldLanguages = languages;
+                }
             }
 
-            return _worldLanguages;
+            return twoLetterLanguageOnly ? _twoLetterWorldLanguages : _worldLanguages;
         }
 
         /// <summary>
@@ -219,8 +230,7 @@ namespace Solution.Types.Helpers
         /// </summary>
         public static string[] GetTerraLanguages()
         {
-            // This relies on the cache holding two-letter codes. If the full names were cached
-            // first, the output mixes forms.
+            // This relies on the two-letter codes, so zh is replaced below.
             List<string> terraLanguages = GetWorldLanguages(true).ToList();
             terraLanguages = terraLanguages.Where(l => l != "zh").ToList();
             terraLanguages.Add("zh-cn");
