@@ -91,9 +91,20 @@ namespace Solution.Types.Helpers
             }
             if (!piTarget.PropertyType.IsValueType && piTarget.PropertyType != typeof(String))
             {
-                // Reference types are deep copied into the existing or new target instance, then
-                // assigned, so the target keeps its own object graph.
-                CopyObjectData(sourceValue, targetValue, "", memberAccess);
+                // Lists are refilled with the source elements. Other reference types are deep copied
+                // into the existing or new target instance, then assigned, so the target keeps its
+                // own object graph.
+                if (sourceValue is System.Collections.IList && targetValue is System.Collections.IList)
+                {
+                    var targetList = (System.Collections.IList)targetValue;
+                    targetList.Clear();
+                    foreach (var item in (System.Collections.IList)sourceValue)
+                        targetList.Add(item);
+                }
+                else
+                {
+                    CopyObjectData(sourceValue, targetValue, "", memberAccess);
+                }
                 piTarget.SetValue(target, targetValue, null);
             }
             else
@@ -105,16 +116,18 @@ namespace Solution.Types.Helpers
                 }
                 else
                 {
-                    // Mismatched value types are not assigned. This call passes the property
-                    // metadata as the source rather than the value.
-                    CopyObjectData(piTarget, target, "", memberAccess);
+                    // Values that the target type accepts, such as a nullable int for an int, are
+                    // assigned. Other mismatched value types are not assigned.
+                    if (piTarget.PropertyType.IsInstanceOfType(sourceValue))
+                        piTarget.SetValue(target, sourceValue, null);
                 }
             }
         }
 
         /// <summary>
-        /// Each element is replaced with a new instance of the target element type and filled
-        /// member by member. Element types therefore need a parameterless constructor.
+        /// Value type and string elements are copied as they are. Other elements are replaced with
+        /// a new instance of the target element type and filled member by member, so those element
+        /// types need a parameterless constructor.
         /// </summary>
         private static void CopyArray(Object source, Object target, BindingFlags memberAccess, PropertyInfo piTarget,
                                       PropertyInfo sourceField, object sourceValue)
@@ -127,6 +140,11 @@ namespace Solution.Types.Helpers
             for (int j = 0; j < arrayValue.Length; j++)
             {
                 object value = arrayValue.GetValue(j);
+                if (piTarget.PropertyType.GetElementType().IsValueType || piTarget.PropertyType.GetElementType() == typeof(String))
+                {
+                    arr.SetValue(value, j);
+                    continue;
+                }
                 object newItem = Activator.CreateInstance(piTarget.PropertyType.GetElementType());
                 CopyObjectData(value, newItem, "", memberAccess);
                 arr.SetValue(newItem, j);
