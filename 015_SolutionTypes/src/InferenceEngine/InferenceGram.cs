@@ -90,8 +90,9 @@ namespace Solution.Types.InferenceEngine
             }
 
             logger.Debug("   Comparing Agent items");
-            // Agent is not null-checked here. A null Agent throws inside the try below, gets
-            // logged, and is reported as equal.
+            // Agent is null-checked in CompareAgentData. A null Agent on one side only is
+            // reported as a difference, and any error while comparing is logged and reported
+            // as a difference.
             compareResult = CompareAgentData(x.Agent, y.Agent);
             if (compareResult != 0)
             {
@@ -105,6 +106,16 @@ namespace Solution.Types.InferenceEngine
         public static int CompareAgentData(AgentKnowledge x, AgentKnowledge y)
         {
             var logger = LoggerEx.Instance;
+
+            if ((x != null && y == null) || (x == null && y != null))
+            {
+                return 1;
+            }
+
+            if (x == null)
+            {//both null
+                return 0;
+            }
 
             try
             {
@@ -149,6 +160,7 @@ namespace Solution.Types.InferenceEngine
             catch (Exception exception)
             {
                 logger.Error(exception);
+                return 1;
             }
             return 0;
         }
