@@ -21,7 +21,7 @@ namespace Solution.Types.Time
                 DateTime tmpDT = DateTime.Parse(dtString);
                 // Ticks below one millisecond are dropped when the value is rebuilt.
                 DateTime newDT = new DateTime(tmpDT.Year, tmpDT.Month, tmpDT.Day, tmpDT.Hour, tmpDT.Minute, tmpDT.Second, tmpDT.Millisecond, System.DateTimeKind.Utc);
-                dt = newDT.ToLocalTime();
+                dt = tmpDT.Kind == System.DateTimeKind.Local ? tmpDT : newDT.ToLocalTime();
             }
             catch
             {
