@@ -37,6 +37,7 @@ namespace JalreZa.MemoryMechanicWcf
 
         public void StartAnalyze(StringDictionary options)
         {
+            _cancel = false;
             var task = Task<string>.Factory.StartNew(() =>
             {
                 try
@@ -57,6 +58,7 @@ namespace JalreZa.MemoryMechanicWcf
 
         public void StartCompaction(StringDictionary options)
         {
+            _cancel = false;
             var task = Task<string>.Factory.StartNew(() =>
             {
                 try
@@ -77,7 +79,7 @@ namespace JalreZa.MemoryMechanicWcf
 
         public void Cancel()
         {
-            // Never reset, so once cancelled, later runs report as cancelled too.
+            // Cleared again when the next analysis or compaction starts.
             _cancel = true;
         }
 
