@@ -27,6 +27,7 @@ namespace JalreZa.NetBoosterWcf
 
         public void StartOptimize(NetworkConnectionTypes type,  StringDictionary options)
         {
+            _cancel = false;
             var task = Task.Factory.StartNew(() =>
             {
                 try
@@ -45,6 +46,7 @@ namespace JalreZa.NetBoosterWcf
 
         public void StartAnalyze(NetworkConnectionTypes type, StringDictionary options)
         {
+            _cancel = false;
             var task = Task<bool>.Factory.StartNew(() =>
             {
                 try
@@ -73,7 +75,7 @@ namespace JalreZa.NetBoosterWcf
 
         public void Cancel()
         {
-            // The flag stays set, and every later GetCancel returns true.
+            // The flag stays set until the next operation starts.
             _cancel = true;
         }
 
