@@ -160,9 +160,8 @@ namespace JalreZa.ProgramAcceleratorWcf
         public bool StartOptimize(char drive, StringDictionary options)
         {
             bool ret = true;
-            // Only a running optimization blocks this, so it can start while an analysis is
-            // running.
-            if (_isOptimizing)
+            // A request made while either job is running starts nothing but still returns true.
+            if (_isAnalyzing || _isOptimizing)
             {
                 _logger.Log("Optimize already running", Category.Warning, Priority.Normal);
                 return ret;
