@@ -163,14 +163,16 @@ namespace HistoryPL.View
         }
         private void HyperlinkDelete_Click(object sender, RoutedEventArgs e)
         {
-            // The item is null when no row is selected; it is passed on as is.
+            // Nothing happens when no row is selected.
             SoftwareData _item = dgHistory.SelectedItem as SoftwareData;
-            ViewModel.PerformThirdLinkAction(_item);
+            if (_item != null)
+                ViewModel.PerformThirdLinkAction(_item);
         }
         private void HyperlinkExport_Click(object sender, RoutedEventArgs e)
         {
             SoftwareData _item = dgHistory.SelectedItem as SoftwareData;
-            ViewModel.PerformSecondLinkAction(_item);
+            if (_item != null)
+                ViewModel.PerformSecondLinkAction(_item);
         }
         void btnYes_Click(object sender, EventArgs e)
         {
@@ -215,6 +217,9 @@ namespace HistoryPL.View
         {
             // Performs an action that matches the command string
             SoftwareData _item = dgHistory.SelectedItem as SoftwareData;
+
+            if (_item == null)
+                return;
 
             switch (_item.Category)
             {
