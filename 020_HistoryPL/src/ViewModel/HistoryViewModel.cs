@@ -147,11 +147,11 @@ namespace HistoryPL.ViewModel
         /// </summary>
         private void CheckRemoveCategoryToFilter(HistoryCategory category)
         {
-            // Scans GroupedHistory, which is the filtered view, so a category with items that are
-            // only hidden by paging or the filter also counts as gone.
+            // Scans the underlying list, so a category with items that are only hidden by paging
+            // or the filter still counts as present.
             bool categoryExist = false;
 
-            foreach (SoftwareData sd in GroupedHistory)
+            foreach (SoftwareData sd in _historyList)
             {
                 if (sd.Category == category)
                 {
