@@ -979,9 +979,8 @@ namespace ContactAndSupportBL
             {
                 RuleAnalyzer ruleAnalyzer = null;
                 // Only the types "MachineID" and "Date" are recognised, and the match is
-                // case-sensitive. Any other type leaves ruleAnalyzer null, so the call below
-                // throws. The callers shown do not catch that exception, so it ends the load
-                // thread before the completion flag is set or published.
+                // case-sensitive. Any other type leaves ruleAnalyzer null, and the rule is then
+                // treated as not matching.
                 switch (ruleNode.GetAttrValue("Type"))
                 {
                     case "MachineID":
@@ -992,7 +991,7 @@ namespace ContactAndSupportBL
                         break;
                 }
 
-                runSucced = ruleAnalyzer.RunRuleAnalyzer();
+                runSucced = ruleAnalyzer != null && ruleAnalyzer.RunRuleAnalyzer();
             }
 
             return runSucced;
