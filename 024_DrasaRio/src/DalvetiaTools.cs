@@ -19,7 +19,7 @@ public class DalvetiaTools
     {
         if (index > 0 & index <= PubDeclarations.deviceCount)
         {
-            if (PubDeclarations.myDevices[index].CurrentTest.Contains("Unavailable"))
+            if (PubDeclarations.myDevices[index].CurrentTest != null && PubDeclarations.myDevices[index].CurrentTest.Contains("Unavailable"))
             {
                 return string.Empty;
             }
