@@ -278,8 +278,14 @@ namespace DrasaRio
             }
             // The link is freed once, after every device has been handled, because they all share
             // it.
+            for (i = 1; i <= PubDeclarations.deviceCount; i++)
+            {
+                if (PubDeclarations.myDevices[i].LinkNumber == link)
+                {
+                    PubDeclarations.myDevices[i].LinkNumber = -1;
+                }
+            }
             PubDeclarations.myLinks.FreeLink(ref link);
-            PubDeclarations.myDevices[i].LinkNumber = -1;
         }
         /// <summary>
         /// Same flow as AbortATADST, but for "usb" devices, which are driven through the "spti"
@@ -335,8 +341,14 @@ namespace DrasaRio
                     send_response = Conversions.ToBoolean(StxLinkCommunication.Link_Write_With_Execute(link, ref cmd));
                 }
             }
+            for (i = 1; i <= PubDeclarations.deviceCount; i++)
+            {
+                if (PubDeclarations.myDevices[i].LinkNumber == link)
+                {
+                    PubDeclarations.myDevices[i].LinkNumber = -1;
+                }
+            }
             PubDeclarations.myLinks.FreeLink(ref link);
-            PubDeclarations.myDevices[i].LinkNumber = -1;
         }
         /// <summary>
         /// Sends a SCSI CDB to each busy "spti" device whose current test contains "DST", with
@@ -391,8 +403,14 @@ namespace DrasaRio
                     send_response = Conversions.ToBoolean(StxLinkCommunication.Link_Write_With_Execute(link, ref cmd));
                 }
             }
+            for (i = 1; i <= PubDeclarations.deviceCount; i++)
+            {
+                if (PubDeclarations.myDevices[i].LinkNumber == link)
+                {
+                    PubDeclarations.myDevices[i].LinkNumber = -1;
+                }
+            }
             PubDeclarations.myLinks.FreeLink(ref link);
-            PubDeclarations.myDevices[i].LinkNumber = -1;
         }
         /// <summary>
         /// Appends the ATA identify fields to the log as one "Name: value" line each, adding a
