@@ -13,7 +13,7 @@ namespace DrasaRio
 
 		/// <summary>
 		/// Returns a boxed bool. An empty model number gives false, and a one-character model
-		/// number makes Substring(0, 2) throw.
+		/// number is checked only for the other markers.
 		/// </summary>
 		public object IsDalvetiaModelNum()
 		{
@@ -24,7 +24,7 @@ namespace DrasaRio
 			{
 
 				// Check to see if model number if valid
-				if ((string.Compare(moddelNumberCaps.Substring(0, 2), "ST") == 0 || moddelNumberCaps.Contains("DALVETIA") == true))
+				if (((moddelNumberCaps.Length >= 2 && string.Compare(moddelNumberCaps.Substring(0, 2), "ST") == 0) || moddelNumberCaps.Contains("DALVETIA") == true))
 				{
 					validstatus = true;
 				}
