@@ -33,7 +33,7 @@ namespace DrasaRio
 
 		/// <summary>
 		/// Returns either the code string or the int RMA_VC_RET_INVALID_SN_STRING. If any parameter
-		/// check fails, the field comes back unchanged.
+		/// check fails, the int error flags come back instead.
 		/// </summary>
 		public object GetRMAValidationCode(string serialNumber, byte testType, byte testResult, byte testSoftware, byte testLength)
 		{
@@ -79,6 +79,10 @@ namespace DrasaRio
 
 
 			// Any nonzero flag skips generation.
+			if ((ulong)errorcodes != 0)
+			{
+				return (int)errorcodes;
+			}
 			if ((ulong)errorcodes == 0)
 			{
 				serialNumber.Trim();
