@@ -53,7 +53,7 @@ namespace DrasaRio
 
 		/// <summary>
 		/// Returns a boxed slot index, or -1 when all 20 slots are taken. The first pass restarts
-		/// missing engines and engines that report IsValid false.
+		/// missing engines and free engines that report IsValid false.
 		/// </summary>
 		public object GetAvailableLink()
 		{
@@ -64,7 +64,7 @@ namespace DrasaRio
 				{
 					this.StartLink(this.i);
 				}
-				else if (Operators.ConditionalCompareObjectEqual(NewLateBinding.LateGet(this.LinkHandle[this.i], null, "IsValid", new object[0], null, null, null), false, false))
+				else if (this.inUse[this.i] == false && Operators.ConditionalCompareObjectEqual(NewLateBinding.LateGet(this.LinkHandle[this.i], null, "IsValid", new object[0], null, null, null), false, false))
 				{
 					this.StartLink(this.i);
 				}
