@@ -1031,17 +1031,17 @@ namespace DrasaRio
 				}
 				else if (fileVersion.Major == webMajorVersion)
 				{
-					if (fileVersion.MajorRevision < webMicroVersion)
+					if (fileVersion.Minor < webMinorVersion)
 					{
 						isSTResultReady = true;
 					}
-					else if (fileVersion.MajorRevision == webMicroVersion)
+					else if (fileVersion.Minor == webMinorVersion)
                     {
-						if (fileVersion.Minor < webMinorVersion)
+						if (fileVersion.Build < webMicroVersion)
 						{
 							isSTResultReady = true;
 						}
-						else if (fileVersion.Minor == webMinorVersion)
+						else if (fileVersion.Build == webMicroVersion)
 						{
 							if (fileVersion.MinorRevision < webRevisionVersion)
 							{
