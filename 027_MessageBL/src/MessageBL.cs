@@ -448,10 +448,10 @@ namespace MessageBL
             {
                 WelbeLio.App.AppCore.UIDispatcher.Invoke((Action)delegate()
                 {
-                    // Counts every entry in the important list other than tips summaries,
-                    // including the placeholder. The count is taken on the UI thread, where the
+                    // Counts unread entries in the important list other than tips summaries; the
+                    // placeholder is marked read. The count is taken on the UI thread, where the
                     // list is changed.
-                    count = _workingSet.Where(m => m.MessageType != WelbeLio.APIs.MessageType.TipsAndTricks).Count();
+                    count = _workingSet.Where(m => m.MessageType != WelbeLio.APIs.MessageType.TipsAndTricks && !m.Read).Count();
                 });
             }
             catch
