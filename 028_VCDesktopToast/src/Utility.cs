@@ -139,6 +139,7 @@ namespace VCDesktopToast
                     pro.Start();
                     if (wait)
                     {
+                        pro.StandardOutput.ReadToEnd();
                         pro.WaitForExit();
                         if (pro.ExitCode != 0)
                         {
@@ -180,6 +181,7 @@ namespace VCDesktopToast
                     pro.Start();
                     if (wait)
                     {
+                        pro.StandardOutput.ReadToEnd();
                         pro.WaitForExit();
                     }
                 }
