@@ -290,11 +290,15 @@ namespace CommonPluginBL
                 // EXECLLENT.
                 batteryHealth = Convert.ToDouble(GetFullChargedCapacity(instanceName)) / Convert.ToDouble(GetDesignedCapacity(instanceName));
                 //In some models of PELVOVAN, first time calibrate Battery, Fully-charged capacity is a little bit > Designed Capacity.
-                if (batteryHealth > 1)
+                if (double.IsInfinity(batteryHealth))
+                {
+                    retVal = HighPrivilegeCommonFunc.BatterHealthStatusEnum.END_OF_LIFE;
+                }
+                else if (batteryHealth > 1)
                 {
                     // Any excess over 1 counts, however small: 50100 / 50000 = 1.002 is reported
-                    // as END_OF_LIFE.
-                    retVal = HighPrivilegeCommonFunc.BatterHealthStatusEnum.END_OF_LIFE;
+                    // as EXECLLENT.
+                    retVal = HighPrivilegeCommonFunc.BatterHealthStatusEnum.EXECLLENT;
                 }
                 else if (batteryHealth >= BATTERY_HEALTH_STATUS_EXECLLENT)
                 {
