@@ -94,8 +94,10 @@ namespace CommonPluginBL
                         {
                             XmlReader xmlRead = XmlReader.Create(reader);
                     
-                            while (xmlRead.Read())
+                            bool advanced = false;
+                            while (advanced || xmlRead.Read())
                             {
+                                advanced = false;
                                 if ((xmlRead.NodeType == XmlNodeType.Element) && (xmlRead.Name == XML_ELEMENT_FEATURES))
                                 {
                                     flag = true;
@@ -114,6 +116,7 @@ namespace CommonPluginBL
                                     // ReadInnerXml returns markup, so an element with nested
                                     // children never equals "true".
                                     string innerText = xmlRead.ReadInnerXml();
+                                    advanced = true;
                                     if (!string.IsNullOrEmpty(key) && !string.IsNullOrEmpty(innerText))
                                     {
                                         if (innerText.ToLowerInvariant() == "true")
