@@ -131,6 +131,8 @@ namespace VU5Update
         /// </summary>
         public void VUUnInitialize()
         {
+            m_bVU5Available = false;
+
             FreeLibrary(m_hSSUModule);
 
             m_hSSUModule = IntPtr.Zero;
