@@ -139,9 +139,9 @@ namespace ContactAndSupportPL.View
 
 		private void Button_Click(object sender, RoutedEventArgs e)
 		{
-			// Uses the grid's selected row, not the row holding the clicked button. This is null
-			// when nothing is selected or the item is not a Contact, and that null is passed on.
-			Contact selectedContact = DataGrid_Standard.SelectedItem as Contact;
+			// Uses the row holding the clicked button, not the grid's selected row. This is null
+			// when the item is not a Contact, and that null is passed on.
+			Contact selectedContact = ((FrameworkElement)sender).DataContext as Contact;
 			this.ViewModel.ExecuteContactAction(selectedContact);
 		}
 
