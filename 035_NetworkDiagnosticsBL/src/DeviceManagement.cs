@@ -190,9 +190,9 @@ namespace NetworkDiagnosticsBL
                                                                      null,
                                                                      IntPtr.Zero,
                                                                      SetupAPIWrapper.DIGCF_PRESENT);
-                // ToInt32 compares against INVALID_HANDLE_VALUE. On a 64-bit process it throws for
-                // handles that don't fit in 32 bits, and the catch then reports false.
-                if (hDevInfo.ToInt32() == -1)
+                // ToInt64 compares against INVALID_HANDLE_VALUE. It works for handles of either
+                // pointer size.
+                if (hDevInfo.ToInt64() == -1)
                 {
                     return bEnabled;
                 }
@@ -208,11 +208,9 @@ namespace NetworkDiagnosticsBL
                 UInt32 i;
                 for (i = 0; SetupAPIWrapper.SetupDiEnumDeviceInfo(hDevInfo, i, devInfoData); i++)
                 {
-                    // The loop spins until the registry property read succeeds, with no retry
-                    // limit. A device whose property can never be read keeps the thread here
-                    // indefinitely.
-                    while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                        hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) ;
+                    // A device whose registry property cannot be read is skipped.
+                    if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                        hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) continue;
 
                     // The first device whose description contains deviceName, ignoring case,
                     // decides the result. Later matches are never examined.
@@ -264,7 +262,7 @@ namespace NetworkDiagnosticsBL
                                                                      null,
                                                                      IntPtr.Zero,
                                                                      SetupAPIWrapper.DIGCF_PRESENT);
-                if (hDevInfo.ToInt32() == -1)
+                if (hDevInfo.ToInt64() == -1)
                 {
                     return bSuccess;
                 }
@@ -280,8 +278,8 @@ namespace NetworkDiagnosticsBL
                 UInt32 i;
                 for (i = 0; SetupAPIWrapper.SetupDiEnumDeviceInfo(hDevInfo, i, devInfoData); i++)
                 {
-                    while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                        hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) ;
+                    if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                        hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) continue;
 
                     // Only the first device whose description contains deviceName is enabled or
                     // disabled.
@@ -310,13 +308,13 @@ namespace NetworkDiagnosticsBL
         public DeviceInfo[] GetDeviceInfo()
         {
             List<DeviceInfo> ListDev = new List<DeviceInfo>();
-            // LAN and WLAN entries come first, then WWAN entries. A WWAN adapter also appears in
-            // the first list, classed as WLAN, because that list takes every present net-class
-            // device.
+            // LAN and WLAN entries come first, then WWAN entries. The first list takes every
+            // present net-class device, so entries also reported as WWAN are skipped there.
             DeviceInfo[] LANandWLANDev = LANandWLANDevList;
             DeviceInfo[] WWANDev = WWANDevList;
             foreach (DeviceInfo info in LANandWLANDev)
             {
+                if (WWANDev.Any(w => w.strDes == info.strDes)) continue;
                 ListDev.Add(info);
             }
             foreach (DeviceInfo info in WWANDev)
@@ -1097,7 +1095,7 @@ namespace NetworkDiagnosticsBL
                                                                      null,
                                                                      IntPtr.Zero,
                                                                      SetupAPIWrapper.DIGCF_PRESENT);
-                    if (hDevInfo.ToInt32() == -1)
+                    if (hDevInfo.ToInt64() == -1)
                     {
                         return DevList.ToArray();
                     }
@@ -1117,13 +1115,13 @@ namespace NetworkDiagnosticsBL
                     UInt32 i;
                     for (i = 0; SetupAPIWrapper.SetupDiEnumDeviceInfo(hDevInfo, i, devInfoData); i++)
                     {
-                        while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                            hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) ;
+                        if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                            hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) continue;
 
-                        while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_HARDWAREID, 0, hardwareIDStrSB, 1000, IntPtr.Zero)) ;
-                        while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_CLASSGUID, 0, GUIDStrSB, 1000, IntPtr.Zero)) ;
+                        if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_HARDWAREID, 0, hardwareIDStrSB, 1000, IntPtr.Zero)) continue;
+                        if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_CLASSGUID, 0, GUIDStrSB, 1000, IntPtr.Zero)) continue;
 
                         DeviceInfo info = new DeviceInfo();
                         info.strDes = strSB.ToString();
@@ -1185,7 +1183,7 @@ namespace NetworkDiagnosticsBL
                                                                      null,
                                                                      IntPtr.Zero,
                                                                      SetupAPIWrapper.DIGCF_PRESENT);
-                    if (hDevInfo.ToInt32() == -1)
+                    if (hDevInfo.ToInt64() == -1)
                     {
                         return DevList.ToArray();
                     }
@@ -1204,10 +1202,10 @@ namespace NetworkDiagnosticsBL
                     UInt32 i;
                     for (i = 0; SetupAPIWrapper.SetupDiEnumDeviceInfo(hDevInfo, i, devInfoData); i++)
                     {
-                        while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                            hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) ;
-                        while (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
-                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_CLASSGUID, 0, GUIDStrSB, 1000, IntPtr.Zero)) ;
+                        if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                            hDevInfo, devInfoData, 0, 0, strSB, 1000, IntPtr.Zero)) continue;
+                        if (!SetupAPIWrapper.SetupDiGetDeviceRegistryProperty(
+                            hDevInfo, devInfoData, SetupAPIWrapper.SPDRP_CLASSGUID, 0, GUIDStrSB, 1000, IntPtr.Zero)) continue;
 
                         // Matching is a case-insensitive substring test of the friendly
                         // description. At most one entry is added per device, because of the break
