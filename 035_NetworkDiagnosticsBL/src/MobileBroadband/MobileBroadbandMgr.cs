@@ -251,12 +251,12 @@ namespace NetworkDiagnosticsBL.MobileBroadband
                 {
                     for (int i = 0; i < telephoneNumbers.Length; i++)
                     {
-                        // Substring throws for numbers shorter than 2 or 3 characters. Example:
+                        // Numbers of any length are compared by prefix only. Example:
                         // "+1425..." fails both prefix checks and marks the device activated;
                         // "0012..." and "+0012..." are skipped.
-                        if ("00" != (telephoneNumbers.GetValue(i)).ToString().Substring(0, 2))
+                        if (!(telephoneNumbers.GetValue(i)).ToString().StartsWith("00", StringComparison.Ordinal))
                         {
-                            if ("+00" != (telephoneNumbers.GetValue(i)).ToString().Substring(0, 3))
+                            if (!(telephoneNumbers.GetValue(i)).ToString().StartsWith("+00", StringComparison.Ordinal))
                             {
                                 bRet = true;
                                 break;
