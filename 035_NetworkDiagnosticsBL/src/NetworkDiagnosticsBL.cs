@@ -1001,6 +1001,7 @@ namespace NetworkDiagnosticsBL
         public long AutoFixNetworkIssues()
         {
             long ret = ErrorCode.ConnectToInternetFailed;
+            bool bLocked = false;
             try
             {
                 //try to lock resource for network fix tasks
@@ -1008,6 +1009,7 @@ namespace NetworkDiagnosticsBL
                 {
                     return ret;
                 }
+                bLocked = true;
 
                 // Start DHCP service and DNS service
                 ret = StartDHCPAndDNS();
@@ -1086,7 +1088,7 @@ namespace NetworkDiagnosticsBL
             finally
             {
                 //if lock be grant and not be released release the resource
-                if (AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
+                if (bLocked && AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
                 {
                     AppCore.StateManager.ReleaseLock(LockType.RepairActionRelated);
                 }
@@ -1236,6 +1238,7 @@ namespace NetworkDiagnosticsBL
         public long AutoFixLAN()
         {
             long ret = ErrorCode.ConnectToInternetFailed;
+            bool bLocked = false;
 
             try
             {
@@ -1244,6 +1247,7 @@ namespace NetworkDiagnosticsBL
                 {
                     return ret;
                 }
+                bLocked = true;
 
                 // Start DHCP service and DNS service
                 ret = StartDHCPAndDNS();
@@ -1336,7 +1340,7 @@ namespace NetworkDiagnosticsBL
             finally
             {
                 //if lock be grant and not be released release the resource
-                if (AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
+                if (bLocked && AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
                 {
                     AppCore.StateManager.ReleaseLock(LockType.RepairActionRelated);
                 }
@@ -1568,12 +1572,14 @@ namespace NetworkDiagnosticsBL
         public long AutoFixWLAN()
         {
             long ret = ErrorCode.ConnectToInternetFailed;
+            bool bLocked = false;
             try
             {
                 if (!AppCore.StateManager.RequestLock(this, LockType.RepairActionRelated))
                 {
                     return ret;
                 }
+                bLocked = true;
 
                 // Returns failure when a wireless kill state is reported, because software steps
                 // cannot bring the radio up.
@@ -1664,7 +1670,7 @@ namespace NetworkDiagnosticsBL
             finally
             {
                 //if lock be grant and not be released release the resource
-                if (AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
+                if (bLocked && AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
                 {
                     AppCore.StateManager.ReleaseLock(LockType.RepairActionRelated);
                 }
@@ -1934,6 +1940,7 @@ namespace NetworkDiagnosticsBL
         public long AutoFixWWAN()
         {
             long ret = ErrorCode.ConnectToInternetFailed;
+            bool bLocked = false;
 
             try
             {
@@ -1942,6 +1949,7 @@ namespace NetworkDiagnosticsBL
                 {
                     return ret;
                 }
+                bLocked = true;
 
                 if (IsWirelessFunctionsOff())
                 {
@@ -2057,13 +2065,17 @@ namespace NetworkDiagnosticsBL
                 {
                     //could not connect to the network
                     ret = ErrorCode.ConnectToWWANNetworkFailed;
+                    if (bProxyDisabled)
+                    {
+                        RecoverProxySettings();
+                    }
                 }
             }
             catch { }
             finally
             {
                 //if lock be grant and not be released release the resource
-                if (AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
+                if (bLocked && AppCore.StateManager.IsLocked(LockType.RepairActionRelated))
                 {
                     AppCore.StateManager.ReleaseLock(LockType.RepairActionRelated);
                 }
