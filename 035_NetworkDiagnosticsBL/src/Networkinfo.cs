@@ -109,6 +109,7 @@ namespace NetworkDiagnosticsBL
                         // does not depend on the native buffer afterwards.
                         wlanRadioState = (NativeWiFiAPIWrapper.WLAN_RADIO_STATE)Marshal.PtrToStructure(resultDataPointer,
                                                     typeof(NativeWiFiAPIWrapper.WLAN_RADIO_STATE));
+                        NativeWiFiAPIWrapper.WlanFreeMemory(resultDataPointer);
                         retValue = true;
                     }
                 }
