@@ -161,6 +161,10 @@ namespace NetworkDiagnosticsBL.RegistryMgr
         // registration. The loop ends when _notifyThread is cleared or an exception occurs.
         while (IsMonitoring)
         {
+          if (IntPtr.Zero != _monitorKey)
+          {
+            RegCloseKey(_monitorKey);
+          }
           RegOpenKey(new IntPtr((int)_regRootKey), this._regSubKey, out _monitorKey);
           // Asynchronous mode returns at once and signals the auto-reset event on the next change.
           // WaitOne then blocks until it fires and resets it.
@@ -191,6 +195,9 @@ namespace NetworkDiagnosticsBL.RegistryMgr
             RegChangeHandle(this, args);
           }
         }
+      }
+      catch (ThreadAbortException)
+      {
       }
       catch (Exception ex)
       {
