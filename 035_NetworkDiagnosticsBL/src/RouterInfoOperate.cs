@@ -86,7 +86,7 @@ namespace NetworkDiagnosticsBL
 
         foreach (IUPnPDevice device in foundDeviceCollection)
         {
-          if (device.PresentationURL.ToLowerInvariant().Trim() == @"http://" + item.IpAddress + @"/")
+          if (device.PresentationURL != null && device.PresentationURL.ToLowerInvariant().Trim() == @"http://" + item.IpAddress + @"/")
           {
             item.Manufacturer = device.ManufacturerName;
             item.ManufacturerURL = device.ManufacturerURL;
