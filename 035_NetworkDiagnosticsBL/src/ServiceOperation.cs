@@ -98,8 +98,8 @@ namespace NetworkDiagnosticsBL
     }
 
     /// <summary>
-    /// Starts only from Stopped, so any pending state returns false. WaitForStatus has no timeout
-    /// and can block indefinitely.
+    /// Starts only from Stopped, so any pending state returns false. Waits up to 30 seconds for
+    /// Running; a service that stops again or takes longer returns false.
     /// </summary>
     public static bool StartService(String serviceName)
     {
@@ -111,9 +111,9 @@ namespace NetworkDiagnosticsBL
         if (ServiceControllerStatus.Stopped == serviceController.Status)
         {
           serviceController.Start();
-          serviceController.WaitForStatus(ServiceControllerStatus.Running);
+          serviceController.WaitForStatus(ServiceControllerStatus.Running, TimeSpan.FromSeconds(30));
           serviceController.Refresh();
-          rtn = true;
+          rtn = ServiceControllerStatus.Running == serviceController.Status;
         }
       }
       catch
