@@ -178,6 +178,10 @@ namespace MiteVelUpdateBL
             catch
             {
                 bStatus = false;
+                if (_eventHandleNet != null)
+                {
+                    _eventHandleNet.Set();
+                }
             }
             return bStatus;
         }	// Function GetAvailableSelfUpdate
