@@ -282,7 +282,7 @@ namespace MiteVelUpdateBL
                     {
                         // Matching is by element name anywhere in the document; a later duplicate
                         // overrides an earlier one.
-                        if (xmlReader.Name == MITEVEL_UPDATES)
+                        if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == MITEVEL_UPDATES)
                         {
                             // An element with no value attribute counts as false, unlike a missing
                             // element which keeps the true default.
@@ -290,7 +290,7 @@ namespace MiteVelUpdateBL
                             configSetting.MiteVelUpdates = Boolean.Parse(temp);
                         }
 
-                        if (xmlReader.Name == ENABLE_SELF_UPDATE)
+                        if (xmlReader.NodeType == XmlNodeType.Element && xmlReader.Name == ENABLE_SELF_UPDATE)
                         {
                             temp = xmlReader[VAULE] ?? Boolean.FalseString;
                             configSetting.EnableSelfUpdate = Boolean.Parse(temp);
