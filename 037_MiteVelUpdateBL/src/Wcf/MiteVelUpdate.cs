@@ -134,6 +134,17 @@ namespace MiteVelUpdateBL.Wcf
                         // caller never sees it.
                         bRet = 6;
 
+                        // Cleanup errors are dropped; a throw from this catch would end the process.
+                        try
+                        {
+                            EndProgressBar();
+                            RestoreSystemTrayIcons();
+                            _updateEvent.NotifyUpdateCompleteEvent();
+                        }
+                        catch
+                        {
+                        }
+
                         if (AppCore.StateManager.IsLocked(LockType.SelfUpdate))
                         {
                             AppCore.StateManager.ReleaseLock(LockType.SelfUpdate);
