@@ -47,7 +47,7 @@ namespace ManageUSBDeviceBL
             return new Dictionary<string, string>()
             {
                 {"72631e54-78a4-11d0-bcf7-00aa00b7b32a", "Battery Devices"},
-                {"53D29EF7-377C-4D14-864B-EB3A85769359", "Biometric Device"},
+                {"53d29ef7-377c-4d14-864b-eb3a85769359", "Biometric Device"},
                 {"e0cbf06c-cd8b-4647-bb8a-263b43f0f974", "Bluetooth Devices"},
                 {"4d36e965-e325-11ce-bfc1-08002be10318", "CD-ROM Drives"},
                 {"4d36e967-e325-11ce-bfc1-08002be10318", "Disk Drives"},
@@ -58,7 +58,7 @@ namespace ManageUSBDeviceBL
                 {"745a17a0-74d3-11d0-b6fe-00a0c90f57da", "Human Interface Devices (HID)"},
                 {"48721b56-6795-11d2-b1a8-0080c72e74a2", "IEEE 1284.4 Devices"},
                 {"49ce6ac8-6f86-11d2-b1e5-0080c72e74a2", "IEEE 1284.4 Print Functions"},
-                {"7ebefbc0-3200-11d2-b4c2-00a0C9697d07", "IEEE 1394 Devices That Support the 61883 Protocol"},
+                {"7ebefbc0-3200-11d2-b4c2-00a0c9697d07", "IEEE 1394 Devices That Support the 61883 Protocol"},
                 {"c06ff265-ae09-48f0-812c-16753d7cba83", "IEEE 1394 Devices That Support the AVC Protocol"},
                 {"d48179be-ec20-11d1-b6b8-00c04fa372a7", "IEEE 1394 Devices That Support the SBP2 Protocol"},
                 {"6bdd1fc1-810f-11d0-bec7-08002be2092f", "IEEE 1394 Host Bus Controller"},
