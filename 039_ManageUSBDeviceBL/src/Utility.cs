@@ -256,6 +256,7 @@ namespace ManageUSBDeviceBL
                                 // throws, the file is kept and reported again on the next run.
                                 File.Delete(_deviceListPathName);
                                 CreatDeviceInfoFile();
+                                DeviceInfoInXMLList = null;
                             }
                         }
                     }
@@ -362,7 +363,7 @@ namespace ManageUSBDeviceBL
                             CreatXperiaDeviceInfoFile();
                         }
                         XMLWrapper xmlWrapper = new XMLWrapper();
-                        if (LoadFile(xmlWrapper, _deviceXperiaListPathName) || null != xmlWrapper)
+                        if (LoadFile(xmlWrapper, _deviceXperiaListPathName) && null != xmlWrapper)
                         {
                             if (null == DeviceXperiaInfoInXMLList)
                             {
