@@ -23,8 +23,8 @@ namespace NotificationBL
             // service host process; other hosts just mark the module initialized.
             if (AppCore.HostProcess == VCHostProcess.ServiceDaemon)
             {
-                // Any failure while opening or registering the host is swallowed, so the plugin
-                // still reports itself as initialized.
+                // Any failure while opening or registering the host is logged and not rethrown, so
+                // the plugin still reports itself as initialized.
                 try
                 {
                     // Resolved before the host opens so the business instance exists when the
@@ -34,7 +34,10 @@ namespace NotificationBL
                     notificationHost.Open();
                     AppCore.WcfHosts.RegisterHost(Constants.PLUGIN_NAME, notificationHost);
                 }
-                catch { }
+                catch (System.Exception ex)
+                {
+                    System.Diagnostics.Trace.TraceError("Notification host could not be opened or registered: {0}", ex);
+                }
             }
         }
 
