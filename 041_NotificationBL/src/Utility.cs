@@ -93,12 +93,13 @@ namespace NotificationBL
                     info.CreateNoWindow = true;
                     info.WindowStyle = ProcessWindowStyle.Normal;
                     launcher.StartInfo = info;
-                    // Standard output is redirected but never read; a child that writes a lot
-                    // could block if wait is true.
+                    // Standard output is redirected and drained while waiting, so a child that
+                    // writes a lot does not block.
                     launcher.Start();
 
                     if (wait)
                     {
+                        launcher.StandardOutput.ReadToEnd();
                         launcher.WaitForExit();
                         if (launcher.ExitCode != 0)
                         {
