@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel.Composition;
 using WelbeLio.Plugins;
 using WelbeLio.App;
@@ -44,21 +45,42 @@ namespace PremiumToolsBL
 
         private void StartVCAdminTalneniaHosts()
         {
-            // Each host is opened before it is registered, so an Open failure leaves that host and
-            // all later ones unregistered and ends this thread.
-            var programAcceleratorHost = new ProgramAcceleratorWcf.ProgramAcceleratorHost();
-            programAcceleratorHost.Open();
-            AppCore.WcfHosts.RegisterHost("ProgramOptimizer", programAcceleratorHost);
+            // Each host is opened before it is registered, so an Open failure leaves that host
+            // unregistered; the failure is logged and the later hosts are still started.
+            try
+            {
+                var programAcceleratorHost = new ProgramAcceleratorWcf.ProgramAcceleratorHost();
+                programAcceleratorHost.Open();
+                AppCore.WcfHosts.RegisterHost("ProgramOptimizer", programAcceleratorHost);
+            }
+            catch (Exception ex)
+            {
+                LogHostFailure("ProgramOptimizer", ex);
+            }
 
-            var memoryMechanicHost = new MemoryMechanicWcf.MemoryMechanicHost();
-            memoryMechanicHost.Open();
-            AppCore.WcfHosts.RegisterHost("MemoryOptimizer", memoryMechanicHost);
+            try
+            {
+                var memoryMechanicHost = new MemoryMechanicWcf.MemoryMechanicHost();
+                memoryMechanicHost.Open();
+                AppCore.WcfHosts.RegisterHost("MemoryOptimizer", memoryMechanicHost);
+            }
+            catch (Exception ex)
+            {
+                LogHostFailure("MemoryOptimizer", ex);
+            }
 
-            var netBoosterHost = new NetBoosterWcf.NetBoosterHost();
-            netBoosterHost.Open();
-            AppCore.WcfHosts.RegisterHost("NetworkOptimizer", netBoosterHost);
+            try
+            {
+                var netBoosterHost = new NetBoosterWcf.NetBoosterHost();
+                netBoosterHost.Open();
+                AppCore.WcfHosts.RegisterHost("NetworkOptimizer", netBoosterHost);
+            }
+            catch (Exception ex)
+            {
+                LogHostFailure("NetworkOptimizer", ex);
+            }
 
-            // These log lines run only after all three hosts opened, and their order differs from
+            // These log lines run after all three hosts were attempted, and their order differs from
             // the registration order.
             AppCore.ApplicationService.GetInstanceOf<ILogger>().Log("registered NetworkOptimizer", 
                 Category.Debug, Priority.Medium);
@@ -66,6 +88,18 @@ namespace PremiumToolsBL
                 Category.Debug, Priority.Medium);
             AppCore.ApplicationService.GetInstanceOf<ILogger>().Log("registered ProgramOptimizer", 
                 Category.Debug, Priority.Medium);
+        }
+
+        private static void LogHostFailure(string name, Exception ex)
+        {
+            try
+            {
+                AppCore.ApplicationService.GetInstanceOf<ILogger>().Log("failed to start " + name + ": " + ex,
+                    Category.Debug, Priority.Medium);
+            }
+            catch (Exception)
+            {
+            }
         }
 
         public void ConfigureLocalization() { }
