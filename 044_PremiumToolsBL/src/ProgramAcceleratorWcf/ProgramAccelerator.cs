@@ -54,7 +54,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
         /// Returns an opened proxy to the admin service, or null when the service cannot be
         /// reached. The UI culture is pushed before connecting. Every call builds a fresh proxy
         /// only when the current one is closed, closing or faulted. Any exception clears _proxy,
-        /// which also switches callers to the _impl branch.
+        /// so the next call builds a fresh proxy.
         /// </summary>
         ProgramAcceleratorProxy VCAdminProgramAcceleratorProxy
         {
@@ -157,8 +157,8 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
 
         public bool IsOptimizing()
         {
-            // A null _proxy means this instance is in the admin process, so calls go to _impl.
-            if (_proxy == null)
+            // A non-null _impl means this instance is in the admin process, so calls go to _impl.
+            if (_impl != null)
                 return _impl.IsOptimizing();
 
             bool result = false;
@@ -169,7 +169,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
 
         public string GetCurrentDrive()
         {
-            if (_proxy == null)
+            if (_impl != null)
                 return _impl.GetCurrentDrive();
 
             string result = string.Empty;
@@ -190,7 +190,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
         {
             bool result = false;
 
-            if (_proxy == null)
+            if (_impl != null)
             {
                 result = _impl.StartAnalyze(drive, options);
             }
@@ -205,7 +205,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
         public bool StartOptimize(char drive, StringDictionary options)
         {
             bool result = false;
-            if (_proxy == null)
+            if (_impl != null)
             {
                 result = _impl.StartOptimize(drive, options);
             }
@@ -219,7 +219,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
 
         public void Cancel()
         {
-            if (_proxy == null)
+            if (_impl != null)
             {
                 _impl.Cancel();
             }
@@ -237,7 +237,7 @@ namespace PremiumToolsBL.ProgramAcceleratorWcf
 
         public bool IsAnalyzing()
         {
-            if (_proxy == null)
+            if (_impl != null)
                 return _impl.IsAnalyzing();
 
             bool result = false;
