@@ -115,8 +115,10 @@ namespace Solution.Updater.Harness
             {
                 if ( Logger != null ) Logger.ErrorException( "Plugin initialization failed.", ex );
             }
-
-            pluginsLoadedHandle.Set();
+            finally
+            {
+                pluginsLoadedHandle.Set();
+            }
         }
 
         private void ComposePlugin( AggregateCatalog aggregateCatalog )
