@@ -75,6 +75,11 @@ namespace Solution.Updater
                             }
                         }
                     }
+                    else
+                    {
+                        // Deleted xml file when it cannot be read, so it is recreated on the next check
+                        ExceptionFunction(filePathName);
+                    }
                 }
                 else
                 {
