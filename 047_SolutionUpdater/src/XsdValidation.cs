@@ -25,7 +25,7 @@ namespace Solution.Updater
                 {
                     var settings = new XmlReaderSettings();
 
-                    settings.Schemas.Add(String.Empty, xsdFile);
+                    settings.Schemas.Add(null, xsdFile);
                     settings.ValidationType = ValidationType.Schema;
 
                     settings.ValidationEventHandler += XsdSettingsValidationEventHandler;
@@ -39,6 +39,7 @@ namespace Solution.Updater
             }
             catch
             {
+                _isValid = false;
             }
 
             return _isValid;
