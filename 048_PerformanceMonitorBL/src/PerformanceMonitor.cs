@@ -58,8 +58,8 @@ namespace PerformanceMonitorBL
         private string _formattedDateTime = null;
 
         /// <summary>
-        /// Computed once from _currentDateTime on first read. A later change to _currentDateTime
-        /// does not change the stored string.
+        /// Computed from _currentDateTime on first read and kept until _formattedDateTime is
+        /// cleared, which CollectSinglePerfLogs does whenever it sets a new date.
         /// </summary>
         private string FormattedDateTime
         {
@@ -89,6 +89,8 @@ namespace PerformanceMonitorBL
             }
             _xmlReport = new XMLWrapper();
             _xmlReport.Tag = "Performance";
+            _diagnostics100Events = null;
+            _diagnostics200Events = null;
 
             LoadIgnoreList();
         }
@@ -1095,9 +1097,8 @@ namespace PerformanceMonitorBL
                         break;
                     case QueryType.Diagnostic100:
                         query = string.Format(DiagnosticsQuery, 100);
-                        // Only the two diagnostic queries are cached. Because the part is Shared,
-                        // the cached text lasts for the life of the instance, and later calls do
-                        // not re-query the log.
+                        // Only the two diagnostic queries are cached. The cached text lasts until
+                        // the next Initialize call, and calls in between do not re-query the log.
                         events = _diagnostics100Events;
                         break;
                     case QueryType.Diagnostic200:
@@ -1259,6 +1260,7 @@ namespace PerformanceMonitorBL
                     // Setting the date before Initialize means the report and every window are
                     // based on the caller's date rather than construction time.
                     _currentDateTime = currentDateTime;
+                    _formattedDateTime = null;
                     Initialize();
                     CreateWeeklyPerfReport();
                 }
@@ -1294,10 +1296,10 @@ namespace PerformanceMonitorBL
                 string args = string.Empty;
                 // The placeholder takes the task name inside the scheduler folder path. A name
                 // containing a quote would break the argument string.
-                string enableFormat= taskExe+ " /change /TN \"Sony Corporation\\VAIO Care\\{0}\" /enable";
-                string runFormat= taskExe+ " /run /TN \"Sony Corporation\\VAIO Care\\{0}\"";
-                string disableFormat= taskExe+ " /change /TN \"Sony Corporation\\VAIO Care\\{0}\" /disable";
-                string endFormat= taskExe+ " /end /TN \"Sony Corporation\\VAIO Care\\{0}\"";
+                string enableFormat= " /change /TN \"Sony Corporation\\VAIO Care\\{0}\" /enable";
+                string runFormat= " /run /TN \"Sony Corporation\\VAIO Care\\{0}\"";
+                string disableFormat= " /change /TN \"Sony Corporation\\VAIO Care\\{0}\" /disable";
+                string endFormat= " /end /TN \"Sony Corporation\\VAIO Care\\{0}\"";
 
                 if (onOrOff)
                 {
