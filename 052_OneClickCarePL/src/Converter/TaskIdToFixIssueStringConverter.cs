@@ -16,7 +16,7 @@ namespace OneClickCarePL.Converter
     [ValueConversion(typeof(string), typeof(string))]
     class TaskIdToFixIssueStringConverter : IValueConverter
     {
-        private const string BATTERY_CARE_FUNCTION = "BATTERY CARE FUNCTION";
+        private const string BATTERY_CARE_FUNCTION = "BATTERYCAREFUNCTION";
         #region IValueConverter Members
 
         public object Convert(object value, Type targetType,
