@@ -160,7 +160,7 @@ namespace ProcessBridgeBL
         /// <summary>
         /// Connects to the target; if that fails, starts its host and retries once. Returns null
         /// when the host cannot be started or still refuses, so the command is not sent. When
-        /// starting fails, the first wait's last, unopened proxy is returned.
+        /// starting fails, the first wait's last, unopened proxy is aborted.
         /// </summary>
         private ProcessBridgeProxy GetProcessBridgeServerProxy(VCHostProcess targetHostProcess)
         {
@@ -171,13 +171,10 @@ namespace ProcessBridgeBL
                 proxy = new ProcessBridgeProxy(targetHostProcess);
                 if (!ProcessBridgeProxy.WaitForProcessBridgeHostOpenEvent(ref proxy, targetHostProcess))
                 {
-                    if (OpenWcfHostProcess())
+                    if (!OpenWcfHostProcess() || !ProcessBridgeProxy.WaitForProcessBridgeHostOpenEvent(ref proxy, targetHostProcess))
                     {
-                        if (!ProcessBridgeProxy.WaitForProcessBridgeHostOpenEvent(ref proxy, targetHostProcess))
-                        {
-                            proxy.Abort();
-                            proxy = null;
-                        }
+                        proxy.Abort();
+                        proxy = null;
                     }
                 }
             }
