@@ -118,6 +118,13 @@ namespace Solution.InferenceEngineCore.Helpers
                                 }
                             }
 
+                            else if (propertyInfo.Name != "Id" && propertyInfo.Name.EndsWith("Id") && propertyInfo.PropertyType == typeof (string))
+                            {
+                                // Scalar references such as ParentId are written as URI nodes
+                                // under the same "Id"-stripped predicate that is read back.
+                                newPredicate = output.CreateUriNode("sc:" + propertyInfo.Name.Replace("Id", ""));
+                                newValue = output.CreateUriNode(propV.ToString());
+                            }
                             else if (!propertyInfo.Name.Contains("Id"))
                             {
                                 // Scalar properties whose names contain "Id" anywhere never reach
