@@ -305,7 +305,7 @@ namespace Solution.InferenceEngineCore.Reasoners
                         // A schedule without a timestamp is kept with RunOn = DateTime.MaxValue;
                         // only an unparsable timestamp drops the item.
                         timestamp = DateTime.MaxValue;
-                        if (timeStampTriple != null && !DateTime.TryParse(timeStampTriple.Object.ToString(), out timestamp))
+                        if (timeStampTriple != null && !DateTime.TryParse(timeStampTriple.Object.AsValuedNode().AsString(), out timestamp))
                         {
                             _logger.Error("Unable to parse schedule date/time on item {0}", id);
                         }
