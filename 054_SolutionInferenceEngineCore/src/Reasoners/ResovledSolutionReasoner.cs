@@ -13,6 +13,8 @@ namespace Solution.InferenceEngineCore.Reasoners
     {
         private readonly LoggerEx _logger = LoggerEx.Instance;
 
+        private bool _contextLoadFailed;
+
         public ResovledSolutionReasoner()
         {
             SolutionContext = new ResolvedSolutionGraph();
@@ -31,6 +33,10 @@ namespace Solution.InferenceEngineCore.Reasoners
                     // The stored file is reloaded first, so the graph written back below holds the
                     // earlier entries as well as the new note.
                     InitializeWithContextTtl();
+                    if (_contextLoadFailed)
+                    {
+                        return;
+                    }
 
                     // The subject is the diagnostic id followed by "ResovledSolution", so a
                     // diagnostic id of "D42" gives the subject "D42ResovledSolution".
@@ -100,6 +106,7 @@ namespace Solution.InferenceEngineCore.Reasoners
         {
             try
             {
+                _contextLoadFailed = false;
                 var contextTtl = ResolvedSolutionHelper.ReadFileToString();
                 if (!string.IsNullOrWhiteSpace(contextTtl))
                 {
@@ -116,6 +123,7 @@ namespace Solution.InferenceEngineCore.Reasoners
                 {
                     _logger.Debug("ResovledSolutionReasoner InitializeWithContextTtl function has exception :" + ex.Message);
                 }
+                _contextLoadFailed = true;
             }
         }
 
