@@ -611,7 +611,7 @@ namespace Solution.InferenceEngineCore.Reasoners
             }
 
             // The clear request itself is consumed so it only applies once.
-            Triple[] clearDismissals = this.UserContext.GetTriplesWithSubject(this.UserContext.ClearDismissalKnowledgeNode).ToArray();
+            Triple[] clearDismissals = clearDismissalTriples.SelectMany(c => this.UserContext.GetTriplesWithSubject(c.Subject)).ToArray();
             foreach (Triple t in clearDismissals)
             {
                 this.UserContext.Retract(t);
@@ -803,9 +803,13 @@ namespace Solution.InferenceEngineCore.Reasoners
                 IEnumerable<INode> feedbackSubjects = GetSubjectNodesOfType(this.UserContext, "sc:UserFeedback");
                 foreach (INode feedbackSubject in feedbackSubjects)
                 {
-                    // Every UserFeedback here is assumed to carry a Symptom. One without it makes
-                    // the Object access throw.
+                    // A UserFeedback without a Symptom cannot match and is skipped.
                     Triple triple = this.UserContext.GetTriplesWithSubjectPredicate(feedbackSubject, this.UserContext.SymptomNode).FirstOrDefault();
+                    if (triple == null)
+                    {
+                        continue;
+                    }
+
                     if (string.CompareOrdinal(triple.Object.ToString(), generatesSymptomTriple.Object.ToString()) == 0)
                     {
                         // A pending user feedback about this symptome, wait with outstanding new solution until this is dealt with
@@ -2078,7 +2082,7 @@ namespace Solution.InferenceEngineCore.Reasoners
             foreach (INode missingFeedbackSubjectNode in missingFeedbackNodes)
             {
                 List<Triple> askForFeedbackOnTripleList = this.Inferences.GetTriplesWithSubjectPredicate(missingFeedbackSubjectNode, this.Inferences.AskForFeedbackOnNode)
-                    .Where(node => DateTime.Parse(node.Object.ToString()) <= TestableTime.UtcNow)
+                    .Where(node => DateTime.Parse(node.Object.ToString(), CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal) <= TestableTime.UtcNow)
                     .ToList();
 
                 foreach (Triple askForFeedbackOnTriple in askForFeedbackOnTripleList)
