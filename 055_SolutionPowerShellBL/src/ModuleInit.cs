@@ -128,6 +128,7 @@ namespace Solution.PowerShellBL
                             // deserialize data to execute the fix action again
                             _logger.Trace("   Deserializing byte array");
                             var formatter = new BinaryFormatter();
+                            formatter.Binder = new PayloadBinder();
                             var memory = new MemoryStream(data);
 
                             var payloadObject = formatter.Deserialize(memory);
