@@ -72,6 +72,8 @@ namespace SolvePL.View
                     remoteLink.NavigateUri = new Uri("http://www.vendor.example");
                     remoteLink.RequestNavigate += BackstageRemote;
                     AdvisorText.Inlines.Add(remoteLink);
+
+                    new Run(parts[2], end);
                     return;
                 }
                 // Without exactly three pieces the whole description is shown as plain text with
