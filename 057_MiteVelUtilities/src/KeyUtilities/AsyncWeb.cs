@@ -420,6 +420,7 @@ namespace MiteVel.Utilities.KeyUtilities
                         m_lTotalSize = GetTotalSize(uri);
 
                         webClient.DownloadFileAsync(uri, filename);
+                        tLastTime = DateTime.Now;
                         m_Timer.Enabled = true;
 
                         // Periodically check to see what the state of the transfer is
@@ -435,14 +436,13 @@ namespace MiteVel.Utilities.KeyUtilities
                                     webClient.CancelAsync();
                                 }
 
-                                // After a timeout the caller is signalled here directly instead of
-                                // waiting for WebClient's completed event.
+                                // After a timeout the loop ends here; the caller is woken by
+                                // WebClient's completed event once the cancelled transfer finishes.
                                 if (m_bTimeOut)
                                 {
                                     m_bDownloadSuccess = false;
                                     m_Timer.Enabled = false;
                                     m_bFinishDownload = true;
-                                    finishEvent.Set();
                                 }
                             }
                         }
@@ -554,6 +554,7 @@ namespace MiteVel.Utilities.KeyUtilities
                     {
                         Uri uri = new Uri(url);
                         webClient.UploadFileAsync(uri, filename);
+                        tLastTime = DateTime.Now;
                         m_Timer.Enabled = true;
 
                         #region Upload
