@@ -365,8 +365,8 @@ namespace MiteVel.Utilities.KeyUtilities
                 }
                 // Rounds the total up to a multiple of 4 MB. Example: 8,499,000,000 bytes gives
                 // 8,299,804 KB, 8,105.28 MB and a ceiling of 2,027 blocks of 4 MB. TotalRAM is
-                // then 2,027 * 1024 * 4 = 8,302,592 KB. The result is never written to
-                // strInstalledMemory.
+                // then 2,027 * 1024 * 4 = 8,302,592 KB. The result is written to
+                // strInstalledMemory only when the native call below fails.
                 DimmSize = Math.Ceiling((Convert.ToDouble(MemoryInBytes / (UInt64)1024) / 1024.0) / 4);
 
                 //get total memory
@@ -382,9 +382,11 @@ namespace MiteVel.Utilities.KeyUtilities
             {
                 // This call overwrites MemoryInBytes with a size in kilobytes. The string below
                 // therefore comes from this call and not from the WMI sum. If the call fails, the
-                // value summed above remains, but it is in bytes and gets formatted as if it were
-                // kilobytes.
-                GetPhysicallyInstalledSystemMemory(ref MemoryInBytes);
+                // rounded WMI total in kilobytes is used instead.
+                if (!GetPhysicallyInstalledSystemMemory(ref MemoryInBytes))
+                {
+                    MemoryInBytes = TotalRAM;
+                }
                 strInstalledMemory = convertKByteToString(MemoryInBytes);
             }
             catch
