@@ -126,7 +126,11 @@ namespace MiteVel.Utilities.VCUtilities
             {
                 iLastError = Marshal.GetLastWin32Error();
             }
-            CloseHandle(m_WakeupPowerRequest);
+            if (m_WakeupPowerRequest != INVALID_HANDLE_VALUE)
+            {
+                CloseHandle(m_WakeupPowerRequest);
+                m_WakeupPowerRequest = INVALID_HANDLE_VALUE;
+            }
             return iLastError;
         }
 
