@@ -746,11 +746,12 @@ namespace MiteVel.Utilities.VCUtilities
             string strPathRedOff = "images/orb_red_off.png";
             string strPath = "images/Orb_disable.png";
 
-            // This assumes the report has a VC node. If it does not, xmlVC is null and the loop
-            // throws.
+            // If the report has no VC node, no hard disk, network or battery rows are added.
             XMLWrapper xmlVC = reportXML.GetNthChildWithTag("VC", 0);
             XMLWrapper xmlVCChild = new XMLWrapper();
             string flag = string.Empty;
+            if (xmlVC == null)
+                return;
 
             chbarIndex = 0;
             for (; chbarIndex < xmlVC.NumChildren; chbarIndex++)
@@ -1127,6 +1128,8 @@ namespace MiteVel.Utilities.VCUtilities
             XMLWrapper checkXMLChild = new XMLWrapper();
 
             ehtmlDescription = "";
+            if (xmlVC == null)
+                return ehtmlDescription;
             numCheckChild = xmlVC.NumChildren;
             for (int checkIndex = 0; checkIndex < numCheckChild; checkIndex++)
             {
@@ -1462,8 +1465,8 @@ namespace MiteVel.Utilities.VCUtilities
             XMLWrapper xmlVC = reportXML.GetChildWithTag("VC");
             // The model value is read from the first child of VC, which is assumed to carry a Name
             // attribute.
-            htmlText.Replace("$modelValue$", xmlVC.GetChild(0).GetAttrValue("Name"));
-            htmlText.Replace("$dateValue$", xmlVC.GetAttrValue("Date"));
+            htmlText.Replace("$modelValue$", xmlVC != null ? xmlVC.GetChild(0).GetAttrValue("Name") : string.Empty);
+            htmlText.Replace("$dateValue$", xmlVC != null ? xmlVC.GetAttrValue("Date") : string.Empty);
 
             // GetHardDiskInfo must run before the security and maintenance sections, because
             // CreateNewElement uses hardDiskHelpTopic to pick the monospaced font.
