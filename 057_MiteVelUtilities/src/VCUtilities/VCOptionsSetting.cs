@@ -220,7 +220,8 @@ namespace MiteVel.Utilities.VCUtilities
             {
                 // OpenSubKey returns null when the key is missing; opening it writable needs write
                 // access to HKLM.
-                RegistryKey key = Registry.LocalMachine.OpenSubKey(OPTION_REG_PATH, true);
+                RegistryKey baseKey = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
+                RegistryKey key = baseKey.OpenSubKey(OPTION_REG_PATH, true);
 
                 if (key != null)
                 {//すでにキーがある（OpenSubKeyは存在しない時、nullを返す）
@@ -231,7 +232,7 @@ namespace MiteVel.Utilities.VCUtilities
                 {//キーが無い（スタンダードユーザー環境→レジストリ書き込み失敗）
                     // Creating a key under HKLM throws for a standard user, and the catch turns
                     // that into a 0 result.
-                    key = Registry.LocalMachine.CreateSubKey(OPTION_REG_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree);
+                    key = baseKey.CreateSubKey(OPTION_REG_PATH, RegistryKeyPermissionCheck.ReadWriteSubTree);
 
                     key.SetValue(m_ValueList[eValue].strRegName, (uint)uSetValue, RegistryValueKind.DWord);
 
