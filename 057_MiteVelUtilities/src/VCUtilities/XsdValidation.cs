@@ -40,9 +40,9 @@ namespace MiteVel.Utilities.VCUtilities
                     m_success = true;
 
                     var schemaS = new XmlSchemaSet();
-                    // An empty namespace argument makes the set use the schema's own
+                    // A null namespace argument makes the set use the schema's own
                     // targetNamespace.
-                    schemaS.Add("", xsdFile);
+                    schemaS.Add(null, xsdFile);
 
                     var settings = new XmlReaderSettings();
                     settings.ValidationType = ValidationType.Schema;
