@@ -336,7 +336,8 @@ namespace IxtaRo
                                         // The rate is relative to the SID's own maximum. Example:
                                         // a rate of 15 with a maximum of 30 gives 0.5, and the
                                         // busiest row per SID gives 1.
-                                        iORate = ((numOfRead + numOfWrite) / procDuration) / (double)hashTable[rawData[0]];
+                                        double maxIORate = (double)hashTable[rawData[0]];
+                                        iORate = maxIORate != 0 ? ((numOfRead + numOfWrite) / procDuration) / maxIORate : 0;
                                         // CPU time from columns 7 and 8 as a fraction of duration.
                                         // Example: (2 + 1) / 10 = 0.3.
                                         procEffRate = (userTmEx + sysTmEx) / procDuration;
