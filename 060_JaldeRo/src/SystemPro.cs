@@ -170,6 +170,7 @@ namespace JaldeRo
                     {
                         // Get raw data from raw data list
                         rawDataList.Clear();
+                        bool readFailed = false;
                         foreach (String filefullPathName in dailyDataList[i].FileNameList)
                         {
                             try
@@ -190,6 +191,7 @@ namespace JaldeRo
                             }
                             catch
                             {
+                                readFailed = true;
                             }
                         }
 
@@ -199,7 +201,7 @@ namespace JaldeRo
                             firstGroupResultList = AggrDailyFirstGroup(rawDataList);
                         }
 
-                        if (firstGroupResultList.Count > 0)
+                        if (!readFailed && firstGroupResultList.Count > 0)
                         {
                             // Group by 2
                             secondGroupResultList = AggrDailySecondGroup(firstGroupResultList);
@@ -665,6 +667,7 @@ namespace JaldeRo
                 {
                     // Get raw data from raw data list
                     rawDataList.Clear();
+                    bool readFailed = false;
                     foreach (String filefullPathName in weeklyFileList[i].FileNameList)
                     {
                         try
@@ -683,6 +686,7 @@ namespace JaldeRo
                         }
                         catch
                         {
+                            readFailed = true;
                         }
                     }
 
@@ -692,7 +696,7 @@ namespace JaldeRo
                         firstGroupResultList = AggrWeeklyFirstGroup(rawDataList);
                     }
 
-                    if (firstGroupResultList.Count > 0)
+                    if (!readFailed && firstGroupResultList.Count > 0)
                     {
                         // Group by 2
                         secondGroupResultList = AggrWeeklySecondGroup(firstGroupResultList);
