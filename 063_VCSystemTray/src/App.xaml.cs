@@ -137,12 +137,14 @@ namespace VCSystemTray
                 var boot = new VCSystemTrayBootstrapper(e.Args);
                 boot.Run();
             }
-            catch
+            catch (Exception ex)
             {
-
+                System.Diagnostics.Trace.TraceError(ex.ToString());
+                Shutdown(1);
+                // ShutdownMode cannot be set once shutdown has been requested.
+                return;
             }
-            // Reached even when startup throws, so the process then stays alive until the main
-            // window closes.
+            // Reached only when startup succeeded.
             ShutdownMode = ShutdownMode.OnMainWindowClose;
         }
 
