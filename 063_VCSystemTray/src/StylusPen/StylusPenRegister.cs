@@ -249,7 +249,15 @@ namespace VCSystemTray.StylusPen
                             if (rawInput.Header.Type == 2)
                             {
                                 // The helper receives the raw input handle, not a window handle.
-                                getPressValue = fnGetPenPressValue(lParam, ref pressValue);
+                                try
+                                {
+                                    getPressValue = fnGetPenPressValue(lParam, ref pressValue);
+                                }
+                                catch
+                                {
+                                    Marshal.FreeHGlobal(lpb);
+                                    throw;
+                                }
                                 retVal = true;
                             }
                             else
