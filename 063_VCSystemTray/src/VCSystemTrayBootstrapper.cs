@@ -135,6 +135,11 @@ namespace VCSystemTray
         private string[] _commandLine;
 
         /// <summary>
+        /// Indicate whether the EULA viewer process was started
+        /// </summary>
+        private bool _eulaShellLaunched;
+
+        /// <summary>
         /// <para>The function is used to set a foreground window for target process.</para>
         /// <para>Refer to https://msdn.microsoft.com/en-us/library/windows/desktop/ms633533(v=vs.85).aspx </para>
         /// </summary>
@@ -392,10 +397,11 @@ namespace VCSystemTray
                     // straight away is not missed.
                     eulaBL.CreateGloableEvent();
                     this.LaunchShellToDisplayEULA();
-                    if (EulaBL._eulaAppceptedGlobalEvent != null)
+                    if (EulaBL._eulaAppceptedGlobalEvent != null && this._eulaShellLaunched)
                     {
                         // Blocks this thread with no timeout until the event is signalled; when
-                        // the event is null there is no wait. Afterwards the state is read again,
+                        // the event is null or the viewer did not start there is no wait.
+                        // Afterwards the state is read again,
                         // and the process ends unless the EULA is now accepted.
                         EulaBL._eulaAppceptedGlobalEvent.WaitOne();
                     }
@@ -535,6 +541,7 @@ namespace VCSystemTray
             try
             {
                 Process process = Process.Start("norlalia.exe", "DISPLAYEULA");
+                this._eulaShellLaunched = process != null;
                 // Lets the started process take the foreground. Without this, Windows keeps a
                 // window from another process behind the active one.
                 AllowSetForegroundWindow(process.Id);
@@ -629,7 +636,7 @@ namespace VCSystemTray
                     }
                 }
             })
-            { Priority = ThreadPriority.Normal }.Start();
+            { Priority = ThreadPriority.Normal, IsBackground = true }.Start();
         }
 
         /// <summary>
