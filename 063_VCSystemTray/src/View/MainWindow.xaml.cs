@@ -217,6 +217,8 @@ namespace VCSystemTray.View
                 // probe is dropped, and the running probe's result stands.
                 if (_internetStartDetectThread != null && _internetStartDetectThread.IsAlive)
                     return;
+                if (_internetStartThread != null && _internetStartThread.IsAlive)
+                    return;
             }
             catch
             {
