@@ -577,7 +577,7 @@ namespace VCSystemTray.ViewModel
 
         public int GetIntervalTime(string nodeName,int defaultValue)
         { 
-            int iMsgIntervalTime = 0;
+            int iMsgIntervalTime = defaultValue;
             try
             {
                 string filePath = AppDomain.CurrentDomain.BaseDirectory.ToString() + "Configuration.xml";
