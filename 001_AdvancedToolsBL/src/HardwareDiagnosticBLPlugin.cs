@@ -880,12 +880,17 @@ namespace AdvancedToolsBL
             String commandString = "\"" + _strCPUFanDiagInstallPath + "\"";
 
             // The external flag is set only around the lower-privilege launch of the fan tool and
-            // cleared once it returns.
+            // cleared once it returns or throws.
             ExternalStatus.SetExternalFlag(true);
 
-            _highCommonFunc.LaunchProgramWithLowerPrivilege(_strCPUFanDiagInstallPath, "", "", true);
-
-            ExternalStatus.SetExternalFlag(false);
+            try
+            {
+                _highCommonFunc.LaunchProgramWithLowerPrivilege(_strCPUFanDiagInstallPath, "", "", true);
+            }
+            finally
+            {
+                ExternalStatus.SetExternalFlag(false);
+            }
 
             string pragramDataPath = string.Empty;
             try

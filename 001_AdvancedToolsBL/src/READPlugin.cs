@@ -148,6 +148,8 @@ namespace AdvancedToolsBL
                                 // The launcher script is decrypted to a temporary path and must be
                                 // deleted afterwards whether or not the launch happened.
                                 string encyptFile = manager.GetDecryptFilePath(VCPathManager.LaunchProcessBatPath);
+                                try
+                                {
                                 LaunchCommonFunctions.Instance.GetProcessParameter(VCRExeType.Read, ref strCmdLine, ref startuppath);
                                 bool wait = true;
 
@@ -161,18 +163,27 @@ namespace AdvancedToolsBL
                                     if (ToolsProxy.WaitForWcf(ref proxy))
                                     {
                                         // The external flag is set only for the duration of the
-                                        // blocking call; an exception there skips the reset to
-                                        // false.
+                                        // blocking call; it is reset to false even if that call
+                                        // throws.
                                         ExternalStatus.SetExternalFlag(true);
-                                        proxy.LaunchProgramByVCAdmin(encyptFile, strCmdLine, startuppath, wait);
-                                        ExternalStatus.SetExternalFlag(false);
-                                        proxy.Close();
+                                        try
+                                        {
+                                            proxy.LaunchProgramByVCAdmin(encyptFile, strCmdLine, startuppath, wait);
+                                        }
+                                        finally
+                                        {
+                                            ExternalStatus.SetExternalFlag(false);
+                                            proxy.Close();
+                                        }
                                     }
                                 }
-
-                                // Also runs when the admin service was unavailable, so the
-                                // decrypted file does not linger.
+                                }
+                                finally
+                                {
+                                // Also runs when the admin service was unavailable or the launch
+                                // threw, so the decrypted file does not linger.
                                 manager.DeleteDecryptFile(encyptFile);
+                                }
 
                                 if (mREADDoneEvent != null)
                                 {

@@ -28,10 +28,15 @@ namespace AdvancedToolsBL
                         string cmdFile = securityMgr.GetDecryptFilePath(VCPathManager.LaunchProcessBatPath);
                         if (!string.IsNullOrEmpty(cmdFile))
                         {
-                            toolsProxy.LaunchProgramByVCAdmin(cmdFile, filePath, workingDir, true);
-                            toolsProxy.Close();
-
-                            securityMgr.DeleteDecryptFile(cmdFile);
+                            try
+                            {
+                                toolsProxy.LaunchProgramByVCAdmin(cmdFile, filePath, workingDir, true);
+                                toolsProxy.Close();
+                            }
+                            finally
+                            {
+                                securityMgr.DeleteDecryptFile(cmdFile);
+                            }
                         }
                     }
                 }

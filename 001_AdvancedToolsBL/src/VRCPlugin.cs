@@ -95,10 +95,16 @@ namespace AdvancedToolsBL
                             if (ToolsProxy.WaitForWcf(ref toolsProxy))
                             {
                                 ExternalStatus.SetExternalFlag(true);
-                                toolsProxy.LaunchProgramByVCAdmin(filePath, "", workingDir, bWatiForMainWinIdle);
-                                ExternalStatus.SetExternalFlag(false);
+                                try
+                                {
+                                    toolsProxy.LaunchProgramByVCAdmin(filePath, "", workingDir, bWatiForMainWinIdle);
+                                }
+                                finally
+                                {
+                                    ExternalStatus.SetExternalFlag(false);
 
-                                toolsProxy.Close();
+                                    toolsProxy.Close();
+                                }
                             }
                         }
 

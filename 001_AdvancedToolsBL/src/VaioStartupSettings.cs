@@ -52,9 +52,14 @@ namespace AdvancedToolsBL
                         FileSecurityManager securityMgr = new FileSecurityManager();
                         string decryptFilePath = securityMgr.GetDecryptFilePath(MiteVel.Utilities.VCUtilities.VCPathManager.LaunchProcessBatPath);
 
-                        fun.CreateProcessInConsoleSession(decryptFilePath, strCmdLine, strStartupPath, false);
-
-                        securityMgr.DeleteDecryptFile(decryptFilePath);
+                        try
+                        {
+                            fun.CreateProcessInConsoleSession(decryptFilePath, strCmdLine, strStartupPath, false);
+                        }
+                        finally
+                        {
+                            securityMgr.DeleteDecryptFile(decryptFilePath);
+                        }
                     }
                 }
             }
