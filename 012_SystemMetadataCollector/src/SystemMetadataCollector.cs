@@ -185,6 +185,7 @@ namespace SystemMetadataCollector {
                     goto _Ret_;
                 }
 
+                m_SuInitialize( SU_INIT_SUGETMACHINEID );
                 m_bIntialed = true;
             }
             catch {
