@@ -77,7 +77,7 @@ namespace ContactAndSupportPL.View
 
         private void Hyperlink_Click(object sender, RoutedEventArgs e)
         {
-            SDKApi.Contact contact = this.DataGrid_Standard.SelectedItem as SDKApi.Contact;
+            SDKApi.Contact contact = ((FrameworkElement)sender).DataContext as SDKApi.Contact;
             ExecuteContactAction(contact);
         }
         #endregion

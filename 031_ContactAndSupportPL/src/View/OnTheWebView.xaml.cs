@@ -125,11 +125,11 @@ namespace ContactAndSupportPL.View {
         #region UI Events
 
         /// <summary>
-        /// The as-cast yields null when no row is selected or the row is not a Contact. That null
-        /// is passed on unchanged.
+        /// Uses the row holding the clicked button. The as-cast yields null when the row is not a
+        /// Contact. That null is passed on unchanged.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e) {
-            var contact = DataGrid_Standard.SelectedItem as Contact;
+            var contact = ((FrameworkElement)sender).DataContext as Contact;
 
             ViewModel.ExecuteContactAction(contact);
         }

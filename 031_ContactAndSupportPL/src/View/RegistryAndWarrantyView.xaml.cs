@@ -126,10 +126,11 @@ namespace ContactAndSupportPL.View {
         #region UI Events
 
         /// <summary>
-        /// A missing selection or non-Contact row gives null, which is passed on unchanged.
+        /// Uses the row holding the clicked button. A non-Contact row gives null, which is passed
+        /// on unchanged.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e) {
-            var contact = DataGrid_Standard.SelectedItem as Contact;
+            var contact = ((FrameworkElement)sender).DataContext as Contact;
 
             ViewModel.ExecuteContactAction(contact);
         }

@@ -120,11 +120,11 @@ namespace ContactAndSupportPL.View {
         #region UI Events
 
         /// <summary>
-        /// The as-cast gives null when nothing is selected or the row is not a Contact. The null
-        /// goes to ExecuteContactAction as is.
+        /// Uses the row holding the clicked button. The as-cast gives null when the row is not a
+        /// Contact. The null goes to ExecuteContactAction as is.
         /// </summary>
         private void Button_Click(object sender, RoutedEventArgs e) {
-            var contact = DataGrid_Standard.SelectedItem as Contact;
+            var contact = ((FrameworkElement)sender).DataContext as Contact;
 
             ViewModel.ExecuteContactAction(contact);
         }
