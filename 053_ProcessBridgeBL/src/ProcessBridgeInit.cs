@@ -96,7 +96,10 @@ namespace ProcessBridgeBL
 
                     AppCore.WcfHosts.RegisterHost("ProcessBridgeBL", host);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    System.Diagnostics.Trace.TraceError("Process bridge host could not be opened or registered: {0}", ex);
+                }
             });
             thread.IsBackground = true;
             thread.Start();
