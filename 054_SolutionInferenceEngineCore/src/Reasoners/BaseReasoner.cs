@@ -677,7 +677,15 @@ namespace Solution.InferenceEngineCore.Reasoners
 
                         // Country is taken from the culture, so it can differ from the region the
                         // service reports.
-                        var ri = new RegionInfo(new CultureInfo(cultureName).LCID);
+                        RegionInfo ri;
+                        try
+                        {
+                            ri = new RegionInfo(new CultureInfo(cultureName).Name);
+                        }
+                        catch (ArgumentException)
+                        {
+                            ri = RegionInfo.CurrentRegion;
+                        }
                         CountryString = ri.TwoLetterISORegionName;
                     }
                 }
