@@ -864,6 +864,7 @@ namespace TerraPL.ViewModel
                     }
                     MemoryStream m = new MemoryStream(buf);
                     BinaryFormatter f = new BinaryFormatter();
+                    f.Binder = new PayloadBinder();
                     Object obj = f.Deserialize(m);
                     var payload = obj as ScriptExecutionPayload;
                     if (payload != null)
