@@ -1079,7 +1079,7 @@ namespace TerraPL.ViewModel
             {
                 DateTime temp = DateTime.Parse(dtString);
                 DateTime utcDateTime = new DateTime(temp.Year, temp.Month, temp.Day, temp.Hour, temp.Minute, temp.Second, DateTimeKind.Utc);
-                result = utcDateTime.ToLocalTime();
+                result = temp.Kind == DateTimeKind.Local ? temp : utcDateTime.ToLocalTime();
             }
             catch
             {
