@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.ServiceModel;
 using BatteryCheckBL;
 using Charge = BatteryCheckBL.BatteryType;
@@ -29,6 +30,33 @@ namespace AdvancedTools.Tests
                 Assert.Equal(50, collect.GetHighRSOCRatio(Charge.Internal));
                 Assert.Equal("2026/12/01", collect.GetFirstNodeDate(Charge.Internal));
                 Assert.Empty(collect.GetRSOCDataInfo(Charge.External));
+            }
+        }
+
+        [Fact]
+        public void A_collect_interval_over_one_hour_gives_no_hourly_points()
+        {
+            // The interval is read from Configuration.xml beside the program; two hours is fewer
+            // than one sample per hour.
+            string config = AppDomain.CurrentDomain.BaseDirectory + "Configuration.xml";
+            File.WriteAllText(config, "<Configuration><RSOCCollectTimeInterval value=\"7200000\"/></Configuration>");
+            try
+            {
+                using (var host = new Host())
+                {
+                    host.Create("BattRemainingCharge.xml",
+                        "<RootNode version=\"1.0\"><RSOC appName=\"PELVOVAN Care\"><RsocInternal>" +
+                        "<RsocInfo Date=\"2026/12/01\" Time=\"04:00:00\" Charge=\"90\"/>" +
+                        "<RsocInfo Date=\"2026/12/01\" Time=\"02:00:00\" Charge=\"60\"/>" +
+                        "<RsocInfo Date=\"2026/12/01\" Time=\"00:00:00\" Charge=\"20\"/>" +
+                        "</RsocInternal></RSOC></RootNode>");
+
+                    Assert.Empty(new RsocDataCollect().GetRSOCDataInfo(Charge.Internal));
+                }
+            }
+            finally
+            {
+                File.Delete(config);
             }
         }
 

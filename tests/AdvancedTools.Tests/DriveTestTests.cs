@@ -1,4 +1,6 @@
+using System;
 using System.Collections.Generic;
+using System.Reflection;
 using AdvancedToolsAPI;
 using AdvancedToolsBL.HardwareDiagnostic.VCWcf;
 using DrasaRio;
@@ -27,6 +29,43 @@ namespace AdvancedTools.Tests
         public void Serial_with_other_characters_gets_no_code()
         {
             Assert.Equal(RmaValidationCode.RMA_VC_RET_INVALID_SN_STRING, new RmaValidationCode().GetRMAValidationCode("ZYX-0001", 0, 0, 0, 0));
+        }
+
+        [Fact]
+        public void A_bad_test_type_after_a_good_call_gets_the_flag_and_not_the_last_code()
+        {
+            var rma = new RmaValidationCode();
+            rma.GetRMAValidationCode("ZYX00001", RmaValidationCode.SOFTWARE_TEST_TYPE, RmaValidationCode.FAIL_TEST_RESULT, 0, RmaValidationCode.LONG_TEST_LENGTH);
+
+            Assert.Equal(RmaValidationCode.RMA_VC_RET_INVALID_TEST_TYPE, rma.GetRMAValidationCode("ZYX00001", 7, RmaValidationCode.FAIL_TEST_RESULT, 0, RmaValidationCode.LONG_TEST_LENGTH));
+        }
+
+        [Fact]
+        public void A_drive_with_no_current_test_gives_its_sub_test_and_a_one_letter_model_is_not_a_dalvetia_model()
+        {
+            // The drive table is filled by discovery through the engine; one discovered drive is
+            // put there directly and the table is put back afterwards.
+            Type declarations = typeof(DalvetiaTools).Assembly.GetType("DrasaRio.PubDeclarations");
+            FieldInfo count = declarations.GetField("deviceCount");
+            var devices = (Array)declarations.GetField("myDevices").GetValue(null);
+            object previousCount = count.GetValue(null);
+            object previousDevice = devices.GetValue(1);
+            try
+            {
+                object device = Activator.CreateInstance(devices.GetType().GetElementType());
+                device.GetType().GetField("SubTest").SetValue(device, "Short DST");
+                devices.SetValue(device, 1);
+                count.SetValue(null, 1);
+
+                Assert.Equal("Short DST", new DalvetiaTools().GetSubTest(1));
+            }
+            finally
+            {
+                devices.SetValue(previousDevice, 1);
+                count.SetValue(null, previousCount);
+            }
+
+            Assert.False((bool)new ModelNumberValidation { modelNumber = "S" }.IsDalvetiaModelNum());
         }
 
         // Without the diagnostic plug-in, whose finish event goes through the Dispatcher.Invoke

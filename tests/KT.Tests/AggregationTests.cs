@@ -40,7 +40,9 @@ namespace KT.Tests
             VKDataWrapper.WriteDataFile(source, string.Join("\r\n",
                 "sid\tprocessName\tprocessVer\tprocessType\tfirstStartTime\ttotalTimeRun\tnumRuns\tcpuKernelSec\tcpuUserSec\tioBytesRead\tioBytesWrite\tioBytesOther\tpagefaults\tprocessDesc\tprocessCompany",
                 "S1\ta.exe\t1\ta\t2024/01/01 10:00:00\t10\t2\t3\t4\t100\t50\t0\t7\tD\tC",
-                "S1\tb.exe\t1\ta\t2024/01/01 10:00:00\t100\t1\t0\t0\t1\t1\t0\t7\tD\tC"));
+                "S1\tb.exe\t1\ta\t2024/01/01 10:00:00\t100\t1\t0\t0\t1\t1\t0\t7\tD\tC",
+                // A SID with no disk I/O at all and little CPU is not busy.
+                "S2\tc.exe\t1\ta\t2024/01/01 10:00:00\t10\t3\t1\t1\t0\t0\t0\t7\tD\tC"));
 
             KTData.Aggregate(KTData.Plugin(typeof(IxtaRo.SystemProAnlye).Assembly));
 

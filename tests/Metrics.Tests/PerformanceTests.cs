@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using MiteVel.Utilities.VCUtilities;
@@ -47,6 +48,31 @@ namespace Metrics.Tests
             Assert.Equal(AggregationType.Average, startup.AggregationType);
             Assert.Equal(8, log.Items.Single(e => e.Action == "ShutdownTime").Value);
             Assert.Equal(1, log.Items.Single(e => e.Result == "StartupTimeCutoff").Value);
+        }
+
+        // With no stored date a run saves its own; the part is shared, so a later run saves the later date.
+        [Fact]
+        public void RunWithoutAStoredDateSavesItsOwnDate()
+        {
+            Services.Install(new CapturedLog(), new Features());
+            AppCore.HostProcess = VCHostProcess.VCAgent;
+            DateTime now = DateTime.Now;
+            var monitor = new PerformanceMonitor();
+            string lastCollected;
+            try
+            {
+                VCCommonFunc.DeleteRegistryValue("PerfDataLastCollected");
+                monitor.CollectSinglePerfLogs(now);
+                VCCommonFunc.DeleteRegistryValue("PerfDataLastCollected");
+                monitor.CollectSinglePerfLogs(now.AddDays(8));
+                lastCollected = VCCommonFunc.GetRegistryValue("PerfDataLastCollected");
+            }
+            finally
+            {
+                VCCommonFunc.DeleteRegistryValue("PerfDataLastCollected");
+            }
+
+            Assert.Equal(now.AddDays(8).ToString("yyyy/MM/dd", CultureInfo.InvariantCulture), lastCollected);
         }
 
         private static string Event(DateTime when, int milliseconds, int index)

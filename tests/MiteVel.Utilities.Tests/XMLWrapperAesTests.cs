@@ -143,6 +143,17 @@ namespace MiteVel.Utilities.Tests
             Assert.False(VCCommonFunc.Instance.VerifyDigitalSignature(file));
         }
 
+        // A schema with a targetNamespace and a document in that namespace validate.
+        [Fact]
+        public void NamespacedDocumentPassesItsSchema()
+        {
+            string xsd = PathOf("Settings.xsd");
+            File.WriteAllText(xsd, "<xs:schema xmlns:xs=\"http://www.w3.org/2001/XMLSchema\" targetNamespace=\"urn:vc\" elementFormDefault=\"qualified\"><xs:element name=\"Settings\" type=\"xs:string\" /></xs:schema>");
+            string xml = PathOf("Settings.xml");
+            File.WriteAllText(xml, "<Settings xmlns=\"urn:vc\">on</Settings>");
+            Assert.True(new XsdValidation(xml, xsd).Result);
+        }
+
         private class NoServices : IApplicationService
         {
             public T GetInstanceOf<T>() { return default(T); }

@@ -11,7 +11,8 @@ using Xunit;
 namespace Solution.Types.Tests
 {
     /// <summary>
-    /// DownloadManager against a local server that honours "Range: bytes=N-" and can stall.
+    /// DownloadManager against a local server that honours "Range: bytes=N-" (except on
+    /// /norange, which always answers 200 with the full body) and can stall.
     /// </summary>
     public class DownloadManagerTests : IDisposable
     {
@@ -55,7 +56,7 @@ namespace Solution.Types.Tests
             {
                 int start = 0;
                 string range = ctx.Request.Headers["Range"];
-                if (range != null)
+                if (range != null && ctx.Request.Url.AbsolutePath != "/norange")
                 {
                     start = int.Parse(range.Substring("bytes=".Length).TrimEnd('-'));
                     ctx.Response.StatusCode = 206;
@@ -100,6 +101,19 @@ namespace Solution.Types.Tests
             Assert.Equal(_content, File.ReadAllBytes(patches[1].DownLoadPath));
             Assert.False(File.Exists(patches[1].DownLoadPath + ".shtmp"));
             Assert.Equal(new[] { "start", "next", "completed" }, events);
+        }
+
+        [Fact]
+        public void ResumeFromAServerIgnoringRangeKeepsOnlyTheFullBody()
+        {
+            var manager = new DownloadManager();
+            var patch = NewPatch("p3", "norange");
+            Directory.CreateDirectory(Path.Combine(_folder, "patches"));
+            File.WriteAllBytes(patch.DownLoadPath, _content.Take(50000).ToArray());
+
+            Assert.Equal(0, manager.Download(new List<Patch> { patch }));
+
+            Assert.Equal(_content, File.ReadAllBytes(patch.DownLoadPath));
         }
 
         [Fact]

@@ -34,5 +34,14 @@ namespace Solution.Types.Tests
             reread.Solutions[0].FixProbability = 0.9;
             Assert.Equal(1, InferenceGram.Compare(gram, reread));
         }
+
+        [Fact]
+        public void CompareFindsAnAgentMissingOnOneSide()
+        {
+            var withAgent = new InferenceGram { Agent = new AgentKnowledge { AgentState = "Diagnostic" } };
+
+            Assert.Equal(1, InferenceGram.Compare(withAgent, new InferenceGram()));
+            Assert.Equal(1, InferenceGram.Compare(new InferenceGram(), withAgent));
+        }
     }
 }

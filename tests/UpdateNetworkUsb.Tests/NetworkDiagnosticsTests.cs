@@ -55,5 +55,19 @@ namespace UpdateNetworkUsb.Tests
             Assert.Equal(ErrorCode.StartDHCPServiceFailed, result);
             Assert.False(AppCore.StateManager.IsLocked(LockType.RepairActionRelated));
         }
+
+        [Fact]
+        public void Auto_fix_refused_the_repair_lock_leaves_it_with_the_repair_that_holds_it()
+        {
+            var diagnostics = AgentDiagnostics();
+            object otherRepair = new object();
+            Assert.True(AppCore.StateManager.RequestLock(otherRepair, LockType.RepairActionRelated));
+
+            long result = diagnostics.AutoFixNetworkIssues();
+
+            Assert.Equal(ErrorCode.ConnectToInternetFailed, result);
+            Assert.True(AppCore.StateManager.IsLocked(LockType.RepairActionRelated));
+            AppCore.StateManager.ReleaseLock(LockType.RepairActionRelated);
+        }
     }
 }

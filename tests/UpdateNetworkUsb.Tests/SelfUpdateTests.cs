@@ -67,5 +67,22 @@ namespace UpdateNetworkUsb.Tests
             using (var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Sony Corporation\VAIO Care\SelfUpdate"))
                 Assert.Equal("1", key.GetValue("SelfUpdate"));
         }
+
+        [Fact]
+        public void Settings_written_with_separate_closing_tags_read_back_their_stored_value()
+        {
+            var host = StartUpdatePlugin();
+            var manager = (UpdateConfigSettingMgr)host.GetInstanceOf<IMiteVelUpdateConfigSettingManager>();
+            string settingFile = Path.Combine(Path.GetTempPath(), "UpdateSetting.config");
+            File.WriteAllText(settingFile, "<?xml version=\"1.0\" encoding=\"utf-8\"?><Configuration><SoftwareUpdateSetting>"
+                + "<MiteVelUpdates value=\"true\"></MiteVelUpdates><EnableSelfUpdate value=\"true\"></EnableSelfUpdate>"
+                + "</SoftwareUpdateSetting></Configuration>");
+            typeof(UpdateConfigSettingMgr).GetField("_configFile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(manager, settingFile);
+
+            MiteVelUpdateConfigSettings settings = manager.GetConfigSetting();
+
+            Assert.True(settings.MiteVelUpdates);
+            Assert.True(settings.EnableSelfUpdate);
+        }
     }
 }

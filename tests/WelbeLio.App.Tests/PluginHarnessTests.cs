@@ -67,5 +67,29 @@ namespace WelbeLio.App.Tests
                 harness.Shutdown();
             }
         }
+
+        // A listed plug-in that is not an assembly: loading ends anyway, so waiters are released.
+        [Fact]
+        public void Harness_sets_plugins_loading_handle_when_a_plugin_dll_is_not_an_assembly()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+            Directory.CreateDirectory(folder);
+            File.WriteAllBytes(Path.Combine(folder, "JunkBL.dll"), new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 });
+            var startInfo = new HarnessStartInfo { LogName = "HarnessTest.log", RootPluginFolder = folder };
+            startInfo.Plugins.Add(new SimplePluginDefinition("Junk", Aspect.BL));
+
+            var harness = new UpdaterHarness();
+            try
+            {
+                harness.Run(startInfo);
+
+                Assert.True(((EventWaitHandle)AppCore.PropertyBag["PluginsLoading"]).WaitOne(0));
+            }
+            finally
+            {
+                harness.Shutdown();
+                Directory.Delete(folder, true);
+            }
+        }
     }
 }
