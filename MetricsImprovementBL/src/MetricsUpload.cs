@@ -494,7 +494,7 @@ namespace MetricsImprovementBL
 
                 // Compress the file ...
                 //
-                byte[] dataZip = ZipStringToArray(File.ReadAllText(file)); // A C R #40842
+                byte[] dataZip = ZipStringToArray(File.ReadAllText(file));
                 NativeMethods.CreateAndWriteFile(dataZip, outputFile);
 
                 bReturn = true;

@@ -70,12 +70,12 @@ namespace TerraPL.View
         /// <summary>
         /// _currentProblemsListPos is used when touch down in issue list.
         /// </summary>
-        private Point _currentProblemsListPos;//Issue #13645
+        private Point _currentProblemsListPos;
 
         /// <summary>
         /// This is cached on the first press in the problem list and reused for drag scrolling.
         /// </summary>
-        private ScrollViewer _problemsListScrollViewer;//Issue #13645
+        private ScrollViewer _problemsListScrollViewer;
 
         private Border _buttonDownItemBorder;
 
@@ -318,7 +318,7 @@ namespace TerraPL.View
                 // show solution list
                 BackupButton.Visibility = Visibility.Visible;
 
-                // fixed the horizon scrollViewer hide issue. Issue #12814
+                // fixed the horizon scrollViewer hide issue.
                 ScrollViewer parentSV = FindParent<ScrollViewer>(this);
                 if (parentSV != null)
                 {
@@ -542,7 +542,6 @@ namespace TerraPL.View
                                     // to the list are used instead.
                                     if (border_rect.IsEmpty)
                                     {
-                                        //deal with the bug #12529, when the solutionknowledge has only the content, no any usful feedback buttons, this bug happen
                                         rect = GetBounds(border, SolutionsList);
                                         Point point = SolutionsList.PointToScreen(new Point(rect.X, rect.Y));
                                         if (deviceX != 0 && deviceY != 0)
@@ -1119,7 +1118,6 @@ namespace TerraPL.View
         /// <param name="e">The <see cref="SizeChangedEventArgs"/> instance containing the event data.</param>
         private void UserControl_SizeChanged(object sender, SizeChangedEventArgs e)
         {
-            //Resolve issue #12874
             if (SecondPageSolution.Visibility != Visibility.Visible)
             {
                 FirstPagePicture.BeginAnimation(WidthProperty, null);
