@@ -79,10 +79,6 @@ namespace DrasaRio
 
 
 			// Any nonzero flag skips generation.
-			if ((ulong)errorcodes != 0)
-			{
-				return (int)errorcodes;
-			}
 			if ((ulong)errorcodes == 0)
 			{
 				serialNumber.Trim();
@@ -184,6 +180,10 @@ namespace DrasaRio
 
 
 				rmaValidationCode = rmaValidationCode + string.Format("{0:X1}", charsAdded);
+			}
+			else
+			{
+				return (int)errorcodes;
 			}
 
 			return rmaValidationCode;
