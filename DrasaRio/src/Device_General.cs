@@ -278,14 +278,7 @@ namespace DrasaRio
             }
             // The link is freed once, after every device has been handled, because they all share
             // it.
-            for (i = 1; i <= PubDeclarations.deviceCount; i++)
-            {
-                if (PubDeclarations.myDevices[i].LinkNumber == link)
-                {
-                    PubDeclarations.myDevices[i].LinkNumber = -1;
-                }
-            }
-            PubDeclarations.myLinks.FreeLink(ref link);
+            FreeSharedLink(ref link);
         }
         /// <summary>
         /// Same flow as AbortATADST, but for "usb" devices, which are driven through the "spti"
@@ -341,14 +334,7 @@ namespace DrasaRio
                     send_response = Conversions.ToBoolean(StxLinkCommunication.Link_Write_With_Execute(link, ref cmd));
                 }
             }
-            for (i = 1; i <= PubDeclarations.deviceCount; i++)
-            {
-                if (PubDeclarations.myDevices[i].LinkNumber == link)
-                {
-                    PubDeclarations.myDevices[i].LinkNumber = -1;
-                }
-            }
-            PubDeclarations.myLinks.FreeLink(ref link);
+            FreeSharedLink(ref link);
         }
         /// <summary>
         /// Sends a SCSI CDB to each busy "spti" device whose current test contains "DST", with
@@ -403,7 +389,14 @@ namespace DrasaRio
                     send_response = Conversions.ToBoolean(StxLinkCommunication.Link_Write_With_Execute(link, ref cmd));
                 }
             }
-            for (i = 1; i <= PubDeclarations.deviceCount; i++)
+            FreeSharedLink(ref link);
+        }
+        /// <summary>
+        /// Clears the link number of every device still pointing at the shared link, then frees it.
+        /// </summary>
+        private static void FreeSharedLink(ref int link)
+        {
+            for (int i = 1; i <= PubDeclarations.deviceCount; i++)
             {
                 if (PubDeclarations.myDevices[i].LinkNumber == link)
                 {
