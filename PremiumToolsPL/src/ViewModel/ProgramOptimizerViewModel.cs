@@ -652,19 +652,26 @@ namespace PremiumToolsPL.ViewModel
                         else
                         {
                             _logger.Log("Unable to acquire exclusive lock during drive analysis.", Category.Debug, Priority.Low);
-                            LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
-                            OnRefreshCommandsRequested();
+                            ReleaseDrives();
                         }                        
                     }
                     catch (Exception)
                     {
                         _logger.Log("Catch an exception while requesting exclusive lock.", Category.Exception, Priority.Low);
-                        LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
-                        OnRefreshCommandsRequested();
+                        ReleaseDrives();
                     }
                 }
             );
         }
+        /// <summary>
+        /// Clears BeingActedOn on every drive and re-evaluates the commands that check it.
+        /// </summary>
+        private void ReleaseDrives()
+        {
+            LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
+            OnRefreshCommandsRequested();
+        }
+
         private void OptimizeSelectedDrives()
         {
             _cancelled = false;
@@ -716,8 +723,7 @@ namespace PremiumToolsPL.ViewModel
                     else
                     {
                         _logger.Log("Unable to acquire exclusive lock to optimize drive.", Category.Debug, Priority.Low);
-                        LocalDriveInfo.ForEach(p => p.BeingActedOn = false);
-                        OnRefreshCommandsRequested();
+                        ReleaseDrives();
                     }
                 }
                 finally
@@ -769,8 +775,7 @@ namespace PremiumToolsPL.ViewModel
                 // A failed start ends the run, as a missing result does; no completion callback
                 // may follow, so the worker is released here.
                 _cancelled = true;
-                LocalDriveInfo.ForEach(d => d.BeingActedOn = false);
-                OnRefreshCommandsRequested();
+                ReleaseDrives();
                 _completionEvent.Set();
             }
         }
