@@ -110,12 +110,6 @@ namespace Solution.ServiceCore.Wcf
         private readonly LoggerEx _logger = LoggerEx.Instance;
 
         /// <summary>
-        /// Static, so it holds the context captured by the most recent service-side instance
-        /// created inside a call.
-        /// </summary>
-        private static OperationContext _context = null;
-
-        /// <summary>
         /// Contexts of all connected sessions. Every instance pushes to each of them.
         /// </summary>
         private static readonly List<OperationContext> _contexts = new List<OperationContext>();
@@ -141,10 +135,9 @@ namespace Solution.ServiceCore.Wcf
                 _hostProcess = true;
                 if (OperationContext.Current != null)
                 {
-                    _context = OperationContext.Current;
                     lock (_contexts)
                     {
-                        _contexts.Add(_context);
+                        _contexts.Add(OperationContext.Current);
                     }
                 }
             }
