@@ -677,16 +677,7 @@ namespace Solution.InferenceEngineCore.Reasoners
 
                         // Country is taken from the culture, so it can differ from the region the
                         // service reports.
-                        RegionInfo ri;
-                        try
-                        {
-                            ri = new RegionInfo(new CultureInfo(cultureName).Name);
-                        }
-                        catch (ArgumentException)
-                        {
-                            ri = RegionInfo.CurrentRegion;
-                        }
-                        CountryString = ri.TwoLetterISORegionName;
+                        CountryString = UserContextHelper.GetCountry(new CultureInfo(cultureName));
                     }
                 }
                 catch (Exception ex)

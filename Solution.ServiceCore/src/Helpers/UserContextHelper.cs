@@ -35,18 +35,25 @@ namespace Solution.ServiceCore.Helpers
             {
                 if (_country == null)
                 {
-                    RegionInfo regionInfo;
-                    try
-                    {
-                        regionInfo = new RegionInfo(CultureInfo.Name);
-                    }
-                    catch (ArgumentException)
-                    {
-                        regionInfo = RegionInfo.CurrentRegion;
-                    }
-                    _country = regionInfo.TwoLetterISORegionName;
+                    _country = GetCountry(CultureInfo);
                 }
                 return _country;
+            }
+        }
+
+        /// <summary>
+        /// The two-letter region of the culture; a culture without a region, such as a neutral
+        /// or custom one, gives the current region's.
+        /// </summary>
+        public static string GetCountry(CultureInfo culture)
+        {
+            try
+            {
+                return new RegionInfo(culture.Name).TwoLetterISORegionName;
+            }
+            catch (ArgumentException)
+            {
+                return RegionInfo.CurrentRegion.TwoLetterISORegionName;
             }
         }
 
