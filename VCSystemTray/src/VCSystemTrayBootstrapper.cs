@@ -135,11 +135,6 @@ namespace VCSystemTray
         private string[] _commandLine;
 
         /// <summary>
-        /// Indicate whether the EULA viewer process was started
-        /// </summary>
-        private bool _eulaShellLaunched;
-
-        /// <summary>
         /// <para>The function is used to set a foreground window for target process.</para>
         /// <para>Refer to https://msdn.microsoft.com/en-us/library/windows/desktop/ms633533(v=vs.85).aspx </para>
         /// </summary>
@@ -396,13 +391,13 @@ namespace VCSystemTray
                     // The global event is created before the shell starts, so a signal sent
                     // straight away is not missed.
                     eulaBL.CreateGloableEvent();
-                    this.LaunchShellToDisplayEULA();
-                    if (EulaBL._eulaAppceptedGlobalEvent != null && this._eulaShellLaunched)
+                    bool eulaShellLaunched = this.LaunchShellToDisplayEULA();
+                    if (EulaBL._eulaAppceptedGlobalEvent != null && eulaShellLaunched)
                     {
                         // Blocks this thread with no timeout until the event is signalled; when
                         // the event is null or the viewer did not start there is no wait.
-                        // Afterwards the state is read again,
-                        // and the process ends unless the EULA is now accepted.
+                        // Afterwards the state is read again, and the process ends unless the
+                        // EULA is now accepted.
                         EulaBL._eulaAppceptedGlobalEvent.WaitOne();
                     }
 
@@ -536,12 +531,14 @@ namespace VCSystemTray
         /// <summary>
         /// Lanuch norlalia.exe with DISPLAYEULA parameter
         /// </summary>
-        private void LaunchShellToDisplayEULA()
+        /// <returns>True if the process was started.</returns>
+        private bool LaunchShellToDisplayEULA()
         {
+            bool launched = false;
             try
             {
                 Process process = Process.Start("norlalia.exe", "DISPLAYEULA");
-                this._eulaShellLaunched = process != null;
+                launched = process != null;
                 // Lets the started process take the foreground. Without this, Windows keeps a
                 // window from another process behind the active one.
                 AllowSetForegroundWindow(process.Id);
@@ -551,6 +548,7 @@ namespace VCSystemTray
                 ILogger logger = AppCore.ApplicationService.GetInstanceOf<ILogger>();
                 logger.Log("Failed to start VCSystemTray with Self Update check: " + e.Message, Category.Exception, Priority.Medium);
             }
+            return launched;
         }
 
         /// <summary>
