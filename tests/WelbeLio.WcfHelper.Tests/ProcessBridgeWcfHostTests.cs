@@ -39,7 +39,7 @@ namespace WelbeLio.WcfHelper.Tests
                         new NetTcpBinding { ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.FromMinutes(1) },
                         ProcessBridgeWcfHost<PingService, IPingContract>.EndpointAddress(VCHostProcess.SystemTrayApp));
                     ChannelFactory<IEchoContract> echoFactory = new ChannelFactory<IEchoContract>(
-                        new NetTcpBinding { ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.MaxValue },
+                        new NetTcpBinding { ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue) },
                         ProcessBridgeWcfHost<EchoService, IEchoContract>.EndpointAddress(VCHostProcess.SystemTray));
 
                     int pid = pingFactory.CreateChannel().Ping(VCHostProcess.TASK_TRAY);

@@ -14,11 +14,13 @@ namespace NotificationBL.Wcf
     {
         
         /// <summary>
-        /// Both timeouts are TimeSpan.MaxValue, so an idle duplex session is never closed for
-        /// inactivity and a slow host call never times out on this side.
+        /// Both timeouts are unlimited in practice, so an idle duplex session is never closed for
+        /// inactivity and a slow host call never times out on this side. The send timeout is the
+        /// longest a socket takes in milliseconds, as Mono hands it to the socket and
+        /// TimeSpan.MaxValue overflows there.
         /// </summary>
         public NotificationProxy(InstanceContext callbackInstance, VCHostProcess hostProcess) 
-            : base(callbackInstance, new NetTcpBinding(){ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.MaxValue}, 
+            : base(callbackInstance, new NetTcpBinding(){ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue)}, 
             NotificationHost.EndpointAddress(hostProcess))
         {
         }

@@ -60,11 +60,12 @@ namespace ProcessBridgeBL.WCFServer
         #region Constructor
 
         /// <summary>
-        /// Both timeouts are unlimited, so a call to a host that accepts but never answers blocks
-        /// the caller indefinitely.
+        /// Both timeouts are unlimited in practice, so a call to a host that accepts but never
+        /// answers blocks the caller. The send timeout is the longest a socket takes in
+        /// milliseconds, as Mono hands it to the socket and TimeSpan.MaxValue overflows there.
         /// </summary>
         public ProcessBridgeProxy(VCHostProcess hostProcess)
-            : base(new NetTcpBinding() { ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.MaxValue }, ProcessBridgeWcfHost<ProcessBridge, IProcessBridgeServiceContract>.EndpointAddress(hostProcess))
+            : base(new NetTcpBinding() { ReceiveTimeout = TimeSpan.MaxValue, SendTimeout = TimeSpan.FromMilliseconds(int.MaxValue) }, ProcessBridgeWcfHost<ProcessBridge, IProcessBridgeServiceContract>.EndpointAddress(hostProcess))
         {
         }
 
