@@ -71,10 +71,10 @@ namespace ContactAndSupportBL
                         visibaleFlag = this.LessThanOperate(_fromDateTime, this._interval, this._intervalUnit);
                         break;
                     case DateTypeRuleOpetator.LESS_THAN_OR_EQUAL:
-                        visibaleFlag = this.MoreThanOperate(_fromDateTime, this._interval, this._intervalUnit);
+                        visibaleFlag = this.LessThanOrEqualOperate(_fromDateTime, this._interval, this._intervalUnit);
                         break;
                     case DateTypeRuleOpetator.MORE_THAN:
-                        visibaleFlag = this.LessThanOrEqualOperate(_fromDateTime, this._interval, this._intervalUnit);
+                        visibaleFlag = this.MoreThanOperate(_fromDateTime, this._interval, this._intervalUnit);
                         break;
                     case DateTypeRuleOpetator.MORE_THAN_OR_EQUAL:
                         visibaleFlag = this.MoreThanOrEqualOperate(_fromDateTime, this._interval, this._intervalUnit);
@@ -395,7 +395,7 @@ namespace ContactAndSupportBL
                         break;
                 }
 
-                if (DateTime.Compare(DateTime.Now, _dateEnd) <= 0)
+                if (DateTime.Compare(DateTime.Now, _dateEnd) >= 0)
                 {
                     visibaleFlag = true;
                 }

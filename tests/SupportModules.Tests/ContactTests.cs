@@ -59,6 +59,7 @@ namespace SupportModules.Tests
                 "<Item Key=\"Web\" Id=\"Other\" LogToMetrics=\"False\"><Link Value=\"Support site\" /><Url Value=\"" + Encrypt("http://127.0.0.1/support/*model*") + "\" /></Item>" +
                 "<Item Key=\"Nowhere\" Id=\"Other\"><Link Value=\"Missing\" /><Url Value=\"\" /></Item>" +
                 "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
+                DatedItem("Repair", "MoreThan") + DatedItem("Extended", "MoreThanOrEqual") + DatedItem("Welcome", "LessThanOrEqual") +
                 "</Section><Section Key=\"myvaio\" Text=\"My PELVOVAN\">" +
                 "<Item Key=\"Manual\" Id=\"Manual\"><Link Value=\"PELVOVAN Manual\" /><Url Value=\"" + Encrypt(@"Sony\Missing\Manual.exe") + "\" /></Item>" +
                 "</Section></Contacts>");
@@ -67,12 +68,25 @@ namespace SupportModules.Tests
             Directory.CreateDirectory(Path.GetDirectoryName(ManualPath));
             File.WriteAllText(ManualPath, "<html></html>");
 
+            // The dated items count from the purchase date: a year past 2020 has gone by.
+            MonoPaths.WriteFile(Registration, "<Registration><DatePurchased>01/01/2020</DatePurchased></Registration>");
+
             var loaded = new ManualResetEvent(false);
             CrossModuleCommunication<LoadContactsInfoParametersXME>.Subscribe(x => { if (x.EventTarget == "contactsinfoloaded") loaded.Set(); });
             var host = new Host(typeof(ContactInformationBL), VCHostProcess.VCShell);
             host.GetInstanceOf<IContactAndSupport>();
             Assert.True(loaded.WaitOne(10000));
+            File.Delete(Registration);
+            File.Delete(Registration.Replace('\\', '/'));
             return host;
+        }
+
+        private const string Registration = @"C:\ProgramData\Sony Corporation\OOBE\Registration.xml";
+
+        private static string DatedItem(string key, string rule)
+        {
+            return "<Item Key=\"" + key + "\" Id=\"Other\"><Link Value=\"" + key + "\" /><Url Value=\"" + Encrypt("http://127.0.0.1/" + key) + "\" />" +
+                "<Rule Type=\"Date\" Operator=\"" + rule + "\"><From Id=\"DatePurchased\" /><To Unit=\"Year\" Value=\"1\" /></Rule></Item>";
         }
 
         // ExecuteContactAction names WPF types in its body, so Mono cannot compile it; the load and
@@ -124,8 +138,7 @@ namespace SupportModules.Tests
                 Assert.Equal(true, replies.Single().PluginReply);
 
                 Contact[] contactSony = contacts.GetContactInformation().ContactSony;
-                Assert.Equal(2, contactSony.Length);
-                Assert.Equal("Support site", contactSony[0].Name);
+                Assert.Equal(new[] { "Support site", "Manual", "Repair", "Extended" }, contactSony.Select(c => c.Name).ToArray());
                 Assert.Equal("http://127.0.0.1/support/AB12C", contactSony[0].LinkUrl);
                 Assert.Equal(ManualPath, contactSony[1].LinkUrl);
 

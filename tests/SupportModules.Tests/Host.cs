@@ -5,6 +5,7 @@ using System.ComponentModel.Composition.Hosting;
 using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using System.Text;
 using System.Windows.Threading;
 using Tests.Shared;
 using WelbeLio.App;
@@ -50,12 +51,15 @@ namespace SupportModules.Tests
         private static extern int close(int fd);
 
         [DllImport("libc")]
+        private static extern IntPtr write(int fd, byte[] buffer, IntPtr count);
+
+        [DllImport("libc")]
         private static extern int mkdir(string path, int mode);
 
         /// <summary>
-        /// Writes a file the code names by a relative path with backslashes. Mono maps such a
-        /// path when the file is opened through a URI but not in File.Exists, so the file is given
-        /// under both names.
+        /// Writes a file the code names by a path with backslashes. Mono maps such a path when the
+        /// file is opened but not in File.Exists, and reads a file of the exact name first, so the
+        /// file is given under both names.
         /// </summary>
         public static void WriteFile(string path, string content)
         {
@@ -66,7 +70,10 @@ namespace SupportModules.Tests
                 return;
             for (int i = path.IndexOf('/', 1); i > 0; i = path.IndexOf('/', i + 1))
                 mkdir(path.Substring(0, i), 493);
-            close(creat(path, 420));
+            int file = creat(path, 420);
+            byte[] bytes = Encoding.UTF8.GetBytes(content);
+            write(file, bytes, (IntPtr)bytes.Length);
+            close(file);
         }
     }
 
