@@ -175,12 +175,12 @@ namespace CollectPOTDataBL
                 {
                     string oldNodeTime = string.Empty;
                     string newNodeTime = string.Empty;
-                    // The kinds of these values do not match: Now is local, while the Utc copies
-                    // below only relabel local wall-clock times as UTC.
+                    // Every period is kept in local wall-clock ticks: the Utc copies below only
+                    // relabel the local times that the file holds.
                     DateTime oldDt = DateTime.Now;
-                    DateTime oldTime = DateTime.UtcNow;
+                    DateTime oldTime = DateTime.Now;
                     DateTime newDt = DateTime.Now;
-                    DateTime newTime = DateTime.UtcNow;
+                    DateTime newTime = DateTime.Now;
                     string buildVersion = MiteVel.Utilities.VCUtilities.VCCommonFunc.Instance.GetBuildVersion();
                     int childCount = node.ChildNodes.Count;
                     for (int i = 0; i < childCount; i++)
@@ -195,11 +195,11 @@ namespace CollectPOTDataBL
                             oldTime = new DateTime(oldDt.Year, oldDt.Month, oldDt.Day, oldDt.Hour, oldDt.Minute, oldDt.Second, DateTimeKind.Utc);
                         }
 
-                        // The last node has no successor, so its period ends at the current UTC
+                        // The last node has no successor, so its period ends at the current local
                         // time.
                         if (i + 1 >= childCount)
                         {
-                            newTime = DateTime.UtcNow;
+                            newTime = DateTime.Now;
                         }
                         else
                         {

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -24,11 +25,24 @@ namespace Metrics.Tests
                 Session("2026/01/01 08:00:00", "1:30:00") +
                 "</TimeInfo></TimeNode>");
 
-            new CollectDataModuleInit().Initialize();
-            CrossModuleCommunication<CommandLineParametersXME>.Publish(
-                new CommandLineParametersXME { CommandLineParameters = new[] { "-uploaddata" } });
-            for (int i = 0; i < 100 && File.Exists(file); i++)
-                Thread.Sleep(50);
+            // Away from UTC, the last session still ends now on the same local clock it began on.
+            string zone = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", "Asia/Tokyo");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                new CollectDataModuleInit().Initialize();
+                CrossModuleCommunication<CommandLineParametersXME>.Publish(
+                    new CommandLineParametersXME { CommandLineParameters = new[] { "-uploaddata" } });
+                for (int i = 0; i < 100 && File.Exists(file); i++)
+                    Thread.Sleep(50);
+                Assert.InRange(DateTime.Now.Ticks - log.Items.Last(e => e.Action == "AwakeTime").EndTicks.Value, 0, TimeSpan.TicksPerMinute);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", zone);
+                TimeZoneInfo.ClearCachedData();
+            }
 
             Assert.False(File.Exists(file));
             var awake = log.Items.Where(e => e.Action == "AwakeTime").ToList();
