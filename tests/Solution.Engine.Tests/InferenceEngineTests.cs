@@ -27,6 +27,17 @@ namespace Solution.Engine.Tests
             Assert.Contains("sc:NoWifi", UserContextFileHelper.ReadContext().Replace("http://sony.com/Terra/0.1/", "sc:"));
         }
 
+        // The engine saves the context only when its reasoner reports the update as applied.
+        [Fact]
+        public void ContextUpdateThatCannotBeReadIsReportedAsFailed()
+        {
+            var engine = new InferenceEngine();
+            engine.InitializeWithContextTtl(Knowledge.Store, Knowledge.Context);
+
+            Assert.False(engine.Reasoner.UpdateContext("this is not turtle", true));
+            Assert.True(engine.Reasoner.UpdateContext(Knowledge.Symptom, true));
+        }
+
         // A context without a language takes the agent's culture through the localization service
         // (answered in-process in the agent; other hosts reach it over the agent's pipe).
         [Fact]

@@ -395,8 +395,8 @@ namespace Solution.InferenceEngineCore.Reasoners
                 {
                     _logger.Debug("UpdateContext has exception: " + ex.Message);
                 }
+                return false;
             }
-            // Returns true even when parsing or asserting failed; false only means blank input.
             return true;
         }
 

@@ -34,8 +34,8 @@ namespace Solution.InferenceEngineCore.Reasoners
         void InitializeWithContextTtl(string knowledgeStoreTtl, string userContextTtl);
         void AssertContext(string turtleStringAssertions);
         /// <summary>
-        /// Returns false only for blank input; replaceEntireSubject chooses whole-subject
-        /// replacement over per-predicate replacement.
+        /// Returns false for blank input or an update that failed; replaceEntireSubject chooses
+        /// whole-subject replacement over per-predicate replacement.
         /// </summary>
         bool UpdateContext(string turtleStringAssertions, bool replaceEntireSubject);
         void RetractContext(Triple triplesToRemove);
