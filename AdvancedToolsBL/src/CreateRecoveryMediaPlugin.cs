@@ -167,10 +167,16 @@ namespace AdvancedToolsBL
                             }
                             catch
                             {
+                                // A failed launch still ends the run, so the page gets its layout
+                                // back.
+                                if (CRMFinishEvent != null)
+                                {
+                                    AppCore.UIDispatcher.BeginInvoke((Action)delegate { CRMFinishEvent(); }, DispatcherPriority.DataBind);
+                                }
                             }
 
                             // Released outside the try, so the lock is freed even after a
-                            // swallowed failure.
+                            // failure.
                             if (AppCore.StateManager.IsLocked(WelbeLio.StateManager.LockType.Mitevel))
                                 AppCore.StateManager.ReleaseLock(WelbeLio.StateManager.LockType.Mitevel);
                         }

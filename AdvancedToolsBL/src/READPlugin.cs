@@ -196,7 +196,12 @@ namespace AdvancedToolsBL
                             }
                             catch
                             {
-                                //do nothing so launch failed
+                                // A failed launch still ends the run, so the page gets its layout
+                                // back.
+                                if (mREADDoneEvent != null)
+                                {
+                                    AppCore.UIDispatcher.BeginInvoke(new Action(delegate() { mREADDoneEvent(); }), System.Windows.Threading.DispatcherPriority.DataBind);
+                                }
                             }
 
                             // Released outside the try so a failed launch still frees the lock for

@@ -118,7 +118,14 @@ namespace AdvancedToolsBL
                             AppCore.UIDispatcher.Invoke(updateFunc, System.Windows.Threading.DispatcherPriority.DataBind);
                         }
                     }
-                    catch { }
+                    catch
+                    {
+                        // A failed launch still ends the run, so the page gets its layout back.
+                        if (VRCFinishEvent_ != null)
+                        {
+                            AppCore.UIDispatcher.BeginInvoke((Action)delegate { this.VRCFinishEvent_(); }, System.Windows.Threading.DispatcherPriority.DataBind);
+                        }
+                    }
 
                     if (AppCore.StateManager.IsLocked(WelbeLio.StateManager.LockType.ResourceLock))
                     {
