@@ -1385,10 +1385,10 @@ namespace OneClickCarePL.ViewModel
                             return result;
                         }
                         _operationInProgress = true;
-                        _oneClickCare.BeginOneClickCare(FixType.All, CheckType.User);
-                        // The busy flag is held only while BeginOneClickCare is called, so it
-                        // covers the start of the check, not the whole check.
-                        _operationInProgress = false;
+                        // The busy flag is held until UpdateCompletedOperation, as in ExecuteOCC;
+                        // a check that did not start clears it here.
+                        if (!_oneClickCare.BeginOneClickCare(FixType.All, CheckType.User))
+                            _operationInProgress = false;
                     }
                 }
 
