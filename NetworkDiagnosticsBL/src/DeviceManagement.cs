@@ -1033,10 +1033,10 @@ namespace NetworkDiagnosticsBL
         private string GetDLLFullPath()
         {
             string strFullPath = string.Empty;
-            // This is the Program Files folder of the current process. For a 32-bit process on a
-            // 64-bit OS that is the x86 folder, even though the 64-bit file name is chosen.
+            // This is the Program Files folder of the current process, and the file name follows
+            // the process too, so a 32-bit process on a 64-bit OS loads the 32-bit library.
             string strProgramPath = Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles);
-            if (Environment.Is64BitOperatingSystem)
+            if (Environment.Is64BitProcess)
             {
                 strFullPath = strProgramPath + strDLLPathX64;
             }
