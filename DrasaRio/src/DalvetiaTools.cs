@@ -1063,6 +1063,11 @@ public class DalvetiaTools
                 case "LongGeneric":
                     GenericTest("Long", ref PubDeclarations.myDevices[i]);
                     break;
+                case "Format":
+                case "FirmwareDownload":
+                    // No command is sent for these, so the link is given back at once.
+                    CloseStxConLink(i);
+                    break;
             }
         }
     }
