@@ -31,10 +31,8 @@ namespace SolveAPI
                     template = default(T) == null ? new T() : default(T);		// create an instance of this type
                     _templates.Add(typeof(T), template);						// store the instance so we don't need to create another
                 }
+                return (T)_templates[typeof(T)];
             }
-            // Read happens outside the lock; the entry is never removed, so the lookup still finds
-            // it after the lock is released.
-            return (T)_templates[typeof(T)];
         }
 
         /// <summary>
