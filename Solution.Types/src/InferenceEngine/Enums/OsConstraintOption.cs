@@ -11,11 +11,7 @@ namespace Solution.Types.InferenceEngine.Enums
     [Flags]
     public enum OsConstraintOption
     {
-        /// <summary>
-        /// Win7 is 0, so a HasFlag test for it is always true and it cannot be told apart from no
-        /// flags set.
-        /// </summary>
-        Win7 = 0x00,
+        Win7 = 0x04,
         Win8 = 0x01,
         WinBlue = 0x02,
     }
