@@ -4,6 +4,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Xml;
 using System.Xml.Serialization;
+using Solution.Types.CommandXME;
 
 namespace Solution.ServiceCore.Helpers
 {
@@ -135,6 +136,8 @@ namespace Solution.ServiceCore.Helpers
         public static T DeserializeFromBinary<T>(Stream stream)
         {
             var formatter = new BinaryFormatter();
+            // Only the project's own types and the plain values and collections they hold are built.
+            formatter.Binder = new PayloadBinder();
             var obj = (T)formatter.Deserialize(stream);
 
             return obj;

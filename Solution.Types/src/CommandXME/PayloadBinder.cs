@@ -4,8 +4,9 @@ using System.Runtime.Serialization;
 namespace Solution.Types.CommandXME
 {
     /// <summary>
-    /// Lets the binary formatter build only the types a ScriptExecutionPayload is made of: types in
-    /// Solution.* namespaces, primitives, enums, strings, dates and generic collections of these.
+    /// Lets the binary formatter build only the types a ScriptExecutionPayload or another of the
+    /// project's binary files is made of: types in Solution.* namespaces, primitives, enums,
+    /// strings, dates and generic collections of these.
     /// </summary>
     public sealed class PayloadBinder : SerializationBinder
     {
