@@ -1319,8 +1319,10 @@ namespace OneClickCarePL.ViewModel
         /// </summary>
         public void StatusCheck()
         {
-            _oneClickCare.BeginOneClickCare(FixType.All, CheckType.User);
+            // Set first, as in ExecuteOCC: a check that fails to start reports its completion
+            // before BeginOneClickCare returns, and that clears the flag.
             _operationInProgress = true;
+            _oneClickCare.BeginOneClickCare(FixType.All, CheckType.User);
         }
 
         public void BeginSystemTuneup(SystemTuneupXME o)
