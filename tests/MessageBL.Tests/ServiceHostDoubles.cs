@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.ComponentModel.Composition.Hosting;
+using System.IO;
+using System.Runtime.InteropServices;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using WelbeLio.APIs;
@@ -28,10 +30,23 @@ namespace MessageBL.Tests
                 new TypeCatalog(typeof(WelbeLio.Configuration.ConfigManager), typeof(WelbeLio.Localization.LocalizationService), typeof(WelbeLio.Localization.LocalizationSupport)))))
         {
             AppCore.HostProcess = hostProcess;
+            LoadOle32StandIn();
             Container.ComposeExportedValue<ILogger>(new BufferedLogger());
             Container.ComposeExportedValue<IHighPrivilegeCommonFunc>(Privileged.Functions);
             Container.ComposeExportedValue<INotification>(new RecordedNotification(Notified));
             AppCore.ApplicationService = this;
+        }
+
+        [DllImport("libdl.so.2")]
+        private static extern IntPtr dlopen(string file, int mode);
+
+        // The plug-in binds the update agent over COM. Under Mono, Windows' ole32 is the stand-in
+        // built beside the tests; loaded here by its full path, it answers Mono's later lookup.
+        private static void LoadOle32StandIn()
+        {
+            string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libole32.so");
+            if (Type.GetType("Mono.Runtime") != null && File.Exists(standIn))
+                dlopen(standIn, 0x102);
         }
 
         private class RecordedNotification : INotification
