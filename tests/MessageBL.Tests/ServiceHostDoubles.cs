@@ -30,7 +30,6 @@ namespace MessageBL.Tests
                 new TypeCatalog(typeof(WelbeLio.Configuration.ConfigManager), typeof(WelbeLio.Localization.LocalizationService), typeof(WelbeLio.Localization.LocalizationSupport)))))
         {
             AppCore.HostProcess = hostProcess;
-            LoadOle32StandIn();
             Container.ComposeExportedValue<ILogger>(new BufferedLogger());
             Container.ComposeExportedValue<IHighPrivilegeCommonFunc>(Privileged.Functions);
             Container.ComposeExportedValue<INotification>(new RecordedNotification(Notified));
@@ -41,8 +40,8 @@ namespace MessageBL.Tests
         private static extern IntPtr dlopen(string file, int mode);
 
         // The plug-in binds the update agent over COM. Under Mono, Windows' ole32 is the stand-in
-        // built beside the tests; loaded here by its full path, it answers Mono's later lookup.
-        private static void LoadOle32StandIn()
+        // built beside the tests; loaded once here by its full path, it answers Mono's later lookup.
+        static MessageHost()
         {
             string standIn = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "libole32.so");
             if (Type.GetType("Mono.Runtime") != null && File.Exists(standIn))
